@@ -30,7 +30,7 @@ namespace DocumentFormatting
             {
                 // This is the same strict/non-strict switch computed in CheckCitations. It selects
                 // the expected font sizes and which rule set applies to each title line.
-                bool strictRules = UserSettings.IsCompactMode || HasCoverSection(document);
+                bool strictRules = UserSettings.IsCompactMode() || HasCoverSection(document);
                 
                 // Tìm bảng Quốc hiệu - tiêu ngữ (2 cột trở lên), duyệt từ bảng cuối cùng
                 g.Table headerTable = null;
@@ -409,7 +409,7 @@ namespace DocumentFormatting
                                 }
                                 
                                 // Kiểm tra cỡ chữ
-                                float expectedSize = strictRules ? UserSettings.FontSizeDialog : UserSettings.FontSizeQuote;
+                                float expectedSize = strictRules ? UserSettings.FontSizeDialog() : UserSettings.FontSizeQuote();
                                 // Strict mode expects FontSizeDialog and the normal mode expects
                                 // FontSizeQuote. When the rule returns no Label, a message is
                                 // built from the line and the expected size.
@@ -443,7 +443,7 @@ namespace DocumentFormatting
                                     issues.Add(new RecordInfo(Texts.bN(), titleText, Texts.Iz(),
                                         string.Format(Texts.iA(), titleText), Texts.ia(), titleText, Texts.A(), -1, -1));
                                 }
-                                float defaultSize = UserSettings.FontSizeQuote;
+                                float defaultSize = UserSettings.FontSizeQuote();
                                 FormatRule defaultRule = AnalyzeFontSize(titleParagraph.Range, defaultSize, Texts.iB(), Texts.Iu());
                                 if (!defaultRule.IsStrict)
                                 {
@@ -480,7 +480,7 @@ namespace DocumentFormatting
                         
                         // The second line uses its own pair of sizes, FontSizeTooltip or
                         // FontSizeCode, separate from the title lines.
-                        float lineSize = strictRules ? UserSettings.FontSizeTooltip : UserSettings.FontSizeCode;
+                        float lineSize = strictRules ? UserSettings.FontSizeTooltip() : UserSettings.FontSizeCode();
                         string sizeLabel = strictRules ? Texts.IV() : Texts.Iu();
                         FormatRule lineRule = AnalyzeFontSize(secondLine.Range, lineSize, Texts.ig(), sizeLabel);
                         if (!lineRule.IsStrict)
@@ -540,7 +540,7 @@ namespace DocumentFormatting
                 }
                 catch { }
                 
-                bool strictRules = UserSettings.IsCompactMode || HasCoverSection(document);
+                bool strictRules = UserSettings.IsCompactMode() || HasCoverSection(document);
                 if (strictRules)
                 {
                     // Strict mode runs only these three patterns and then returns. The citation

@@ -600,8 +600,8 @@ namespace DocumentFormatting
         /// Restyles an existing header table of at least two rows and two columns. It resolves
         /// orientation, computes column widths or keeps the current ones when they already fit,
         /// removes borders and padding, sends each of the four top-left cells to its cell
-        /// formatter, and finally runs WordDocumentFormatter.A. Tables smaller than 2×2 are left
-        /// untouched, and only the first two rows get per-cell widths.
+        /// formatter, and finally runs WordDocumentFormatter.FinalizeHeaderTable. Tables smaller
+        /// than 2×2 are left untouched, and only the first two rows get per-cell widths.
         /// </summary>
         public static void FormatTwoColumnTable(Table table, bool forceLandscape)
         {
@@ -737,7 +737,7 @@ namespace DocumentFormatting
                 {
                     // Runs last, once all four cells are formatted, on the table's own document;
                     // its own try keeps a failure there from affecting anything already done.
-                    WordDocumentFormatter.A(table.Range.Document, table);
+                    WordDocumentFormatter.FinalizeHeaderTable(table.Range.Document, table);
                 }
                 catch { }
             }
@@ -2911,9 +2911,9 @@ namespace DocumentFormatting
         /// <summary>
         /// Inserts a 2×2 header from explicit texts and sizes: agency block, bracketed number,
         /// motto with a bold title and subtitle, and place/date, then restyles the motto through
-        /// FormatCellHeadingAndBody and runs WordDocumentFormatter.A. Font sizes of 0 or less are
-        /// replaced by the defaults. Any failure returns false silently and may leave a partial
-        /// table.
+        /// FormatCellHeadingAndBody and runs WordDocumentFormatter.FinalizeHeaderTable. Font sizes
+        /// of 0 or less are replaced by the defaults. Any failure returns false silently and may
+        /// leave a partial table.
         /// </summary>
         public static bool InsertLabeledHeader(Application application, string parentAgency, string agency, string numberText, string placeText, float parentFontSize = 12f, float agencyFontSize = 12f, float numberFontSize = 13f, float dateFontSize = 13f)
         {
@@ -3134,8 +3134,8 @@ namespace DocumentFormatting
                 // are what remain.
                 try { FormatCellHeadingAndBody(mottoCell, landscape); } catch { }
 
-                // WordDocumentFormatter.A runs once, after all four cells are filled and styled.
-                try { WordDocumentFormatter.A(document, table); } catch { }
+                // WordDocumentFormatter.FinalizeHeaderTable runs once, after all four cells are filled and styled.
+                try { WordDocumentFormatter.FinalizeHeaderTable(document, table); } catch { }
 
                 try { table.Select(); } catch { }
                 return true;
@@ -3320,7 +3320,7 @@ namespace DocumentFormatting
                 dateCell.Range.ParagraphFormat.RightIndent = 0;
                 dateCell.Range.ParagraphFormat.FirstLineIndent = 0;
 
-                try { WordDocumentFormatter.A(document, table); } catch { }
+                try { WordDocumentFormatter.FinalizeHeaderTable(document, table); } catch { }
 
                 try { table.Select(); } catch { }
                 return true;

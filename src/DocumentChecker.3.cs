@@ -278,7 +278,7 @@ namespace DocumentFormatting
         {
             try
             {
-                int docEnd = GetDocRangeLimit(doc);
+                int docEnd = GetContentEnd(doc);
                 var tempParas = new List<Microsoft.Office.Interop.Word.Paragraph>();
                 foreach (Microsoft.Office.Interop.Word.Paragraph p in doc.Paragraphs)
                 {

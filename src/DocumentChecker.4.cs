@@ -228,7 +228,7 @@ namespace DocumentFormatting
                                     // results may already hold records from earlier paragraphs. So
                                     // a given misspelling is reported once per results list, not
                                     // once per paragraph.
-                                    if (record.Label == "Bỏ sót" && string.Equals(record.Comment, original, StringComparison.OrdinalIgnoreCase))
+                                    if (record.Label() == "Bỏ sót" && string.Equals(record.Comment(), original, StringComparison.OrdinalIgnoreCase))
                                     {
                                         exists = true;
                                         break;
@@ -255,7 +255,7 @@ namespace DocumentFormatting
                 bool markExists = false;
                 foreach (RecordInfo record in results)
                 {
-                    if (record.Label == "Bỏ sót" && string.Equals(record.Comment, markText, StringComparison.OrdinalIgnoreCase))
+                    if (record.Label() == "Bỏ sót" && string.Equals(record.Comment(), markText, StringComparison.OrdinalIgnoreCase))
                     {
                         markExists = true;
                         break;
@@ -294,7 +294,7 @@ namespace DocumentFormatting
                                 bool exists = false;
                                 foreach (RecordInfo record in results)
                                 {
-                                    if (record.Label == "Bỏ sót" && string.Equals(record.Comment, original, StringComparison.OrdinalIgnoreCase))
+                                    if (record.Label() == "Bỏ sót" && string.Equals(record.Comment(), original, StringComparison.OrdinalIgnoreCase))
                                     {
                                         exists = true;
                                         break;
@@ -324,7 +324,7 @@ namespace DocumentFormatting
                     {
                         // Any earlier "Bỏ sót" record whose Comment contains "đến" suppresses this
                         // check. This applies across paragraphs.
-                        if (record.Label == "Bỏ sót" && record.Comment.IndexOf("đến", StringComparison.OrdinalIgnoreCase) >= 0)
+                        if (record.Label() == "Bỏ sót" && record.Comment().IndexOf("đến", StringComparison.OrdinalIgnoreCase) >= 0)
                         {
                             toExists = true;
                             break;
@@ -354,7 +354,7 @@ namespace DocumentFormatting
         public static bool HasCoverSection(Document document)
         {
             // Compact mode returns true before any other check, even for a null document.
-            if (UserSettings.IsCompactMode)
+            if (UserSettings.IsCompactMode())
             {
                 return true;
             }

@@ -17,8 +17,8 @@ namespace DocumentFormatting
 
             // The print templates are used when the caller is inside a quoted block. The other
             // pair is used for the ordinary document header.
-            string leadingTemplate = inQuote ? UserSettings.PrintHeaderLeft : UserSettings.HeaderLeft;
-            string trailingTemplate = inQuote ? UserSettings.PrintHeaderCenter : UserSettings.HeaderCenter;
+            string leadingTemplate = inQuote ? UserSettings.PrintHeaderLeft() : UserSettings.HeaderLeft();
+            string trailingTemplate = inQuote ? UserSettings.PrintHeaderCenter() : UserSettings.HeaderCenter();
 
             // RemoveEmptyEntries drops blank lines, and the CleanText/Trim filter below also drops
             // lines that are only whitespace. The part lists therefore hold only lines with text.
@@ -308,8 +308,8 @@ namespace DocumentFormatting
                             issues.Add(new RecordInfo(DocumentStrings.LocalizedStrings.CW(), text, DocumentStrings.LocalizedStrings.dy(), string.Format(DocumentStrings.LocalizedStrings.dZ(), text), text.ToUpper(), text, DocumentStrings.LocalizedStrings.CX(), paragraph.Range.Start, paragraph.Range.End));
                         }
 
-                        float actualSize = GetFontSize(paragraph.Range, UserSettings.FontSizeTableCell);
-                        float expectedSize = UserSettings.FontSizeTableCell;
+                        float actualSize = GetFontSize(paragraph.Range, UserSettings.FontSizeTableCell());
+                        float expectedSize = UserSettings.FontSizeTableCell();
                         // A size is flagged only when it is both outside 13.5–14.5 and more than
                         // 0.4 from the setting. With the setting at 13: 13.2 passes, 12 is
                         // flagged, and 14 passes because it is in range.
@@ -330,7 +330,7 @@ namespace DocumentFormatting
                             issues.Add(new RecordInfo(DocumentStrings.LocalizedStrings.CW(), text, DocumentStrings.LocalizedStrings.dy(), string.Format(DocumentStrings.LocalizedStrings.Ec(), text), text.ToUpper(), text, DocumentStrings.LocalizedStrings.EC(), paragraph.Range.Start, paragraph.Range.End));
                         }
 
-                        float expectedSize = UserSettings.FontSizeTableHeader;
+                        float expectedSize = UserSettings.FontSizeTableHeader();
                         float actualSize = GetFontSize(paragraph.Range, expectedSize);
                         // Same two-condition rule as for content, against the header size setting.
                         // A size the reader returns as the default equals expectedSize and is

@@ -53,7 +53,7 @@ namespace DocumentFormatting
             try
             {
                 if (endPosition < 0)
-                    endPosition = GetBodyEndPosition(range.Document);
+                    endPosition = GetContentEnd(range.Document);
                 // Any range starting within 10 characters of the body end is excluded. A negative
                 // endPosition means the body end is looked up from the range's document.
                 if (range.Start >= endPosition - 10)

@@ -308,11 +308,12 @@ namespace DocumentFormatting
         /// <param name="errors">Danh sách lỗi (không sử dụng trong hàm)</param>
         public static void PrepareDocument(global::Microsoft.Office.Interop.Word.Document doc, global::System.Collections.Generic.List<RecordInfo> errors)
         {
-            // errors is not used; this only clears highlights, and any failure is swallowed.
+            // errors is not used; this only clears the highlights outside the main text (the
+            // issue highlights stay), and any failure is swallowed.
             if (doc == null) return;
             try
             {
-                ClearHighlights(doc);
+                ClearStoryHighlights(doc);
             }
             catch { }
         }
@@ -332,7 +333,7 @@ namespace DocumentFormatting
             try
             {
                 // Xoá highlight cũ trước khi tô (tránh trùng lặp)
-                ClearHighlights(doc);
+                ClearStoryHighlights(doc);
 
                 Range docRange = doc.Content;
                 // cursorRange is the same Range object as docRange, so the collapse below also

@@ -363,7 +363,7 @@ namespace DocumentFormatting
                             // is wider than it is tall.
                             bool catalogLandscape = sec.PageSetup.Orientation == Microsoft.Office.Interop.Word.WdOrientation.wdOrientLandscape
                                 || sec.PageSetup.PageWidth > sec.PageSetup.PageHeight;
-                            CaptionInserter.FormatCatalogTable(tbl, catalogLandscape);
+                            CaptionInserter.FormatTwoColumnTable(tbl, catalogLandscape);
                             MessageBox.Show(Strings.CatalogTableFormatted(), Strings.TableFormatTitle(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                         }
                         catch { }
@@ -376,7 +376,7 @@ namespace DocumentFormatting
                             Microsoft.Office.Interop.Word.Section sec = tbl.Range.Sections[1];
                             bool chkLand = sec.PageSetup.Orientation == Microsoft.Office.Interop.Word.WdOrientation.wdOrientLandscape
                                 || sec.PageSetup.PageWidth > sec.PageSetup.PageHeight;
-                            CaptionInserter.FormatCheckTable(tbl, chkLand);
+                            CaptionInserter.FormatSplitColumnTable(tbl, chkLand);
                             MessageBox.Show(Strings.CheckTableFormatted(), Strings.TableFormatTitle(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                         }
                         catch { }

@@ -30,25 +30,19 @@ namespace DocumentFormatting
         private List<RecordInfo> _selectedItems;
         private FixOptions _combinedKinds;
 
-        public List<RecordInfo> SelectedItems
-        {
-            get { return _selectedItems; }
-            private set { _selectedItems = value; }
-        }
+        public List<RecordInfo> SelectedItems() { return _selectedItems; }
+        private void SelectedItems(List<RecordInfo> value) { _selectedItems = value; }
 
-        public FixOptions CombinedKinds
-        {
-            get { return _combinedKinds; }
-            private set { _combinedKinds = value; }
-        }
+        public FixOptions CombinedKinds() { return _combinedKinds; }
+        private void CombinedKinds(FixOptions value) { _combinedKinds = value; }
 
         public static MatchCategory GetCategory(RecordInfo issue)
         {
             if (issue == null)
                 return MatchCategory.Primary;
 
-            string label = (issue.Label ?? Strings.A()).ToUpper().Trim();
-            string category = (issue.Category ?? Strings.A()).ToLower();
+            string label = (issue.Label() ?? Strings.A()).ToUpper().Trim();
+            string category = (issue.Category() ?? Strings.A()).ToLower();
 
             if (label.StartsWith(Strings.nC()) || category.Contains(Strings.tN()) || category.Contains(Strings.tn()))
                 return MatchCategory.Optional;
@@ -62,8 +56,8 @@ namespace DocumentFormatting
             if (issue == null)
                 return FixOptions.None;
 
-            string label = (issue.Label ?? Strings.A()).ToUpper();
-            string category = (issue.Category ?? Strings.A()).ToLower();
+            string label = (issue.Label() ?? Strings.A()).ToUpper();
+            string category = (issue.Category() ?? Strings.A()).ToLower();
 
             if (label.StartsWith(Strings.Ny()) || label.StartsWith(Strings.to())
                 || category.Contains(Strings.Oi()) || category.Contains(Strings.tP()) || category.Contains(Strings.tp()))
@@ -482,10 +476,10 @@ namespace DocumentFormatting
                     if (_currentFilter == MatchFilter.Optional && category != MatchCategory.Optional) continue;
 
                     bool checked_ = _selectedMap.ContainsKey(issue) && _selectedMap[issue];
-                    string displayNum = !string.IsNullOrEmpty(issue.Comment)
-                        ? issue.Comment
-                        : (!string.IsNullOrEmpty(issue.Note) ? issue.Note : Strings.A());
-                    int rowIdx = _dgv.Rows.Add(checked_, (sttIdx++).ToString(), issue.Label ?? Strings.A(), issue.Category ?? Strings.A(), displayNum);
+                    string displayNum = !string.IsNullOrEmpty(issue.Comment())
+                        ? issue.Comment()
+                        : (!string.IsNullOrEmpty(issue.Note()) ? issue.Note() : Strings.A());
+                    int rowIdx = _dgv.Rows.Add(checked_, (sttIdx++).ToString(), issue.Label() ?? Strings.A(), issue.Category() ?? Strings.A(), displayNum);
                     var row = _dgv.Rows[rowIdx];
                     row.Tag = issue;
                     if (category == MatchCategory.Optional)
@@ -589,25 +583,25 @@ namespace DocumentFormatting
 
         private void FixAllButton_Click(object sender, EventArgs e)
         {
-            SelectedItems = new List<RecordInfo>();
+            SelectedItems(new List<RecordInfo>());
             FixOptions kinds = FixOptions.None;
             foreach (var issue in _issues)
             {
                 if (_selectedMap.ContainsKey(issue) && _selectedMap[issue])
                 {
-                    SelectedItems.Add(issue);
+                    SelectedItems().Add(issue);
                     kinds |= GetKind(issue);
                 }
             }
 
-            if (SelectedItems.Count == 0)
+            if (SelectedItems().Count == 0)
             {
                 MessageBox.Show(Strings.uC(), Strings.mu(),
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
-            CombinedKinds = kinds;
+            CombinedKinds(kinds);
             DialogResult = DialogResult.OK;
             Close();
         }
@@ -621,11 +615,11 @@ namespace DocumentFormatting
                 string kindText = category == MatchCategory.Optional ? Strings.ud()
                          : (category == MatchCategory.Secondary ? Strings.uD() : Strings.uc());
 
-                string label = issue.Label ?? Strings.A();
-                string categoryText = issue.Category ?? Strings.A();
-                string description = !string.IsNullOrEmpty(issue.Description) ? issue.Description : Strings.uE();
-                string displayNum = !string.IsNullOrEmpty(issue.Comment) ? issue.Comment : (!string.IsNullOrEmpty(issue.Note) ? issue.Note : Strings.ue());
-                string note = !string.IsNullOrEmpty(issue.Note) ? issue.Note : Strings.uF();
+                string label = issue.Label() ?? Strings.A();
+                string categoryText = issue.Category() ?? Strings.A();
+                string description = !string.IsNullOrEmpty(issue.Description()) ? issue.Description() : Strings.uE();
+                string displayNum = !string.IsNullOrEmpty(issue.Comment()) ? issue.Comment() : (!string.IsNullOrEmpty(issue.Note()) ? issue.Note() : Strings.ue());
+                string note = !string.IsNullOrEmpty(issue.Note()) ? issue.Note() : Strings.uF();
 
                 if (_txtSelectedInfo != null)
                 {
@@ -648,22 +642,22 @@ namespace DocumentFormatting
             {
                 Word.Range target = null;
 
-                if (issue.Priority >= 0 && issue.Limit > issue.Priority && issue.Limit <= _doc.Content.End)
+                if (issue.Priority() >= 0 && issue.Limit() > issue.Priority() && issue.Limit() <= _doc.Content.End)
                 {
-                    target = _doc.Range(issue.Priority, issue.Limit);
+                    target = _doc.Range(issue.Priority(), issue.Limit());
                 }
-                else if (issue.Name == Strings.CP())
+                else if (issue.Name() == Strings.CP())
                 {
-                    if (int.TryParse(issue.Code, out int index) && index >= 1 && index <= _doc.Tables.Count)
+                    if (int.TryParse(issue.Code(), out int index) && index >= 1 && index <= _doc.Tables.Count)
                     {
                         target = _doc.Tables[index].Range;
                     }
                 }
-                else if (!string.IsNullOrEmpty(issue.Code) && issue.Name != Strings.U())
+                else if (!string.IsNullOrEmpty(issue.Code()) && issue.Name() != Strings.U())
                 {
                     Word.Range searchRange = _doc.Content;
                     searchRange.Find.ClearFormatting();
-                    searchRange.Find.Text = issue.Code;
+                    searchRange.Find.Text = issue.Code();
                     searchRange.Find.Forward = true;
                     searchRange.Find.Wrap = Word.WdFindWrap.wdFindStop;
                     var fr = searchRange.Find;
@@ -671,11 +665,11 @@ namespace DocumentFormatting
                     {
                         target = searchRange;
                     }
-                    else if (issue.Code.Contains(Strings.B()))
+                    else if (issue.Code().Contains(Strings.B()))
                     {
                         searchRange = _doc.Content;
                         searchRange.Find.ClearFormatting();
-                        searchRange.Find.Text = issue.Code.Replace(Strings.B(), Strings.nZ());
+                        searchRange.Find.Text = issue.Code().Replace(Strings.B(), Strings.nZ());
                         searchRange.Find.Forward = true;
                         searchRange.Find.Wrap = Word.WdFindWrap.wdFindStop;
                         fr = searchRange.Find;

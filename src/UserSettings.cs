@@ -105,478 +105,343 @@ namespace DocumentFormatting
         private static float fontSizeDialog = 14f;
         private static float fontSizeTooltip = 14f;
 
-        public static string HeaderLeft
+        public static string HeaderLeft()
         {
-            get
-            {
-                EnsureLoaded();
-                return headerLeft;
-            }
-            set { headerLeft = value; }
+            EnsureLoaded();
+            return headerLeft;
         }
+        public static void HeaderLeft(string value) { headerLeft = value; }
 
-        public static string HeaderCenter
+        public static string HeaderCenter()
         {
-            get
-            {
-                EnsureLoaded();
-                return headerCenter;
-            }
-            set { headerCenter = value; }
+            EnsureLoaded();
+            return headerCenter;
         }
+        public static void HeaderCenter(string value) { headerCenter = value; }
 
-        public static string HeaderRight
+        public static string HeaderRight()
         {
-            get
-            {
-                EnsureLoaded();
-                return headerRight;
-            }
-            set { headerRight = value; }
+            EnsureLoaded();
+            return headerRight;
         }
+        public static void HeaderRight(string value) { headerRight = value; }
 
-        public static string FooterLeft
+        public static string FooterLeft()
         {
-            get
-            {
-                EnsureLoaded();
-                return footerLeft;
-            }
-            set { footerLeft = value; }
+            EnsureLoaded();
+            return footerLeft;
         }
+        public static void FooterLeft(string value) { footerLeft = value; }
 
-        public static string FooterCenter
+        public static string FooterCenter()
         {
-            get
-            {
-                EnsureLoaded();
-                return footerCenter;
-            }
-            set { footerCenter = value; }
+            EnsureLoaded();
+            return footerCenter;
         }
+        public static void FooterCenter(string value) { footerCenter = value; }
 
-        public static string FooterRight
+        public static string FooterRight()
         {
-            get
-            {
-                EnsureLoaded();
-                return footerRight;
-            }
-            set { footerRight = value; }
+            EnsureLoaded();
+            return footerRight;
         }
+        public static void FooterRight(string value) { footerRight = value; }
 
-        public static string TextFont
+        public static string TextFont()
         {
-            get
-            {
-                EnsureLoaded();
-                return textFont;
-            }
-            set { textFont = value; }
+            EnsureLoaded();
+            return textFont;
         }
+        public static void TextFont(string value) { textFont = value; }
 
-        public static string TitleFont
+        public static string TitleFont()
         {
-            get
-            {
-                EnsureLoaded();
-                return titleFont;
-            }
-            set { titleFont = value; }
+            EnsureLoaded();
+            return titleFont;
         }
+        public static void TitleFont(string value) { titleFont = value; }
 
-        public static string PrintHeaderLeft
+        public static string PrintHeaderLeft()
         {
-            get
-            {
-                EnsureLoaded();
-                return printHeaderLeft;
-            }
-            set { printHeaderLeft = value; }
+            EnsureLoaded();
+            return printHeaderLeft;
         }
+        public static void PrintHeaderLeft(string value) { printHeaderLeft = value; }
 
-        public static string PrintHeaderCenter
+        public static string PrintHeaderCenter()
         {
-            get
-            {
-                EnsureLoaded();
-                return printHeaderCenter;
-            }
-            set { printHeaderCenter = value; }
+            EnsureLoaded();
+            return printHeaderCenter;
         }
+        public static void PrintHeaderCenter(string value) { printHeaderCenter = value; }
 
-        public static string PrintHeaderRight
+        public static string PrintHeaderRight()
         {
-            get
+            EnsureLoaded();
+            if (printHeaderRight != null && printHeaderRight.StartsWith(DocumentStrings.LocalizedStrings.P(), StringComparison.OrdinalIgnoreCase))
             {
-                EnsureLoaded();
-                if (printHeaderRight != null && printHeaderRight.StartsWith(DocumentStrings.LocalizedStrings.P(), StringComparison.OrdinalIgnoreCase))
-                {
-                    // This drops the first three characters, not the length of the matched prefix,
-                    // before prepending Dc(). The getter also rewrites the cached field, so the
-                    // conversion persists in memory after the first read.
-                    printHeaderRight = DocumentStrings.LocalizedStrings.Dc() + printHeaderRight.Substring(3);
-                }
-                return printHeaderRight;
+                // This drops the first three characters, not the length of the matched prefix,
+                // before prepending Dc(). The getter also rewrites the cached field, so the
+                // conversion persists in memory after the first read.
+                printHeaderRight = DocumentStrings.LocalizedStrings.Dc() + printHeaderRight.Substring(3);
             }
-            set
+            return printHeaderRight;
+        }
+        public static void PrintHeaderRight(string value)
+        {
+            // The setter applies the same prefix rewrite as the getter and the loader, so
+            // every path into printHeaderRight stores the converted form.
+            if (value != null && value.StartsWith(DocumentStrings.LocalizedStrings.P(), StringComparison.OrdinalIgnoreCase))
             {
-                // The setter applies the same prefix rewrite as the getter and the loader, so
-                // every path into printHeaderRight stores the converted form.
-                if (value != null && value.StartsWith(DocumentStrings.LocalizedStrings.P(), StringComparison.OrdinalIgnoreCase))
-                {
-                    printHeaderRight = DocumentStrings.LocalizedStrings.Dc() + value.Substring(3);
-                }
-                else
-                {
-                    printHeaderRight = value;
-                }
+                printHeaderRight = DocumentStrings.LocalizedStrings.Dc() + value.Substring(3);
+            }
+            else
+            {
+                printHeaderRight = value;
             }
         }
 
-        public static float FontSizeTitle
+        public static float FontSizeTitle()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeTitle;
-            }
-            set { fontSizeTitle = value; }
+            EnsureLoaded();
+            return fontSizeTitle;
         }
+        public static void FontSizeTitle(float value) { fontSizeTitle = value; }
 
-        public static float FontSizeSubtitle
+        public static float FontSizeSubtitle()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeSubtitle;
-            }
-            set { fontSizeSubtitle = value; }
+            EnsureLoaded();
+            return fontSizeSubtitle;
         }
+        public static void FontSizeSubtitle(float value) { fontSizeSubtitle = value; }
 
-        public static float FontSizeHeading1
+        public static float FontSizeHeading1()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeHeading1;
-            }
-            set { fontSizeHeading1 = value; }
+            EnsureLoaded();
+            return fontSizeHeading1;
         }
+        public static void FontSizeHeading1(float value) { fontSizeHeading1 = value; }
 
-        public static float FontSizeHeading2
+        public static float FontSizeHeading2()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeHeading2;
-            }
-            set { fontSizeHeading2 = value; }
+            EnsureLoaded();
+            return fontSizeHeading2;
         }
+        public static void FontSizeHeading2(float value) { fontSizeHeading2 = value; }
 
-        public static float FontSizeHeading3
+        public static float FontSizeHeading3()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeHeading3;
-            }
-            set { fontSizeHeading3 = value; }
+            EnsureLoaded();
+            return fontSizeHeading3;
         }
+        public static void FontSizeHeading3(float value) { fontSizeHeading3 = value; }
 
-        public static float FontSizeHeading4
+        public static float FontSizeHeading4()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeHeading4;
-            }
-            set { fontSizeHeading4 = value; }
+            EnsureLoaded();
+            return fontSizeHeading4;
         }
+        public static void FontSizeHeading4(float value) { fontSizeHeading4 = value; }
 
-        public static float FontSizeHeading5
+        public static float FontSizeHeading5()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeHeading5;
-            }
-            set { fontSizeHeading5 = value; }
+            EnsureLoaded();
+            return fontSizeHeading5;
         }
+        public static void FontSizeHeading5(float value) { fontSizeHeading5 = value; }
 
-        public static float FontSizeHeading6
+        public static float FontSizeHeading6()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeHeading6;
-            }
-            set { fontSizeHeading6 = value; }
+            EnsureLoaded();
+            return fontSizeHeading6;
         }
+        public static void FontSizeHeading6(float value) { fontSizeHeading6 = value; }
 
-        public static float FontSizeBody
+        public static float FontSizeBody()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeBody;
-            }
-            set { fontSizeBody = value; }
+            EnsureLoaded();
+            return fontSizeBody;
         }
+        public static void FontSizeBody(float value) { fontSizeBody = value; }
 
-        public static float FontSizeCaption
+        public static float FontSizeCaption()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeCaption;
-            }
-            set { fontSizeCaption = value; }
+            EnsureLoaded();
+            return fontSizeCaption;
         }
+        public static void FontSizeCaption(float value) { fontSizeCaption = value; }
 
-        public static float FontSizeQuote
+        public static float FontSizeQuote()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeQuote;
-            }
-            set { fontSizeQuote = value; }
+            EnsureLoaded();
+            return fontSizeQuote;
         }
+        public static void FontSizeQuote(float value) { fontSizeQuote = value; }
 
-        public static float FontSizeCode
+        public static float FontSizeCode()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeCode;
-            }
-            set { fontSizeCode = value; }
+            EnsureLoaded();
+            return fontSizeCode;
         }
+        public static void FontSizeCode(float value) { fontSizeCode = value; }
 
-        public static float FontSizeList
+        public static float FontSizeList()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeList;
-            }
-            set { fontSizeList = value; }
+            EnsureLoaded();
+            return fontSizeList;
         }
+        public static void FontSizeList(float value) { fontSizeList = value; }
 
-        public static float FontSizeFootnote
+        public static float FontSizeFootnote()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeFootnote;
-            }
-            set { fontSizeFootnote = value; }
+            EnsureLoaded();
+            return fontSizeFootnote;
         }
+        public static void FontSizeFootnote(float value) { fontSizeFootnote = value; }
 
-        public static float FontSizeTable
+        public static float FontSizeTable()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeTable;
-            }
-            set { fontSizeTable = value; }
+            EnsureLoaded();
+            return fontSizeTable;
         }
+        public static void FontSizeTable(float value) { fontSizeTable = value; }
 
-        public static float FontSizeTableHeader
+        public static float FontSizeTableHeader()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeTableHeader;
-            }
-            set { fontSizeTableHeader = value; }
+            EnsureLoaded();
+            return fontSizeTableHeader;
         }
+        public static void FontSizeTableHeader(float value) { fontSizeTableHeader = value; }
 
-        public static float FontSizeTableCell
+        public static float FontSizeTableCell()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeTableCell;
-            }
-            set { fontSizeTableCell = value; }
+            EnsureLoaded();
+            return fontSizeTableCell;
         }
+        public static void FontSizeTableCell(float value) { fontSizeTableCell = value; }
 
-        public static float FontSizeSidebar
+        public static float FontSizeSidebar()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeSidebar;
-            }
-            set { fontSizeSidebar = value; }
+            EnsureLoaded();
+            return fontSizeSidebar;
         }
+        public static void FontSizeSidebar(float value) { fontSizeSidebar = value; }
 
-        public static float FontSizeLink
+        public static float FontSizeLink()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeLink;
-            }
-            set { fontSizeLink = value; }
+            EnsureLoaded();
+            return fontSizeLink;
         }
+        public static void FontSizeLink(float value) { fontSizeLink = value; }
 
-        public static float FontSizeLabel
+        public static float FontSizeLabel()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeLabel;
-            }
-            set { fontSizeLabel = value; }
+            EnsureLoaded();
+            return fontSizeLabel;
         }
+        public static void FontSizeLabel(float value) { fontSizeLabel = value; }
 
-        public static float FontSizeMenu
+        public static float FontSizeMenu()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeMenu;
-            }
-            set { fontSizeMenu = value; }
+            EnsureLoaded();
+            return fontSizeMenu;
         }
+        public static void FontSizeMenu(float value) { fontSizeMenu = value; }
 
-        public static float FontSizeToolbar
+        public static float FontSizeToolbar()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeToolbar;
-            }
-            set { fontSizeToolbar = value; }
+            EnsureLoaded();
+            return fontSizeToolbar;
         }
+        public static void FontSizeToolbar(float value) { fontSizeToolbar = value; }
 
-        public static float FontSizeStatus
+        public static float FontSizeStatus()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeStatus;
-            }
-            set { fontSizeStatus = value; }
+            EnsureLoaded();
+            return fontSizeStatus;
         }
+        public static void FontSizeStatus(float value) { fontSizeStatus = value; }
 
-        public static float FontSizeDialog
+        public static float FontSizeDialog()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeDialog;
-            }
-            set { fontSizeDialog = value; }
+            EnsureLoaded();
+            return fontSizeDialog;
         }
+        public static void FontSizeDialog(float value) { fontSizeDialog = value; }
 
-        public static float FontSizeTooltip
+        public static float FontSizeTooltip()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontSizeTooltip;
-            }
-            set { fontSizeTooltip = value; }
+            EnsureLoaded();
+            return fontSizeTooltip;
         }
+        public static void FontSizeTooltip(float value) { fontSizeTooltip = value; }
 
         /// <summary>
-        /// These aliases go through the public properties, so reading one still triggers the first
-        /// registry load.
+        /// These aliases go through the public getter and setter methods, so reading one still
+        /// triggers the first registry load.
         /// </summary>
-        public static float DialogFontSizeAlias
-        {
-            get { return FontSizeDialog; }
-            set { FontSizeDialog = value; }
-        }
+        public static float DialogFontSizeAlias() { return FontSizeDialog(); }
+        public static void DialogFontSizeAlias(float value) { FontSizeDialog(value); }
 
-        public static float TooltipFontSizeAlias
-        {
-            get { return FontSizeTooltip; }
-            set { FontSizeTooltip = value; }
-        }
+        public static float TooltipFontSizeAlias() { return FontSizeTooltip(); }
+        public static void TooltipFontSizeAlias(float value) { FontSizeTooltip(value); }
 
-        public static float ToolbarFontSizeAlias
-        {
-            get { return FontSizeToolbar; }
-            set { FontSizeToolbar = value; }
-        }
+        public static float ToolbarFontSizeAlias() { return FontSizeToolbar(); }
+        public static void ToolbarFontSizeAlias(float value) { FontSizeToolbar(value); }
 
-        public static float StatusFontSizeAlias
-        {
-            get { return FontSizeStatus; }
-            set { FontSizeStatus = value; }
-        }
+        public static float StatusFontSizeAlias() { return FontSizeStatus(); }
+        public static void StatusFontSizeAlias(float value) { FontSizeStatus(value); }
 
-        public static string PrintFooterLeft
+        public static string PrintFooterLeft()
         {
-            get
+            EnsureLoaded();
+            return printFooterLeft;
+        }
+        public static void PrintFooterLeft(string value) { printFooterLeft = value; }
+
+        public static string PrintFooterCenter()
+        {
+            EnsureLoaded();
+            return printFooterCenter;
+        }
+        public static void PrintFooterCenter(string value) { printFooterCenter = value; }
+
+        public static string PrintFooterRight()
+        {
+            EnsureLoaded();
+            return printFooterRight;
+        }
+        public static void PrintFooterRight(string value) { printFooterRight = value; }
+
+        public static string PrintTextFont()
+        {
+            EnsureLoaded();
+            return printTextFont;
+        }
+        public static void PrintTextFont(string value) { printTextFont = value; }
+
+        public static string PrintReplacePattern()
+        {
+            EnsureLoaded();
+            if (!string.IsNullOrEmpty(printReplacePattern) && printReplacePattern.Contains(DocumentStrings.LocalizedStrings.Rg()))
             {
-                EnsureLoaded();
-                return printFooterLeft;
+                // The pattern is rewritten only when it contains Rg(), and the result replaces
+                // the cached field.
+                printReplacePattern = Regex.Replace(printReplacePattern, DocumentStrings.LocalizedStrings.hc(), DocumentStrings.LocalizedStrings.hD());
             }
-            set { printFooterLeft = value; }
+            return printReplacePattern;
         }
-
-        public static string PrintFooterCenter
+        public static void PrintReplacePattern(string value)
         {
-            get
+            if (!string.IsNullOrEmpty(value))
             {
-                EnsureLoaded();
-                return printFooterCenter;
+                // Every non-empty value is normalised through the same regex; null and empty
+                // are stored as given.
+                printReplacePattern = Regex.Replace(value, DocumentStrings.LocalizedStrings.hc(), DocumentStrings.LocalizedStrings.hD());
             }
-            set { printFooterCenter = value; }
-        }
-
-        public static string PrintFooterRight
-        {
-            get
+            else
             {
-                EnsureLoaded();
-                return printFooterRight;
-            }
-            set { printFooterRight = value; }
-        }
-
-        public static string PrintTextFont
-        {
-            get
-            {
-                EnsureLoaded();
-                return printTextFont;
-            }
-            set { printTextFont = value; }
-        }
-
-        public static string PrintReplacePattern
-        {
-            get
-            {
-                EnsureLoaded();
-                if (!string.IsNullOrEmpty(printReplacePattern) && printReplacePattern.Contains(DocumentStrings.LocalizedStrings.Rg()))
-                {
-                    // The pattern is rewritten only when it contains Rg(), and the result replaces
-                    // the cached field.
-                    printReplacePattern = Regex.Replace(printReplacePattern, DocumentStrings.LocalizedStrings.hc(), DocumentStrings.LocalizedStrings.hD());
-                }
-                return printReplacePattern;
-            }
-            set
-            {
-                if (!string.IsNullOrEmpty(value))
-                {
-                    // Every non-empty value is normalised through the same regex; null and empty
-                    // are stored as given.
-                    printReplacePattern = Regex.Replace(value, DocumentStrings.LocalizedStrings.hc(), DocumentStrings.LocalizedStrings.hD());
-                }
-                else
-                {
-                    printReplacePattern = value;
-                }
+                printReplacePattern = value;
             }
         }
 
@@ -587,11 +452,11 @@ namespace DocumentFormatting
                 EnsureLoaded();
                 // In compact mode the Active properties read and write the print set; otherwise
                 // they use the normal set.
-                return IsCompactMode ? printHeaderLeft : headerLeft;
+                return IsCompactMode() ? printHeaderLeft : headerLeft;
             }
             set
             {
-                if (IsCompactMode) printHeaderLeft = value;
+                if (IsCompactMode()) printHeaderLeft = value;
                 else headerLeft = value;
             }
         }
@@ -601,11 +466,11 @@ namespace DocumentFormatting
             get
             {
                 EnsureLoaded();
-                return IsCompactMode ? printHeaderCenter : headerCenter;
+                return IsCompactMode() ? printHeaderCenter : headerCenter;
             }
             set
             {
-                if (IsCompactMode) printHeaderCenter = value;
+                if (IsCompactMode()) printHeaderCenter = value;
                 else headerCenter = value;
             }
         }
@@ -615,11 +480,11 @@ namespace DocumentFormatting
             get
             {
                 EnsureLoaded();
-                return IsCompactMode ? printHeaderRight : headerRight;
+                return IsCompactMode() ? printHeaderRight : headerRight;
             }
             set
             {
-                if (IsCompactMode) printHeaderRight = value;
+                if (IsCompactMode()) printHeaderRight = value;
                 else headerRight = value;
             }
         }
@@ -629,11 +494,11 @@ namespace DocumentFormatting
             get
             {
                 EnsureLoaded();
-                return IsCompactMode ? printFooterLeft : footerLeft;
+                return IsCompactMode() ? printFooterLeft : footerLeft;
             }
             set
             {
-                if (IsCompactMode) printFooterLeft = value;
+                if (IsCompactMode()) printFooterLeft = value;
                 else footerLeft = value;
             }
         }
@@ -643,11 +508,11 @@ namespace DocumentFormatting
             get
             {
                 EnsureLoaded();
-                return IsCompactMode ? printFooterCenter : footerCenter;
+                return IsCompactMode() ? printFooterCenter : footerCenter;
             }
             set
             {
-                if (IsCompactMode) printFooterCenter = value;
+                if (IsCompactMode()) printFooterCenter = value;
                 else footerCenter = value;
             }
         }
@@ -657,11 +522,11 @@ namespace DocumentFormatting
             get
             {
                 EnsureLoaded();
-                return IsCompactMode ? printFooterRight : footerRight;
+                return IsCompactMode() ? printFooterRight : footerRight;
             }
             set
             {
-                if (IsCompactMode) printFooterRight = value;
+                if (IsCompactMode()) printFooterRight = value;
                 else footerRight = value;
             }
         }
@@ -671,11 +536,11 @@ namespace DocumentFormatting
             get
             {
                 EnsureLoaded();
-                return IsCompactMode ? printTextFont : textFont;
+                return IsCompactMode() ? printTextFont : textFont;
             }
             set
             {
-                if (IsCompactMode) printTextFont = value;
+                if (IsCompactMode()) printTextFont = value;
                 else textFont = value;
             }
         }
@@ -689,169 +554,127 @@ namespace DocumentFormatting
             get
             {
                 EnsureLoaded();
-                return IsCompactMode ? printReplacePattern : titleFont;
+                return IsCompactMode() ? printReplacePattern : titleFont;
             }
             set
             {
-                if (IsCompactMode) printReplacePattern = value;
+                if (IsCompactMode()) printReplacePattern = value;
                 else titleFont = value;
             }
         }
 
-        public static float FontScale
+        public static float FontScale()
         {
-            get
-            {
-                EnsureLoaded();
-                return fontScale;
-            }
-            set { fontScale = value; }
+            EnsureLoaded();
+            return fontScale;
         }
+        public static void FontScale(float value) { fontScale = value; }
 
-        public static bool ShowRuler
+        public static bool ShowRuler()
         {
-            get
-            {
-                EnsureLoaded();
-                return showRuler;
-            }
-            set { showRuler = value; }
+            EnsureLoaded();
+            return showRuler;
         }
+        public static void ShowRuler(bool value) { showRuler = value; }
 
-        public static int ZoomPercent
+        public static int ZoomPercent()
         {
-            get
-            {
-                EnsureLoaded();
-                return zoomPercent;
-            }
-            set { zoomPercent = value; }
+            EnsureLoaded();
+            return zoomPercent;
         }
+        public static void ZoomPercent(int value) { zoomPercent = value; }
 
-        public static CheckMode CurrentMode
+        public static CheckMode CurrentMode()
         {
-            get
-            {
-                EnsureLoaded();
-                return currentMode;
-            }
-            set
-            {
-                // The cache is updated first and the mode is then written at once, so a mode
-                // change survives even without an explicit save.
-                currentMode = value;
-                SaveMode(value);
-            }
+            EnsureLoaded();
+            return currentMode;
+        }
+        public static void CurrentMode(CheckMode value)
+        {
+            // The cache is updated first and the mode is then written at once, so a mode
+            // change survives even without an explicit save.
+            currentMode = value;
+            SaveMode(value);
         }
 
         /// <summary>
         /// Reads through CurrentMode, so asking for the mode also performs the first registry load.
         /// </summary>
-        public static bool IsCompactMode
+        public static bool IsCompactMode() { return CurrentMode() == CheckMode.a; }
+
+        public static string GetDefaultText()
         {
-            get { return CurrentMode == CheckMode.a; }
+            // Returns aqH() in mode a and aqg() in every other mode.
+            return CurrentMode() != CheckMode.a ? DocumentStrings.LocalizedStrings.aqg() : DocumentStrings.LocalizedStrings.aqH();
         }
 
-        public static string GetDefaultText
+        public static float LeftMargin()
         {
-            get
-            {
-                // Returns aqH() in mode a and aqg() in every other mode.
-                return CurrentMode != CheckMode.a ? DocumentStrings.LocalizedStrings.aqg() : DocumentStrings.LocalizedStrings.aqH();
-            }
+            EnsureLoaded();
+            // In compact mode the getters return fixed margins of 2, 2, 3 and 1.5 cm and turn
+            // borders off. The setters still write the stored fields, so those values come
+            // back when the mode changes.
+            return IsCompactMode() ? 2f : leftMargin;
         }
+        public static void LeftMargin(float value) { leftMargin = value; }
 
-        public static float LeftMargin
+        public static float RightMargin()
         {
-            get
-            {
-                EnsureLoaded();
-                // In compact mode the getters return fixed margins of 2, 2, 3 and 1.5 cm and turn
-                // borders off. The setters still write the stored fields, so those values come
-                // back when the mode changes.
-                return IsCompactMode ? 2f : leftMargin;
-            }
-            set { leftMargin = value; }
+            EnsureLoaded();
+            return IsCompactMode() ? 2f : rightMargin;
         }
+        public static void RightMargin(float value) { rightMargin = value; }
 
-        public static float RightMargin
+        public static float TopMargin()
         {
-            get
-            {
-                EnsureLoaded();
-                return IsCompactMode ? 2f : rightMargin;
-            }
-            set { rightMargin = value; }
+            EnsureLoaded();
+            return IsCompactMode() ? 3f : topMargin;
         }
+        public static void TopMargin(float value) { topMargin = value; }
 
-        public static float TopMargin
+        public static float BottomMargin()
         {
-            get
-            {
-                EnsureLoaded();
-                return IsCompactMode ? 3f : topMargin;
-            }
-            set { topMargin = value; }
+            EnsureLoaded();
+            return IsCompactMode() ? 1.5f : bottomMargin;
         }
-
-        public static float BottomMargin
-        {
-            get
-            {
-                EnsureLoaded();
-                return IsCompactMode ? 1.5f : bottomMargin;
-            }
-            set { bottomMargin = value; }
-        }
+        public static void BottomMargin(float value) { bottomMargin = value; }
 
         public static bool PrintBorders
         {
             get
             {
                 EnsureLoaded();
-                return IsCompactMode ? false : printBorders;
+                return IsCompactMode() ? false : printBorders;
             }
             set { printBorders = value; }
         }
 
         // Margins in millimetres
-        public static float LeftMarginTenths
-        {
-            // Multiplying by 10 converts the centimetre margin into millimetres; in compact mode
-            // this uses the fixed margin.
-            get { return LeftMargin * 10f; }
-        }
-        public static float RightMarginTenths
-        {
-            get { return RightMargin * 10f; }
-        }
-        public static float TopMarginTenths
-        {
-            get { return TopMargin * 10f; }
-        }
-        public static float BottomMarginTenths
-        {
-            get { return BottomMargin * 10f; }
-        }
+        // Multiplying by 10 converts the centimetre margin into millimetres; in compact mode
+        // this uses the fixed margin.
+        public static float LeftMarginTenths() { return LeftMargin() * 10f; }
+        public static float RightMarginTenths() { return RightMargin() * 10f; }
+        public static float TopMarginTenths() { return TopMargin() * 10f; }
+        public static float BottomMarginTenths() { return BottomMargin() * 10f; }
 
         // Margins in points
         public static float LeftMarginPoints
         {
             // Centimetres become millimetres and then points. A 2 cm margin is 20 mm, and 20 ×
             // 2.83465 gives about 56.69 pt.
-            get { return LeftMarginTenths * PointsPerMillimetre; }
+            get { return LeftMarginTenths() * PointsPerMillimetre; }
         }
         public static float RightMarginPoints
         {
-            get { return RightMarginTenths * PointsPerMillimetre; }
+            get { return RightMarginTenths() * PointsPerMillimetre; }
         }
         public static float TopMarginPoints
         {
-            get { return TopMarginTenths * PointsPerMillimetre; }
+            get { return TopMarginTenths() * PointsPerMillimetre; }
         }
         public static float BottomMarginPoints
         {
-            get { return BottomMarginTenths * PointsPerMillimetre; }
+            get { return BottomMarginTenths() * PointsPerMillimetre; }
         }
 
         /// <summary>
@@ -1194,7 +1017,7 @@ namespace DocumentFormatting
         /// </summary>
         public static void SaveTextSet(string l1, string l2, string l3, string l4, string l5, string l6, string font, string last)
         {
-            if (IsCompactMode)
+            if (IsCompactMode())
                 SavePrintHeaderSet(l1, l2, l3, l4, l5, l6, font, last);
             else
                 SaveHeaderSet(l1, l2, l3, l4, l5, l6, font, last);
@@ -1494,37 +1317,28 @@ namespace DocumentFormatting
             return true;
         }
 
-        public static string HeaderKeywords
+        public static string HeaderKeywords()
         {
-            get
-            {
-                EnsureLoaded();
-                return headerKeywords;
-            }
-            // Null is stored as A(), so the getter never returns null after a set.
-            set { headerKeywords = value ?? DocumentStrings.LocalizedStrings.A(); }
+            EnsureLoaded();
+            return headerKeywords;
         }
+        // Null is stored as A(), so the getter never returns null after a set.
+        public static void HeaderKeywords(string value) { headerKeywords = value ?? DocumentStrings.LocalizedStrings.A(); }
 
-        public static string FooterKeywords
+        public static string FooterKeywords()
         {
-            get
-            {
-                EnsureLoaded();
-                return footerKeywords;
-            }
-            // Null is stored as A(), matching the header keyword setter.
-            set { footerKeywords = value ?? DocumentStrings.LocalizedStrings.A(); }
+            EnsureLoaded();
+            return footerKeywords;
         }
+        // Null is stored as A(), matching the header keyword setter.
+        public static void FooterKeywords(string value) { footerKeywords = value ?? DocumentStrings.LocalizedStrings.A(); }
 
-        public static bool KeywordsEnabled
+        public static bool KeywordsEnabled()
         {
-            get
-            {
-                EnsureLoaded();
-                return keywordsEnabled;
-            }
-            set { keywordsEnabled = value; }
+            EnsureLoaded();
+            return keywordsEnabled;
         }
+        public static void KeywordsEnabled(bool value) { keywordsEnabled = value; }
 
         /// <summary>
         /// Builds a new set on every call, so callers may change it freely. Entries are split on

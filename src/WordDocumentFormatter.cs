@@ -1126,8 +1126,8 @@ public partial class WordDocumentFormatter
 
         /// <summary>
         /// Deletes blank paragraphs outside tables whose start lies below limit - 10, with limit
-        /// taken from DocumentChecker.A, and returns how many deletions succeeded. How many blanks
-        /// in a row survive depends on the non-blank paragraphs around them.
+        /// taken from DocumentChecker.GetContentEnd, and returns how many deletions succeeded. How
+        /// many blanks in a row survive depends on the non-blank paragraphs around them.
         /// </summary>
         public static int RemoveEmptyParagraphs(Document o)
         {
@@ -1135,7 +1135,7 @@ public partial class WordDocumentFormatter
             int removed = 0;
             try
             {
-                int limit = DocumentChecker.A(o);
+                int limit = DocumentChecker.GetContentEnd(o);
                 List<Paragraph> candidates = new List<Paragraph>();
                 foreach (Paragraph paragraph in o.Paragraphs)
                 {

@@ -7,6 +7,11 @@ namespace DocumentStrings
 {
     public static class LocalizedStrings
     {
+        public static string LineSpacingLabel() => nameof(LineSpacingLabel);
+        public static string LineSpacingMixed() => nameof(LineSpacingMixed);
+        public static string TemplateBodyFontSize() => nameof(TemplateBodyFontSize);
+        public static string TemplateBodyLabel() => nameof(TemplateBodyLabel);
+        public static string TemplateStoreFile() => nameof(TemplateStoreFile);
         public static string @do() => nameof(@do);
         public static string @if() => nameof(@if);
         public static string @in() => nameof(@in);

@@ -772,76 +772,76 @@ namespace DALNELOR.TheThucVanBan
         {
             // The level number picks the header layout. This button and the CapCT button both pass
             // 2.
-            CaptionInserter.InsertHeaderBlock(_wordApp, 2, null);
+            CaptionInserter.InsertTitleBlock(_wordApp, 2, null);
         }
 
         public void OnChenCapTCTClicked(IRibbonControl control)
         {
-            CaptionInserter.InsertHeaderBlock(_wordApp, 1, null);
+            CaptionInserter.InsertTitleBlock(_wordApp, 1, null);
         }
 
         public void OnChenCapCTClicked(IRibbonControl control)
         {
-            CaptionInserter.InsertHeaderBlock(_wordApp, 2, null);
+            CaptionInserter.InsertTitleBlock(_wordApp, 2, null);
         }
 
         public void OnChenCapDLClicked(IRibbonControl control)
         {
-            CaptionInserter.InsertHeaderBlock(_wordApp, 3, null);
+            CaptionInserter.InsertTitleBlock(_wordApp, 3, null);
         }
 
         public void OnChenCapEVNClicked(IRibbonControl control)
         {
-            CaptionInserter.InsertHeaderBlock(_wordApp, 4, null);
+            CaptionInserter.InsertTitleBlock(_wordApp, 4, null);
         }
 
         public void OnChenCapCustomClicked(IRibbonControl control)
         {
-            CaptionInserter.InsertHeaderBlock(_wordApp, 5, null);
+            CaptionInserter.InsertTitleBlock(_wordApp, 5, null);
         }
 
         // Callbacks for Dropdown Buttons in Banner Group
         public void OnChenBangDauAutoClicked(IRibbonControl control)
         {
-            CaptionInserter.InsertHeaderBlock(_wordApp, 2, null);
+            CaptionInserter.InsertTitleBlock(_wordApp, 2, null);
         }
 
         public void OnChenBangDauDocClicked(IRibbonControl control)
         {
             // null leaves the layout choice to the inserter. The Doc variants pass false and the
             // Ngang variants pass true.
-            CaptionInserter.InsertHeaderBlock(_wordApp, 2, false);
+            CaptionInserter.InsertTitleBlock(_wordApp, 2, false);
         }
 
         public void OnChenBangDauNgangClicked(IRibbonControl control)
         {
-            CaptionInserter.InsertHeaderBlock(_wordApp, 2, true);
+            CaptionInserter.InsertTitleBlock(_wordApp, 2, true);
         }
 
         public void OnChenBangCuoiClicked(IRibbonControl control)
         {
             // This and the Auto variant make the same call.
-            CaptionInserter.InsertClosingBlock(_wordApp, null);
+            CaptionInserter.InsertNoticeBlock(_wordApp, null);
         }
 
         public void OnChenBangCuoiCustomClicked(IRibbonControl control)
         {
-            CaptionInserter.InsertCustomClosingBlock(_wordApp, null);
+            CaptionInserter.InsertSummaryBlock(_wordApp, null);
         }
 
         public void OnChenCuoiAutoClicked(IRibbonControl control)
         {
-            CaptionInserter.InsertClosingBlock(_wordApp, null);
+            CaptionInserter.InsertNoticeBlock(_wordApp, null);
         }
 
         public void OnChenCuoiDocClicked(IRibbonControl control)
         {
-            CaptionInserter.InsertClosingBlock(_wordApp, false);
+            CaptionInserter.InsertNoticeBlock(_wordApp, false);
         }
 
         public void OnChenCuoiNgangClicked(IRibbonControl control)
         {
-            CaptionInserter.InsertClosingBlock(_wordApp, true);
+            CaptionInserter.InsertNoticeBlock(_wordApp, true);
         }
 
         // ==========================
@@ -859,7 +859,7 @@ namespace DALNELOR.TheThucVanBan
                     try
                     {
                         // CreateCTP registers the task pane under this add-in
-                        _sampleTaskPane = _ctpFactory.CreateCTP("Mẫu văn bản dân sự", "SampleViewerControl_Wpf_v388", Type.Missing);
+                        _sampleTaskPane = _ctpFactory.CreateCTP("DALNELOR.TheThucVanBan.Offline.SampleViewerControl", "Mẫu văn bản dân sự", Type.Missing);
                         _sampleTaskPane.DockPosition = MsoCTPDockPosition.msoCTPDockPositionRight;
                         _sampleTaskPane.Visible = true;
 

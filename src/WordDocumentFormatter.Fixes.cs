@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Office.Interop.Word;
+using Strings = DocumentStrings.LocalizedStrings;
+
+namespace DocumentFormatting
+{
+public partial class WordDocumentFormatter
+{
+        /// <summary>
+        /// Applies the picked fixes. p holds the picked records (null fixes the whole document for
+        /// the kinds in q) and q their combined kinds. Records are taken from the end of the
+        /// document back (CompareByPriority), so a fix does not shift the spans still to come: a
+        /// record whose Comment repeats its Code and whose Description differs carries the
+        /// corrected text, which replaces it; a record with a span and a layout kind gets that
+        /// layout on its paragraphs. Then each pass that a kind or a picked record's group calls
+        /// for runs once. Returns the number of records fixed, or with no records the passes run.
+        /// </summary>
+        public static int ApplyFixes(Document o, List<RecordInfo> p, FixOptions q)
+        {
+            if (o == null) { return 0; }
+            List<RecordInfo> records = p != null ? new List<RecordInfo>(p) : new List<RecordInfo>();
+            records.RemoveAll(r => r == null);
+            records.Sort(CompareByPriority);
+            HashSet<string> labels = new HashSet<string>();
+            foreach (RecordInfo record in records) { labels.Add(record.Label() ?? Strings.A()); }
+
+            HashSet<RecordInfo> handled = new HashSet<RecordInfo>();
+            foreach (RecordInfo record in records)
+            {
+                try
+                {
+                    if (ReplaceRecordText(o, record) || FormatRecordSpan(o, record, PickerForm.GetKind(record))) { handled.Add(record); }
+                }
+                catch
+                { }
+            }
+
+            int passes = 0;
+            if (RunPass(o, records, handled, (q & FixOptions.PageMargins) != 0,
+                r => MatchesGroupOne(r) || MatchesGroupTwo(r) || MatchesGroupThree(r), ApplyStandardMargins)) { passes++; }
+            if (RunPass(o, records, handled, (q & (FixOptions.IntroParagraphs | FixOptions.KeepFormatting)) != 0,
+                r => IsIntroLabel(r.Label()), d => FixIntroParagraphs(d, labels, p, q))) { passes++; }
+            if (RunPass(o, records, handled, (q & (FixOptions.Header | FixOptions.HeaderTable | FixOptions.DocumentNumber | FixOptions.DateLine)) != 0,
+                MatchesSectionPrefix, d => FormatHeaderTable(d))) { passes++; }
+            if (RunPass(o, records, handled, (q & (FixOptions.Title | FixOptions.TitleBlock)) != 0,
+                MatchesLabelSetOne, d => FormatTitleBlock(d))) { passes++; }
+            if (RunPass(o, records, handled, (q & (FixOptions.Tables | FixOptions.Signature | FixOptions.Recipients)) != 0,
+                r => MatchesLabelTwo(r) || MatchesLabelThree(r) || MatchesLabelSetTwo(r) || MatchesLabelSetThree(r), FormatTables)) { passes++; }
+            if (RunPass(o, records, handled, (q & (FixOptions.Signature | FixOptions.SignatureFit)) != 0,
+                r => MatchesSignatureBlock(r) || MatchesLabelSetThree(r), d => FitSignatureOnPage(d))) { passes++; }
+            if (RunPass(o, records, handled, (q & FixOptions.ItalicTerms) != 0, MatchesFirstTerm, ItalicizeStoryTerms)) { passes++; }
+            if (RunPass(o, records, handled, (q & (FixOptions.EmptyParagraphs | FixOptions.Paragraphs)) != 0,
+                MatchesStampCategory, d => RemoveEmptyParagraphs(d))) { passes++; }
+            // The keyword list's auto-fix switch (UserSettings.KeywordsEnabled) styles the keywords
+            // on every fix.
+            if (UserSettings.KeywordsEnabled()) { BoldAndItalicizeTerms(o); }
+
+            return p != null ? handled.Count : passes;
+        }
+
+        /// <summary>
+        /// Runs pass on the document when wanted, or when a record of group was picked, and then
+        /// counts those records as fixed. False when the pass did not run or threw.
+        /// </summary>
+        private static bool RunPass(Document o, List<RecordInfo> records, HashSet<RecordInfo> handled, bool wanted, Predicate<RecordInfo> group, Action<Document> pass)
+        {
+            List<RecordInfo> matched = records.FindAll(group);
+            if (!wanted && matched.Count == 0) { return false; }
+            try
+            {
+                pass(o);
+            }
+            catch
+            {
+                return false;
+            }
+            foreach (RecordInfo record in matched) { handled.Add(record); }
+            return true;
+        }
+
+        /// <summary>
+        /// The labels whose checks FixIntroParagraphs runs when they are picked.
+        /// </summary>
+        private static bool IsIntroLabel(string label)
+        {
+            return label == Strings.jD() || label == Strings.jj() || label == Strings.jl() || label == Strings.jh() || label == Strings.jG() ||
+                label == Strings.je() || label == Strings.jP() || label == Strings.jn() || label == Strings.rg() || label == Strings.jt();
+        }
+
+        /// <summary>
+        /// Writes a record's corrected text (its Description) over the text found (its Code, which
+        /// its Comment repeats). With a span the first hit inside it is replaced; without one every
+        /// case-sensitive hit in the main text. True when something was replaced.
+        /// </summary>
+        private static bool ReplaceRecordText(Document o, RecordInfo record)
+        {
+            string found = record.Code();
+            string corrected = record.Description();
+            if (string.IsNullOrEmpty(found) || string.IsNullOrEmpty(corrected) || found != record.Comment() || found == corrected) { return false; }
+            if (record.Priority() >= 0 && record.Limit() > record.Priority() && record.Limit() <= o.Content.End)
+            {
+                Range span = o.Range(record.Priority(), record.Limit());
+                span.Find.ClearFormatting();
+                span.Find.Text = found;
+                span.Find.MatchCase = true;
+                span.Find.Forward = true;
+                span.Find.Wrap = WdFindWrap.wdFindStop;
+                if (span.Find.Execute() && span.Start >= record.Priority() && span.End <= record.Limit())
+                {
+                    span.Text = corrected;
+                    return true;
+                }
+            }
+            return TryReplaceText(o, found, corrected, true) > 0;
+        }
+
+        /// <summary>
+        /// Gives the paragraphs of a record's span the layout its kind names: the body layout for
+        /// KeepFormatting (font Strings.iy() at 14 pt, first line indented 1 cm, lines exactly 18
+        /// pt, 6 pt after), or the font, indent or spacing part of it for Font, Indent and Spacing.
+        /// Centred paragraphs keep no indent. False when the record has no span or no such kind.
+        /// </summary>
+        private static bool FormatRecordSpan(Document o, RecordInfo record, FixOptions kind)
+        {
+            bool body = (kind & FixOptions.KeepFormatting) != 0;
+            bool font = body || (kind & FixOptions.Font) != 0;
+            bool indent = body || (kind & FixOptions.Indent) != 0;
+            bool spacing = body || (kind & FixOptions.Spacing) != 0;
+            if (!(font || indent || spacing)) { return false; }
+            if (record.Priority() < 0 || record.Limit() <= record.Priority() || record.Limit() > o.Content.End) { return false; }
+            foreach (Paragraph paragraph in o.Range(record.Priority(), record.Limit()).Paragraphs)
+            {
+                if (font) { paragraph.Range.Font.Name = Strings.iy(); }
+                if (body) { paragraph.Range.Font.Size = 14f; }
+                if (indent && paragraph.Alignment != WdParagraphAlignment.wdAlignParagraphCenter) { paragraph.FirstLineIndent = 28.3465f; }
+                if (spacing)
+                {
+                    paragraph.LineSpacingRule = WdLineSpacing.wdLineSpaceExactly;
+                    paragraph.LineSpacing = 18f;
+                    paragraph.SpaceAfter = 6f;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Sets every section to A4 with the standard margins, the values
+        /// DocumentFormatter.ApplyPageMargins uses, without its message.
+        /// </summary>
+        private static void ApplyStandardMargins(Document o)
+        {
+            bool compact = UserSettings.IsCompactMode();
+            foreach (Section section in o.Sections)
+            {
+                PageSetup setup = section.PageSetup;
+                setup.PaperSize = WdPaperSize.wdPaperA4;
+                setup.TopMargin = (compact ? 20f : UserSettings.LeftMarginTenths()) * UserSettings.PointsPerMillimetre;
+                setup.BottomMargin = (compact ? 20f : UserSettings.RightMarginTenths()) * UserSettings.PointsPerMillimetre;
+                setup.LeftMargin = (compact ? 30f : UserSettings.TopMarginTenths()) * UserSettings.PointsPerMillimetre;
+                setup.RightMargin = (compact ? 15f : UserSettings.BottomMarginTenths()) * UserSettings.PointsPerMillimetre;
+            }
+        }
+}
+}

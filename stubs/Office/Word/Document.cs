@@ -117,6 +117,7 @@ namespace Microsoft.Office.Interop.Word
         internal SectionModel LastSection = new SectionModel();
         private readonly List<List<Ch>> _undoChars = new List<List<Ch>>();
         private readonly List<SectionModel> _undoSections = new List<SectionModel>();
+        private readonly List<List<ShapeModel>> _undoShapes = new List<List<ShapeModel>>();
 
         internal Document(Application app)
         {
@@ -184,6 +185,7 @@ namespace Microsoft.Office.Interop.Word
             var map = new Dictionary<object, object>();
             _undoChars.Add(Main.Clone(this, map).Chars);
             _undoSections.Add((SectionModel)Story.CloneModel(LastSection, map));
+            _undoShapes.Add(Main.Shapes.Select(sh => (ShapeModel)Story.CloneModel(sh, map)).ToList());
         }
 
         public bool Undo(object Times = null)
@@ -196,6 +198,9 @@ namespace Microsoft.Office.Interop.Word
                 Main.Chars.Clear();
                 Main.Chars.AddRange(_undoChars[last]);
                 LastSection = _undoSections[last];
+                Main.Shapes.Clear();
+                Main.Shapes.AddRange(_undoShapes[last]);
+                _undoShapes.RemoveAt(last);
                 _undoChars.RemoveAt(last);
                 _undoSections.RemoveAt(last);
                 done = true;

@@ -36,6 +36,9 @@ namespace Microsoft.Office.Interop.Word
                 doc.LastSection = r.Section(sect ?? new W.SectionProperties());
                 doc.Main.Chars.Clear();
                 doc.Main.Chars.AddRange(chars);
+                var vars = pkg.MainDocumentPart.DocumentSettingsPart?.Settings?.GetFirstChild<W.DocumentVariables>();
+                foreach (var v in vars?.Elements<W.DocumentVariable>() ?? Enumerable.Empty<W.DocumentVariable>())
+                    doc.Variables.Add(v.Name?.Value, v.Val?.Value);
             }
         }
 
@@ -51,6 +54,9 @@ namespace Microsoft.Office.Interop.Word
                 main.Document = new W.Document(body);
                 main.Document.AddNamespaceDeclaration("r", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
                 main.AddNewPart<StyleDefinitionsPart>().Styles = w.Styles();
+                if (doc._variables.Count > 0)
+                    main.AddNewPart<DocumentSettingsPart>().Settings = new W.Settings(new W.DocumentVariables(
+                        doc._variables.Select(v => new W.DocumentVariable { Name = v.Name, Val = v.Value })));
                 main.Document.Save();
             }
         }

@@ -78,8 +78,8 @@ namespace Microsoft.Office.Interop.Word
 
     public partial class Document
     {
-        private readonly List<Variable> _variables = new List<Variable>();
-        private readonly Dictionary<string, Range> _bookmarks = new Dictionary<string, Range>(StringComparer.OrdinalIgnoreCase);
+        internal readonly List<Variable> _variables = new List<Variable>();
+        internal readonly Dictionary<string, Range> _bookmarks = new Dictionary<string, Range>(StringComparer.OrdinalIgnoreCase);
 
         public Variables Variables => new Variables(this, _variables);
         public Bookmarks Bookmarks => new Bookmarks(this, _bookmarks);

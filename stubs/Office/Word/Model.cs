@@ -103,7 +103,7 @@ namespace Microsoft.Office.Interop.Word
         /// <summary>The paragraph mark ending the paragraph that holds position pos.</summary>
         public int ParagraphEndMark(int pos)
         {
-            for (int i = Math.Max(0, pos); i < Chars.Count; i++) if (Chars[i].C == '\r') return i;
+            for (int i = Math.Max(0, pos); i < Chars.Count; i++) if (Chars[i].C == '\r' || Chars[i].Tag is SectionModel) return i;
             return Chars.Count - 1;
         }
 
@@ -123,7 +123,7 @@ namespace Microsoft.Office.Interop.Word
             int start = ParagraphStart(from);
             for (int i = start; i < Chars.Count; i++)
             {
-                if (Chars[i].C != '\r') continue;
+                if (Chars[i].C != '\r' && !(Chars[i].Tag is SectionModel)) continue;
                 int end = i + 1;
                 if (end < Chars.Count && Chars[end].C == '\a') end++;
                 if (start < to || spans.Count == 0) spans.Add(new KeyValuePair<int, int>(start, end));
@@ -227,6 +227,12 @@ namespace Microsoft.Office.Interop.Word
                 int ne = re > e || (re == e && e > s) ? re + delta : (re > s ? s + newLength : re);
                 if (ne < ns) ne = ns;
                 r.SetRaw(ns, Math.Min(ne, Chars.Count));
+            }
+            foreach (var shape in Shapes)
+            {
+                int a = shape.Get("AnchorPos", 0);
+                if (a >= e && a > s) shape.Set("AnchorPos", a + delta);
+                else if (a > s) shape.Set("AnchorPos", s);
             }
         }
 

@@ -11,7 +11,8 @@ using System.Text;
 
 namespace Microsoft.Office.Interop.Word
 {
-    internal sealed class CharFormat
+    /// <summary>A character's format; its bag holds the character shading.</summary>
+    internal sealed class CharFormat : PropertyBag
     {
         public string Name = "Times New Roman";
         public float Size = 12f;
@@ -21,10 +22,11 @@ namespace Microsoft.Office.Interop.Word
         public WdColorIndex Highlight = WdColorIndex.wdNoHighlight;
         public float Spacing, Position;
         public int Scaling = 100;
-        public CharFormat Clone() => (CharFormat)MemberwiseClone();
+        public CharFormat Clone() { var c = (CharFormat)MemberwiseClone(); c.Props = new Dictionary<string, object>(Props); return c; }
     }
 
-    internal sealed class ParaFormat
+    /// <summary>A paragraph's format; its bag holds the paragraph shading and borders.</summary>
+    internal sealed class ParaFormat : PropertyBag
     {
         public WdParagraphAlignment Alignment = WdParagraphAlignment.wdAlignParagraphLeft;
         public float LeftIndent, RightIndent, FirstLineIndent, SpaceBefore, SpaceAfter;
@@ -33,7 +35,7 @@ namespace Microsoft.Office.Interop.Word
         public int KeepWithNext, KeepTogether, PageBreakBefore, WidowControl = -1;
         public string Style = "Normal";
         public int OutlineLevel = 10;
-        public ParaFormat Clone() => (ParaFormat)MemberwiseClone();
+        public ParaFormat Clone() { var c = (ParaFormat)MemberwiseClone(); c.Props = new Dictionary<string, object>(Props); return c; }
     }
 
     /// <summary>Properties of a table, row, cell, section or shape, by name; cloned with a plain copy.</summary>

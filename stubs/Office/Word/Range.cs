@@ -384,7 +384,7 @@ namespace Microsoft.Office.Interop.Word
 
         private static void CopyFields(CharFormat src, CharFormat dst)
         {
-            foreach (var field in typeof(CharFormat).GetFields()) field.SetValue(dst, field.GetValue(src));
+            foreach (var field in typeof(CharFormat).GetFields().Where(x => x.DeclaringType == typeof(CharFormat))) field.SetValue(dst, field.GetValue(src));
         }
 
         public void Reset() => Set(f => { var h = f.Highlight; CopyFields(new CharFormat(), f); f.Highlight = h; });
@@ -430,10 +430,10 @@ namespace Microsoft.Office.Interop.Word
         internal void CopyFrom(ParagraphFormat other)
         {
             var src = other.Formats.First();
-            Set(p => { foreach (var f in typeof(ParaFormat).GetFields()) f.SetValue(p, f.GetValue(src)); });
+            Set(p => { foreach (var f in typeof(ParaFormat).GetFields().Where(x => x.DeclaringType == typeof(ParaFormat))) f.SetValue(p, f.GetValue(src)); });
         }
 
-        public void Reset() => Set(p => { foreach (var f in typeof(ParaFormat).GetFields()) f.SetValue(p, f.GetValue(new ParaFormat())); });
+        public void Reset() => Set(p => { foreach (var f in typeof(ParaFormat).GetFields().Where(x => x.DeclaringType == typeof(ParaFormat))) f.SetValue(p, f.GetValue(new ParaFormat())); });
     }
 
     public interface _ParagraphFormat

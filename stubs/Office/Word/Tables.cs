@@ -14,8 +14,8 @@ namespace Microsoft.Office.Interop.Word
         public Cells Cells => new Cells(Story, () => Story.CellsIn(_start, _end));
 
         /// <summary>A range holding whole cells gives their shading and borders; else the characters' shading, the paragraphs' borders.</summary>
-        public Shading Shading => new Shading(Story, () => WholeCells() ?? Chars().Select(c => FormatBag.Of(c.F)).ToList());
-        public Borders Borders => new Borders(Story, () => WholeCells() ?? Story.ParagraphFormats(_start, _end).Select(FormatBag.Of).ToList(), Borders.BoxTypes);
+        public Shading Shading => new Shading(Story, () => WholeCells() ?? Chars().Select(c => (PropertyBag)c.F).ToList());
+        public Borders Borders => new Borders(Story, () => WholeCells() ?? Story.ParagraphFormats(_start, _end).Cast<PropertyBag>().ToList(), Borders.BoxTypes);
 
         private List<PropertyBag> WholeCells()
         {
@@ -26,14 +26,7 @@ namespace Microsoft.Office.Interop.Word
 
     public partial class ParagraphFormat
     {
-        public Shading Shading => new Shading(_range.Story, () => Formats.Select(FormatBag.Of).ToList());
-    }
-
-    /// <summary>Shading and borders of a character or paragraph format, kept beside the format object.</summary>
-    internal static class FormatBag
-    {
-        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, PropertyBag> Bags = new System.Runtime.CompilerServices.ConditionalWeakTable<object, PropertyBag>();
-        public static PropertyBag Of(object format) => Bags.GetValue(format, f => new PropertyBag());
+        public Shading Shading => new Shading(_range.Story, () => Formats.Cast<PropertyBag>().ToList());
     }
 
     internal partial class Story

@@ -401,7 +401,7 @@ namespace Microsoft.Office.Interop.Word
         {
             private static readonly CharFormat DF = new CharFormat();
             private static readonly ParaFormat DP = new ParaFormat();
-            private static readonly System.Reflection.FieldInfo[] CharFields = typeof(CharFormat).GetFields();
+            private static readonly System.Reflection.FieldInfo[] CharFields = typeof(CharFormat).GetFields().Where(f => f.DeclaringType == typeof(CharFormat)).ToArray();
             private readonly MainDocumentPart _main;
             private readonly Dictionary<Story, string> _parts = new Dictionary<Story, string>();
             private readonly List<string> _styles = new List<string> { "Normal" };

@@ -39,29 +39,46 @@ namespace DALNELOR.Tests
     }
 
     /// <summary>
-    /// Answers the modal windows a call opens (message boxes, pickers, settings), as a user would,
-    /// and keeps what they said. Each window gets the answer of the first rule whose type matches.
+    /// Answers the modal windows a call opens (message boxes, the picker, settings) as a user
+    /// would, and keeps what they said: a message box's text, or another window's type name.
+    /// The answer acts on the window (sets DialogResult, clicks a button); a window it leaves
+    /// open is cancelled, so no modal window outlives the call.
     /// </summary>
     internal sealed class Dialogs : IDisposable
     {
         private readonly Timer _timer = new Timer { Interval = 50 };
-        private readonly Func<Form, DialogResult> _answer;
         public readonly List<string> Seen = new List<string>();
 
-        public Dialogs(Func<Form, DialogResult> answer = null)
+        public Dialogs(Action<Form> answer = null)
         {
-            _answer = answer ?? (f => DialogResult.OK);
+            answer = answer ?? (f => f.DialogResult = DialogResult.OK);
+            var answered = new HashSet<Form>();
             _timer.Tick += (s, e) =>
             {
-                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && answered.Add(f)).ToList())
                 {
                     var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) as string;
                     Seen.Add(text ?? f.GetType().Name);
-                    f.DialogResult = _answer(f);
-                    f.Close();
+                    // Answered from the message loop, not from the tick, so a window that the
+                    // answer opens in turn is answered too.
+                    f.BeginInvoke(new Action(() =>
+                    {
+                        answer(f);
+                        if (f.Visible) f.DialogResult = DialogResult.Cancel;
+                    }));
                 }
             };
             _timer.Start();
+        }
+
+        /// <summary>Clicks the button of a window whose text is the given label.</summary>
+        public static void Click(Control root, string label)
+        {
+            foreach (Control c in root.Controls)
+            {
+                if (c is Button b && b.Text == label) { b.PerformClick(); return; }
+                Click(c, label);
+            }
         }
 
         public void Dispose() { _timer.Stop(); _timer.Dispose(); }

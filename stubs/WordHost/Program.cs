@@ -154,6 +154,7 @@ namespace WordHost
             _app.ActiveWindow.Hwnd = (int)Handle;
             Text = Path.GetFileName(doc.FullName) + " - Word";
             RefreshView();
+            ((IRibbonUI)this).Invalidate();
         }
 
         private void OpenOrSave(bool save)
@@ -261,8 +262,9 @@ namespace WordHost
                     combo.Items.AddRange(items.Select(i => (object)((string)i.Attribute("label") ?? (string)i.Attribute("id"))).ToArray());
                     combo.SelectedIndexChanged += (s, a) =>
                     {
-                        if (!_reading && combo.SelectedIndex >= 0)
-                            Act((string)e.Attribute("onAction"), ctl, (string)items[combo.SelectedIndex].Attribute("id"), combo.SelectedIndex);
+                        int index = combo.SelectedIndex;
+                        if (!_reading && index >= 0)
+                            BeginInvoke((Action)(() => Act((string)e.Attribute("onAction"), ctl, (string)items[index].Attribute("id"), index)));
                     };
                     return Labelled(e, ctl, combo, () => combo.SelectedIndex = Convert.ToInt32(Call((string)e.Attribute("getSelectedItemIndex"), ctl) ?? 0));
                 case "editBox":
@@ -353,12 +355,12 @@ namespace WordHost
         {
             if (string.IsNullOrEmpty(name)) return null;
             MethodInfo method = _addin.GetType().GetMethods().FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length);
-            if (method == null) { _status.Text = "Không có callback " + name; return null; }
+            if (method == null) { _app.StatusBar = "Không có callback " + name; return null; }
             try { return method.Invoke(_addin, args); }
             catch (TargetInvocationException ex)
             {
                 Console.Error.WriteLine(name + ": " + ex.InnerException);
-                _status.Text = name + ": " + ex.InnerException?.Message;
+                _app.StatusBar = name + ": " + ex.InnerException?.Message;
                 return null;
             }
         }

@@ -42,7 +42,7 @@ namespace DALNELOR.Tests
     /// Answers the modal windows a call opens (message boxes, the picker, settings) as a user
     /// would, and keeps what they said: a message box's text, or another window's type name.
     /// The answer acts on the window (sets DialogResult, clicks a button); a window it leaves
-    /// open is cancelled, so no modal window outlives the call.
+    /// open without a result is cancelled, so no modal window outlives the call.
     /// </summary>
     internal sealed class Dialogs : IDisposable
     {
@@ -64,7 +64,7 @@ namespace DALNELOR.Tests
                     f.BeginInvoke(new Action(() =>
                     {
                         answer(f);
-                        if (f.Visible) f.DialogResult = DialogResult.Cancel;
+                        if (f.Visible && f.DialogResult == DialogResult.None) f.DialogResult = DialogResult.Cancel;
                     }));
                 }
             };

@@ -157,6 +157,11 @@ namespace Microsoft.Office.Interop.Word
                 if (_start >= Story.Length - 1) return 0;
                 SetRaw(_start, _start + 1);
             }
+            // The final paragraph mark stays; deleting an empty last paragraph removes the mark
+            // before it instead, as Word does.
+            int last = Story.Length - 1;
+            if (_start == last && _end == Story.Length && last > 0 && Story.Chars[last - 1].C == '\r' && Story.Chars[last - 1].Cell == null)
+                SetRaw(last - 1, last);
             int s = _start;
             int before = Story.Length;
             Story.Replace(_start, _end, "");

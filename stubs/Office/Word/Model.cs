@@ -96,9 +96,15 @@ namespace Microsoft.Office.Interop.Word
             return sb.ToString();
         }
 
+        private int _purgeAt = 4096;
+
         public void Track(Range r)
         {
-            if (_ranges.Count > 4096) _ranges.RemoveAll(w => !w.TryGetTarget(out _));
+            if (_ranges.Count > _purgeAt)
+            {
+                _ranges.RemoveAll(w => !w.TryGetTarget(out _));
+                _purgeAt = Math.Max(4096, _ranges.Count * 2);
+            }
             _ranges.Add(new WeakReference<Range>(r));
         }
 
@@ -240,16 +246,18 @@ namespace Microsoft.Office.Interop.Word
 
         public IEnumerable<TableModel> Tables(int from, int to)
         {
-            var seen = new List<TableModel>();
-            for (int i = 0; i < Chars.Count; i++)
+            var found = new List<TableModel>();
+            int i = 0;
+            while (i < Chars.Count)
             {
                 CellModel c = Chars[i].Cell;
-                if (c == null || seen.Contains(c.Row.Table)) continue;
-                var t = c.Row.Table;
-                int last = Chars.FindLastIndex(x => x.Cell != null && x.Cell.Row.Table == t);
-                if (last + 1 > from && i < Math.Max(to, from + 1)) seen.Add(t);
+                if (c == null) { i++; continue; }
+                TableModel t = c.Row.Table;
+                int s = i;
+                while (i < Chars.Count && Chars[i].Cell != null && Chars[i].Cell.Row.Table == t) i++;
+                if (i > from && s < Math.Max(to, from + 1) && !found.Contains(t)) found.Add(t);
             }
-            return seen;
+            return found;
         }
 
         public int TableStart(TableModel t) => Chars.FindIndex(c => c.Cell != null && c.Cell.Row.Table == t);

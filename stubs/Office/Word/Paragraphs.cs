@@ -14,6 +14,12 @@ namespace Microsoft.Office.Interop.Word
 
         internal override List<Paragraph> Items() =>
             _story.ParagraphSpans(_from, _to).Select(s => new Paragraph(new Range(_story, s.Key, s.Value))).ToList();
+        internal override int ItemCount() => _story.ParagraphSpans(_from, _to).Count;
+        internal override Paragraph ItemAt(int index)
+        {
+            var span = _story.ParagraphSpans(_from, _to)[index - 1];
+            return new Paragraph(new Range(_story, span.Key, span.Value));
+        }
 
         public Paragraph Add(object Range = null)
         {

@@ -450,8 +450,10 @@ namespace Microsoft.Office.Interop.Word
     public abstract class RangeList<T> : IEnumerable
     {
         internal abstract List<T> Items();
-        public int Count => Items().Count;
-        public T this[int index] => Items()[index - 1];
+        internal virtual int ItemCount() => Items().Count;
+        internal virtual T ItemAt(int index) => Items()[index - 1];
+        public int Count => ItemCount();
+        public T this[int index] => ItemAt(index);
         public T First => Items().FirstOrDefault();
         public T Last => Items().LastOrDefault();
         public IEnumerator GetEnumerator() => Items().GetEnumerator();

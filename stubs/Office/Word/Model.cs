@@ -260,6 +260,15 @@ namespace Microsoft.Office.Interop.Word
             return found;
         }
 
+        /// <summary>End of the word at pos, as Word splits words: a run of letters or digits, or one other character, with its trailing spaces.</summary>
+        public int WordEnd(int pos, int limit)
+        {
+            if (pos < limit && char.IsLetterOrDigit(Chars[pos].C)) { while (pos < limit && char.IsLetterOrDigit(Chars[pos].C)) pos++; }
+            else if (pos < limit) pos++;
+            while (pos < limit && Chars[pos].C == ' ') pos++;
+            return pos;
+        }
+
         public int TableStart(TableModel t) => Chars.FindIndex(c => c.Cell != null && c.Cell.Row.Table == t);
         public int TableEnd(TableModel t) => Chars.FindLastIndex(c => c.Cell != null && c.Cell.Row.Table == t) + 1;
 

@@ -268,12 +268,7 @@ namespace Microsoft.Office.Interop.Word
                 case WdUnits.wdWord:
                     for (int k = 0; k < Math.Abs(count); k++)
                     {
-                        if (count > 0)
-                        {
-                            if (pos < len && !char.IsLetterOrDigit(Story.Chars[pos].C)) pos++;
-                            else { while (pos < len && char.IsLetterOrDigit(Story.Chars[pos].C)) pos++; }
-                            while (pos < len && Story.Chars[pos].C == ' ') pos++;
-                        }
+                        if (count > 0) pos = Story.WordEnd(pos, len);
                         else
                         {
                             while (pos > 0 && Story.Chars[pos - 1].C == ' ') pos--;
@@ -471,7 +466,7 @@ namespace Microsoft.Office.Interop.Word
         }
     }
 
-    /// <summary>Words as Word splits them: a run of letters or digits with its trailing spaces, or one other character.</summary>
+    /// <summary>Words as Word splits them (Story.WordEnd).</summary>
     public class Words : RangeList<Range>
     {
         private readonly Range _range;
@@ -479,14 +474,11 @@ namespace Microsoft.Office.Interop.Word
         internal override List<Range> Items()
         {
             var list = new List<Range>();
-            var chars = _range.Story.Chars;
             int i = _range.Start;
             while (i < _range.End)
             {
                 int s = i;
-                if (char.IsLetterOrDigit(chars[i].C)) { while (i < _range.End && char.IsLetterOrDigit(chars[i].C)) i++; }
-                else i++;
-                while (i < _range.End && chars[i].C == ' ') i++;
+                i = _range.Story.WordEnd(i, _range.End);
                 list.Add(new Range(_range.Story, s, i));
             }
             return list;

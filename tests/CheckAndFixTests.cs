@@ -86,7 +86,7 @@ namespace DALNELOR.Tests
         {
             UserSettings.CurrentMode(CheckMode.NĐ30);
             var doc = Sample();
-            using (var dialogs = new Dialogs(f => Dialogs.Click(f, "Up")))
+            using (var dialogs = new Dialogs(f => Dialogs.Click(f, S.Up())))
             {
                 Connect(doc.Application).OnTuDongSuaClicked(new TestControl("btnTuDongSua"));
                 Assert.Equal("PickerForm", dialogs.Seen[0]);
@@ -108,7 +108,7 @@ namespace DALNELOR.Tests
             UserSettings.CurrentMode(CheckMode.NĐ30);
             var doc = Sample();
             var addin = Connect(doc.Application);
-            using (new Dialogs(f => Dialogs.Click(f, "Up"))) addin.OnSoatLoiClicked(new TestControl("btnSoatLoi"));
+            using (new Dialogs(f => Dialogs.Click(f, S.Up()))) addin.OnSoatLoiClicked(new TestControl("btnSoatLoi"));
             Assert.Equal(14f, doc.Paragraphs[1].Range.Font.Size);
 
             using (var dialogs = new Dialogs())
@@ -151,7 +151,7 @@ namespace DALNELOR.Tests
             var app = new Word.Application();
             var addin = Connect(app);
             var control = new TestControl("btn");
-            using (var dialogs = new Dialogs(f => Dialogs.Click(f, "Up")))
+            using (var dialogs = new Dialogs(f => Dialogs.Click(f, S.Up())))
             {
                 addin.OnSoatLoiClicked(control);
                 addin.OnTuDongSuaClicked(control);
@@ -215,14 +215,14 @@ namespace DALNELOR.Tests
             var spacing = new RecordInfo(S.U(), "x", S.Gw(), S.GX());
             var optional = new RecordInfo(S.U(), "x", S.GS(), S.tn());
             using (var picker = new PickerForm(new List<RecordInfo> { size, optional, spacing }, doc))
-            using (var dialogs = new Dialogs(f => Dialogs.Click(f, "Up")))
+            using (var dialogs = new Dialogs(f => Dialogs.Click(f, S.Up())))
             {
                 Assert.Equal(System.Windows.Forms.DialogResult.OK, picker.ShowDialog());
                 Assert.Equal(new[] { size, spacing }, picker.SelectedItems());
                 Assert.Equal(FixOptions.KeepFormatting, picker.CombinedKinds());
             }
             using (var picker = new PickerForm(new List<RecordInfo> { optional }, doc))
-            using (var dialogs = new Dialogs(f => Dialogs.Click(f, "Up")))
+            using (var dialogs = new Dialogs(f => Dialogs.Click(f, S.Up())))
             {
                 // Nothing ticked leaves the fix button disabled: the click does nothing.
                 Assert.Equal(System.Windows.Forms.DialogResult.Cancel, picker.ShowDialog());

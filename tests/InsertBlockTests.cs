@@ -5,6 +5,7 @@ using DALNELOR.TheThucVanBan;
 using DocumentFormatting;
 using Microsoft.Office.Core;
 using Xunit;
+using S = DocumentStrings.LocalizedStrings;
 using Word = Microsoft.Office.Interop.Word;
 
 namespace DALNELOR.Tests
@@ -98,7 +99,7 @@ namespace DALNELOR.Tests
             using (var dialogs = new Dialogs())
             {
                 Assert.False(CaptionInserter.InsertTitleBlock(noDocument, 2, null));
-                Assert.Equal(new[] { "apZ" }, dialogs.Seen);
+                Assert.Equal(new[] { S.apZ() }, dialogs.Seen);
             }
         }
 
@@ -149,10 +150,10 @@ namespace DALNELOR.Tests
 
             var samples = Find<ComboBox>(viewer);
             Assert.Equal(4, samples.SelectedIndex);
-            Dialogs.Click(viewer, "aTw");
+            Dialogs.Click(viewer, S.aTw());
             Assert.Equal(5, samples.SelectedIndex);
-            Dialogs.Click(viewer, "aTW");
-            Dialogs.Click(viewer, "aTW");
+            Dialogs.Click(viewer, S.aTW());
+            Dialogs.Click(viewer, S.aTW());
             Assert.Equal(3, samples.SelectedIndex);
 
             var created = pane;

@@ -11,6 +11,7 @@ using Extensibility;
 using Microsoft.Office.Core;
 using Microsoft.Win32;
 using Xunit;
+using S = DocumentStrings.LocalizedStrings;
 using Word = Microsoft.Office.Interop.Word;
 
 namespace DALNELOR.Tests
@@ -35,12 +36,12 @@ namespace DALNELOR.Tests
         private static void KeepingSettings(Action body)
         {
             var before = new Dictionary<string, object>();
-            using (var key = Registry.CurrentUser.CreateSubKey(DocumentStrings.LocalizedStrings.aqh()))
+            using (var key = Registry.CurrentUser.CreateSubKey(S.aqh()))
                 foreach (var n in key.GetValueNames()) before[n] = key.GetValue(n);
             try { body(); }
             finally
             {
-                using (var key = Registry.CurrentUser.CreateSubKey(DocumentStrings.LocalizedStrings.aqh()))
+                using (var key = Registry.CurrentUser.CreateSubKey(S.aqh()))
                 {
                     foreach (var n in key.GetValueNames().Where(n => !before.ContainsKey(n))) key.DeleteValue(n);
                     foreach (var kv in before) key.SetValue(kv.Key, kv.Value);
@@ -73,7 +74,7 @@ namespace DALNELOR.Tests
 
             // Save shows its summary box from inside the click, so a second answerer handles it.
             bool saved = false;
-            using (var d = new Dialogs(f => { if (f is SettingsForm && !saved) { saved = true; edit(f, 42, "Tên cơ quan"); using (new Dialogs()) Dialogs.Click(f, "Sj"); } }))
+            using (var d = new Dialogs(f => { if (f is SettingsForm && !saved) { saved = true; edit(f, 42, "Tên cơ quan"); using (new Dialogs()) Dialogs.Click(f, S.Sj()); } }))
             {
                 addin.OnCauHinhClicked(new TestControl("btnCauHinh"));
                 Assert.Equal("SettingsForm", d.Seen.First());
@@ -95,9 +96,9 @@ namespace DALNELOR.Tests
             Assert.Equal(35f, UserSettings.TopMarginTenths());
             Assert.Equal(25f * UserSettings.PointsPerMillimetre, UserSettings.LeftMarginPoints, 3);
             Assert.False(UserSettings.TryApplyMargins(2.6f, 2f, 3f, 2f, true, out error));
-            Assert.Equal("aRO", error);
+            Assert.Equal(S.aRO(), error);
             Assert.False(UserSettings.TryApplyMargins(2f, 2f, 3f, 1.4f, true, out error));
-            Assert.Equal("aRp", error);
+            Assert.Equal(S.aRp(), error);
             Assert.Equal(2.5f, UserSettings.LeftMargin());
             Assert.False(UserSettings.PrintBorders);
 
@@ -294,14 +295,14 @@ namespace DALNELOR.Tests
         public void NumberToWordsDialogReadsEachGroupOfThreeWithItsScale()
         {
             string Words(string input) { using (var f = new NumberToWordsDialog(null, input)) return Field<TextBox>(f, "resultTextBox").Text; }
-            // Keys stand for the words; the units group's scale is the Empty() key here.
-            const string S = "WordSeparator", End = S + "EmptyCurrencySuffix";
-            Assert.Equal("Digit1" + S + "ThousandWord" + S + "Digit0HundredWord" + S + "ZeroTensWordDigit5" + End, Words("1005"));
-            Assert.Equal("TenWord" + S + "FiveAfterTens" + End, Words("15"));
-            Assert.Equal("Digit2TensWord" + S + "OneAfterTens" + End, Words(" 21 "));
-            Assert.Equal("NegativePrefixDigit7" + End, Words("-7"));
-            Assert.Equal("ZeroAmountWords", Words("0"));
-            Assert.Equal("BaN", Words("12x"));
+            // Keys stand for the words; the units group has no scale word.
+            string Sep = S.WordSeparator(), End = S.CurrencySuffix();
+            Assert.Equal(S.Digit1() + Sep + S.ThousandWord() + Sep + S.Digit0() + S.HundredWord() + Sep + S.ZeroTensWord() + S.Digit5() + End, Words("1005"));
+            Assert.Equal(S.TenWord() + Sep + S.FiveAfterTens() + End, Words("15"));
+            Assert.Equal(S.Digit2() + S.TensWord() + Sep + S.OneAfterTens() + End, Words(" 21 "));
+            Assert.Equal(S.NegativePrefix() + S.Digit7() + End, Words("-7"));
+            Assert.Equal(S.ZeroAmountWords(), Words("0"));
+            Assert.Equal(S.BaN(), Words("12x"));
         }
 
         [Fact]

@@ -80,16 +80,25 @@ namespace DALNELOR.Tests
         [Fact]
         public void HeaderColumnsFollowTheOrientationAndNeedADocument()
         {
-            // NĐ 13's block stops at the motto's second line, which is hidden text (see README);
-            // its table and column rule are in place by then.
             UserSettings.CurrentMode(CheckMode.NĐ13);
             var portrait = Docs.New("a");
             var landscape = Docs.New("a");
-            using (new Dialogs())
+            using (var dialogs = new Dialogs())
             {
-                CaptionInserter.InsertTitleBlock(portrait.Application, 1, false);
-                CaptionInserter.InsertTitleBlock(landscape.Application, 1, true);
+                Assert.True(CaptionInserter.InsertTitleBlock(portrait.Application, 1, false));
+                Assert.True(CaptionInserter.InsertTitleBlock(landscape.Application, 1, true));
+                Assert.Empty(dialogs.Seen);
             }
+            // The motto cell: its two paragraphs centred, bold, at the title and subtitle sizes.
+            var motto = portrait.Tables[1].Cell(1, 2).Range.Paragraphs;
+            Assert.Equal(2, motto.Count);
+            Assert.Equal(new[] { UserSettings.FontSizeTitle(), UserSettings.FontSizeSubtitle() }, new[] { motto[1].Range.Font.Size, motto[2].Range.Font.Size });
+            Assert.All(new[] { motto[1], motto[2] }, p =>
+            {
+                Assert.Equal(-1, p.Range.Font.Bold);
+                Assert.Equal(Word.WdParagraphAlignment.wdAlignParagraphCenter, p.Alignment);
+            });
+            Assert.Equal(6f, motto[2].SpaceAfter);
             Assert.Equal(198.2f, portrait.Tables[1].Cell(1, 1).Width, 2);
             Assert.Equal(255.15f, portrait.Tables[1].Cell(1, 2).Width, 2);
             Assert.Equal(200f, landscape.Tables[1].Cell(1, 1).Width, 2);
@@ -167,13 +176,23 @@ namespace DALNELOR.Tests
         private static T Find<T>(Control root) where T : Control =>
             root.Controls.OfType<T>().FirstOrDefault() ?? root.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(c => c != null);
 
-        [Fact(Skip = "The term check's word tables are built from the hidden string table, whose stand-in returns each key's own name; keys that differ only in letter case (adW, adw) collide in those case-insensitive tables, so ComponentManager cannot initialise here (see README).")]
-        public void TermCheckFindsTheWordTa()
+        [Fact]
+        public void TermCheckListsATermOfTheTablesAndTheFixWritesItsValue()
         {
-            var doc = Docs.New("Theo đề nghị, ta quyết định.");
-            var issues = new System.Collections.Generic.List<RecordInfo>();
-            ComponentManager.CheckDocument(doc, issues);
-            Assert.NotEmpty(issues);
+            // adx() is a key of DefaultCorrections whose value is adY().
+            var doc = Docs.New("Theo đề nghị, " + S.adx() + " quyết định ban hành.");
+            var addin = Connect(doc.Application, new TestRibbon());
+            var listed = new System.Collections.Generic.List<RecordInfo>();
+            using (var dialogs = new Dialogs(f =>
+            {
+                if (f is PickerForm picker) { Dialogs.Click(f, S.Up()); listed.AddRange(picker.SelectedItems()); }
+            }))
+            {
+                addin.OnSoatChinhTaClicked(new TestControl("btnSoatChinhTa"));
+                Assert.Equal("PickerForm", dialogs.Seen[0]);
+            }
+            Assert.Contains(listed, r => r.Code() == S.adx());
+            Assert.Equal("Theo đề nghị, " + S.adY() + " quyết định ban hành.\r", doc.Content.Text);
         }
     }
 }

@@ -62,6 +62,7 @@ namespace DALNELOR.Tests
             UserSettings.CurrentMode(CheckMode.NĐ30);
             var doc = Sample();
             var first = doc.Paragraphs[1].Range;
+            string text = doc.Content.Text;
             var issues = DocumentChecker.CollectItems(doc);
             var indent = issues.Single(i => i.Label() == S.GS());
             Assert.Equal(new[] { first.Start, first.End }, new[] { indent.Priority(), indent.Limit() });
@@ -76,6 +77,7 @@ namespace DALNELOR.Tests
             // The font record marks the first 20 characters of the faulty paragraph.
             Assert.Equal(Enumerable.Range(0, 20), Highlighted(doc));
             Assert.Equal(Word.WdColorIndex.wdYellow, doc.Range(0, 20).HighlightColorIndex);
+            Assert.Equal(text, doc.Content.Text);
             Assert.Equal(11f, first.Font.Size);
             Assert.Equal(0f, doc.Paragraphs[1].FirstLineIndent);
             Assert.Equal("", doc.Application.StatusBar);

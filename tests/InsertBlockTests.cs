@@ -177,7 +177,7 @@ namespace DALNELOR.Tests
             root.Controls.OfType<T>().FirstOrDefault() ?? root.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(c => c != null);
 
         [Fact]
-        public void TermCheckListsATermOfTheTablesAndTheFixWritesItsValue()
+        public void TermCheckFindsTheWordTa()
         {
             // adx() is a key of DefaultCorrections whose value is adY().
             var doc = Docs.New("Theo đề nghị, " + S.adx() + " quyết định ban hành.");

@@ -79,9 +79,15 @@ namespace Microsoft.Office.Interop.Word
         public Document this[object index] => index is string name ? _docs.First(d => d.Name == name || d.FullName == name) : _docs[Convert.ToInt32(index) - 1];
         public IEnumerator GetEnumerator() => _docs.GetEnumerator();
 
+        /// <summary>A new, unsaved document: blank, or holding a copy of the template file's content.</summary>
         public Document Add(object Template = null, object NewTemplate = null, object DocumentType = null, object Visible = null)
         {
             var doc = new Document(_app) { Name = "Document" + (_docs.Count + 1) };
+            if (Template is string path && path.Length > 0)
+            {
+                DocxFile.Load(doc, System.IO.Path.GetFullPath(path));
+                doc.Saved = true;
+            }
             Register(doc);
             return doc;
         }

@@ -1,8 +1,9 @@
 // Stand-in for Word's object model (Microsoft.Office.Interop.Word): reads and writes .docx files
 // through DocumentFormat.OpenXml, carrying what the in-memory document holds (Model.cs): runs and
-// their fonts, paragraphs and their formats, tables, sections with page setup, headers and footers.
-// Shapes, fields, lists, paragraph borders and character shading are not carried; a loaded style's
-// formatting is applied to the characters, and a saved style is only a name.
+// their fonts and shading, paragraphs and their formats and numbering, tables, sections with page
+// setup, headers and footers, fields, inline pictures and floating lines. Other drawings and
+// paragraph borders and shading are not carried; a loaded style's formatting is applied to the
+// characters, and a saved style is only a name.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,6 +11,9 @@ using System.Linq;
 using System.Text;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
+using Microsoft.Office.Core;
+using D = DocumentFormat.OpenXml.Drawing;
+using DW = DocumentFormat.OpenXml.Drawing.Wordprocessing;
 using W = DocumentFormat.OpenXml.Wordprocessing;
 
 namespace Microsoft.Office.Interop.Word
@@ -24,6 +28,9 @@ namespace Microsoft.Office.Interop.Word
         private static readonly string[] Starts = { "", "", "nextPage", "continuous", "evenPage", "oddPage" };
         private static readonly int[] LineWidths = { 2, 4, 6, 8, 12, 18, 24, 36, 48 };
         private static readonly string[] BorderNames = { "top", "left", "bottom", "right", "insideH", "insideV" };
+        private static readonly string[] HorizontalFrom = { "margin", "page", "column", "character" };
+        private static readonly string[] VerticalFrom = { "margin", "page", "paragraph", "line" };
+        private const float Emu = 12700f;
 
         public static void Load(Document doc, string path)
         {
@@ -31,11 +38,9 @@ namespace Microsoft.Office.Interop.Word
             {
                 var r = new Reader(doc, pkg.MainDocumentPart);
                 var body = pkg.MainDocumentPart.Document.Body;
-                var chars = r.ReadStory(body);
+                r.ReadStory(body, doc.Main, pkg.MainDocumentPart);
                 var sect = body.GetFirstChild<W.SectionProperties>();
                 doc.LastSection = r.Section(sect ?? new W.SectionProperties());
-                doc.Main.Chars.Clear();
-                doc.Main.Chars.AddRange(chars);
                 var vars = pkg.MainDocumentPart.DocumentSettingsPart?.Settings?.GetFirstChild<W.DocumentVariables>();
                 foreach (var v in vars?.Elements<W.DocumentVariable>() ?? Enumerable.Empty<W.DocumentVariable>())
                     doc.Variables.Add(v.Name?.Value, v.Val?.Value);
@@ -54,6 +59,8 @@ namespace Microsoft.Office.Interop.Word
                 main.Document = new W.Document(body);
                 main.Document.AddNamespaceDeclaration("r", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
                 main.AddNewPart<StyleDefinitionsPart>().Styles = w.Styles();
+                var numbering = w.Numbering();
+                if (numbering.HasChildren) main.AddNewPart<NumberingDefinitionsPart>().Numbering = numbering;
                 if (doc._variables.Count > 0)
                     main.AddNewPart<DocumentSettingsPart>().Settings = new W.Settings(new W.DocumentVariables(
                         doc._variables.Select(v => new W.DocumentVariable { Name = v.Name, Val = v.Value })));
@@ -91,12 +98,19 @@ namespace Microsoft.Office.Interop.Word
             private readonly string _defaultPara;
             private readonly Dictionary<string, Story> _hf = new Dictionary<string, Story>();
             private readonly Dictionary<string, Story> _parts = new Dictionary<string, Story>();
+            private readonly Dictionary<string, ListInstance> _lists = new Dictionary<string, ListInstance>();
+            private readonly Dictionary<ListLevel, OpenXmlElement> _levelFormats = new Dictionary<ListLevel, OpenXmlElement>();
+            // The story being read: its part (for image relationships), its shapes, its open fields.
+            private OpenXmlPart _part;
+            private List<ShapeModel> _shapes;
+            private List<(FieldModel Model, bool Result)> _fields = new List<(FieldModel, bool)>();
 
             public Reader(Document doc, MainDocumentPart main)
             {
                 _doc = doc;
                 _main = main;
                 _fonts = main.ThemePart?.Theme?.ThemeElements?.FontScheme;
+                Numbering(main.NumberingDefinitionsPart?.Numbering);
                 var styles = main.StyleDefinitionsPart?.Styles;
                 if (styles == null) return;
                 foreach (var s in styles.Elements<W.Style>()) if (s.StyleId?.Value != null) _styles[s.StyleId.Value] = s;
@@ -105,13 +119,49 @@ namespace Microsoft.Office.Interop.Word
                 _defaultPara = styles.Elements<W.Style>().FirstOrDefault(s => A(s, "type") == "paragraph" && (A(s, "default") == "1" || A(s, "default") == "true"))?.StyleId?.Value;
             }
 
-            public List<Ch> ReadStory(OpenXmlElement root)
+            public void ReadStory(OpenXmlElement root, Story story, OpenXmlPart part)
             {
+                var outer = (_part, _shapes, _fields);
+                (_part, _shapes, _fields) = (part, story.Shapes, new List<(FieldModel, bool)>());
                 var chars = new List<Ch>();
                 Blocks(root.ChildElements, chars, null, null);
                 if (chars.Count == 0 || chars[chars.Count - 1].C != '\r' || chars[chars.Count - 1].Cell != null)
                     chars.Add(new Ch { C = '\r', F = _baseF.Clone(), P = _baseP.Clone() });
-                return chars;
+                story.Chars.Clear();
+                story.Chars.AddRange(chars);
+                (_part, _shapes, _fields) = outer;
+            }
+
+            /// <summary>The list definitions and their instances, by numId.</summary>
+            private void Numbering(W.Numbering numbering)
+            {
+                if (numbering == null) return;
+                var defs = new Dictionary<string, ListModel>();
+                foreach (var an in numbering.Elements<W.AbstractNum>())
+                {
+                    var list = new ListModel { MultiLevel = A(an.MultiLevelType) == "multilevel" };
+                    foreach (var lvl in an.Elements<W.Level>())
+                    {
+                        int k = (int)N(A(lvl, "ilvl"));
+                        if (k < 0 || k > 8) continue;
+                        var level = list.Levels[k];
+                        if (A(lvl.GetFirstChild<W.StartNumberingValue>()) is string start) level.Start = (int)N(start);
+                        level.Format = A(lvl.GetFirstChild<W.NumberingFormat>()) ?? level.Format;
+                        level.Text = A(lvl.GetFirstChild<W.LevelText>()) ?? level.Text;
+                        var fonts = lvl.GetFirstChild<W.NumberingSymbolRunProperties>()?.GetFirstChild<W.RunFonts>();
+                        level.Font = A(fonts, "ascii") ?? A(fonts, "hAnsi");
+                        if (lvl.GetFirstChild<W.PreviousParagraphProperties>() is OpenXmlElement pp) _levelFormats[level] = pp;
+                    }
+                    if (A(an, "abstractNumId") is string id) defs[id] = list;
+                }
+                foreach (var num in numbering.Elements<W.NumberingInstance>())
+                {
+                    if (A(num, "numId") == null || !defs.TryGetValue(A(num.AbstractNumId) ?? "", out ListModel def)) continue;
+                    var inst = new ListInstance { List = def };
+                    foreach (var o in num.Elements<W.LevelOverride>())
+                        if (A(o.StartOverrideNumberingValue) is string start) inst.StartAt[Math.Max(0, Math.Min(8, (int)N(A(o, "ilvl"))))] = (int)N(start);
+                    _lists[A(num, "numId")] = inst;
+                }
             }
 
             private void Blocks(IEnumerable<OpenXmlElement> els, List<Ch> chars, CellModel cell, string tblStyle)
@@ -161,6 +211,7 @@ namespace Microsoft.Office.Interop.Word
                         case "spacing": f.Spacing = N(A(e)) / 20f; break;
                         case "w": f.Scaling = (int)N(A(e)); break;
                         case "position": f.Position = N(A(e)) / 2f; break;
+                        case "shd": if (A(e, "fill") != null) f.Set("Shading.BackgroundPatternColor", Bgr(A(e, "fill"))); break;
                         case "vertAlign":
                             f.Superscript = A(e) == "superscript" ? -1 : 0;
                             f.Subscript = A(e) == "subscript" ? -1 : 0;
@@ -169,7 +220,7 @@ namespace Microsoft.Office.Interop.Word
                 }
             }
 
-            private static void Para(OpenXmlElement pp, ParaFormat p)
+            private void Para(OpenXmlElement pp, ParaFormat p)
             {
                 if (pp == null) return;
                 foreach (var e in pp.ChildElements)
@@ -207,6 +258,12 @@ namespace Microsoft.Office.Interop.Word
                         case "pageBreakBefore": p.PageBreakBefore = On(e); break;
                         case "widowControl": p.WidowControl = On(e); break;
                         case "outlineLvl": p.OutlineLevel = Math.Min(10, (int)N(A(e)) + 1); break;
+                        case "numPr":
+                            // A list level's own paragraph format comes before the paragraph's.
+                            if (A(e.GetFirstChild<W.NumberingLevelReference>()) is string ilvl) p.ListLevel = Math.Max(0, Math.Min(8, (int)N(ilvl)));
+                            if (A(e.GetFirstChild<W.NumberingId>()) is string numId) p.List = _lists.TryGetValue(numId, out ListInstance list) ? list : null;
+                            if (p.List != null && _levelFormats.TryGetValue(p.List.List.Levels[p.ListLevel], out OpenXmlElement lp)) Para(lp, p);
+                            break;
                     }
                 }
             }
@@ -223,6 +280,8 @@ namespace Microsoft.Office.Interop.Word
                 Para(ppr, pf);
                 var rf = mf.Clone();
                 Run(ppr?.ParagraphMarkRunProperties, mf);
+                int start = chars.Count;
+                var simple = new Dictionary<W.SimpleField, FieldModel>();
                 foreach (var r in p.Descendants<W.Run>())
                 {
                     bool own = true;
@@ -231,20 +290,95 @@ namespace Microsoft.Office.Interop.Word
                     var f = rf.Clone();
                     Apply(r.RunProperties?.RunStyle?.Val?.Value, f, null, null);
                     Run(r.RunProperties, f);
+                    var sf = r.Ancestors<W.SimpleField>().FirstOrDefault();
+                    if (sf != null && !simple.ContainsKey(sf)) simple[sf] = Field(sf.Instruction?.Value);
                     foreach (var e in r.ChildElements)
                     {
                         string text = null;
+                        if (e is W.FieldChar) FieldChar(A(e, "fldCharType"));
+                        else if (e is W.FieldCode && _fields.Count > 0 && !_fields[_fields.Count - 1].Result) _fields[_fields.Count - 1].Model.Code += ((W.FieldCode)e).Text;
+                        else if (e is W.Drawing || e is AlternateContent) Drawing(e as W.Drawing ?? e.Descendants<W.Drawing>().FirstOrDefault(), chars, f, cell, start);
+                        // A field's code is not text; its result is, tagged with the field.
+                        if (_fields.Any(x => !x.Result)) continue;
+                        var tag = sf != null ? simple[sf] : _fields.Count > 0 ? _fields[_fields.Count - 1].Model : null;
                         if (e is W.Text t) text = t.Text;
                         else if (e is W.TabChar || e is W.PositionalTab) text = "\t";
                         else if (e is W.Break) text = A(e, "type") == "page" ? "\f" : "\v";
                         else if (e is W.CarriageReturn) text = "\v";
                         else if (e is W.NoBreakHyphen) text = "-";
                         else if (e is W.SymbolChar && int.TryParse(A(e, "char"), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out int sym)) text = ((char)sym).ToString();
-                        if (text != null) foreach (char c in text) chars.Add(new Ch { C = c, F = f.Clone(), Cell = cell });
+                        if (text != null) foreach (char c in text) chars.Add(new Ch { C = c, F = f.Clone(), Cell = cell, Tag = tag });
                     }
                 }
                 chars.Add(new Ch { C = '\r', F = mf, P = pf, Cell = cell });
                 if (ppr?.SectionProperties != null && cell == null) chars.Add(new Ch { C = '\f', F = mf.Clone(), Tag = Section(ppr.SectionProperties) });
+            }
+
+            private static FieldModel Field(string code)
+            {
+                code = (code ?? "").Trim();
+                string name = code.Split(' ')[0].ToUpperInvariant();
+                var type = name == "PAGE" ? WdFieldType.wdFieldPage : name == "NUMPAGES" ? WdFieldType.wdFieldNumPages : WdFieldType.wdFieldEmpty;
+                return new FieldModel { Type = type, Code = code };
+            }
+
+            /// <summary>A field's begin opens it, its separate starts its result, its end closes it.</summary>
+            private void FieldChar(string type)
+            {
+                int last = _fields.Count - 1;
+                if (type == "begin") _fields.Add((new FieldModel(), false));
+                else if (last < 0) return;
+                else if (type == "separate") _fields[last] = (Field(_fields[last].Model.Code), true);
+                else if (type == "end") _fields.RemoveAt(last);
+            }
+
+            /// <summary>
+            /// An inline picture becomes an inline shape's character ('/', as Word shows it in
+            /// text); a floating line becomes a shape anchored in the paragraph starting at
+            /// paraStart. Other drawings are not carried.
+            /// </summary>
+            private void Drawing(W.Drawing d, List<Ch> chars, CharFormat f, CellModel cell, int paraStart)
+            {
+                var inline = d?.GetFirstChild<DW.Inline>();
+                if (inline != null)
+                {
+                    string id = inline.Descendants<D.Blip>().FirstOrDefault()?.Embed?.Value;
+                    if (!(_part.Parts.FirstOrDefault(x => x.RelationshipId == id)?.OpenXmlPart is ImagePart image)) return;
+                    var m = new ShapeModel { Inline = true };
+                    Extent(inline.Extent, m);
+                    using (var src = image.GetStream())
+                    using (var bytes = new System.IO.MemoryStream())
+                    {
+                        src.CopyTo(bytes);
+                        m.Set("Image", bytes.ToArray());
+                    }
+                    m.Set("ImageType", image.ContentType);
+                    chars.Add(new Ch { C = '/', F = f.Clone(), Cell = cell, Tag = m });
+                    return;
+                }
+                var anchor = d?.GetFirstChild<DW.Anchor>();
+                if (anchor == null || A(anchor.Descendants<D.PresetGeometry>().FirstOrDefault(), "prst") != "line") return;
+                var line = new ShapeModel();
+                line.Set("Type", (int)MsoShapeType.msoLine);
+                Extent(anchor.Extent, line);
+                line.Set("Left", N(anchor.HorizontalPosition?.PositionOffset?.Text) / Emu);
+                line.Set("Top", N(anchor.VerticalPosition?.PositionOffset?.Text) / Emu);
+                line.Set("RelativeHorizontalPosition", Index(HorizontalFrom, A(anchor.HorizontalPosition, "relativeFrom"), 2));
+                line.Set("RelativeVerticalPosition", Index(VerticalFrom, A(anchor.VerticalPosition, "relativeFrom"), 2));
+                line.Set("LockAnchor", A(anchor, "locked") == "1" ? -1 : 0);
+                line.Set("LayoutInCell", A(anchor, "layoutInCell") == "0" ? 0 : -1);
+                var ln = anchor.Descendants<D.Outline>().FirstOrDefault();
+                line.Set("Line.Visible", ln?.GetFirstChild<D.NoFill>() != null ? 0 : -1);
+                line.Set("Line.Weight", A(ln, "w") is string w ? N(w) / Emu : 0.75f);
+                line.Set("Line.ForeColor", Bgr(A(ln?.Descendants<D.RgbColorModelHex>().FirstOrDefault()) ?? "000000"));
+                line.Set("AnchorPos", paraStart);
+                _shapes.Add(line);
+            }
+
+            private static void Extent(DW.Extent e, ShapeModel m)
+            {
+                m.Set("Width", N(A(e, "cx")) / Emu);
+                m.Set("Height", N(A(e, "cy")) / Emu);
             }
 
             private void Table(W.Table t, List<Ch> chars, CellModel outer)
@@ -374,8 +508,7 @@ namespace Microsoft.Office.Interop.Word
                                 OpenXmlElement root = (part as HeaderPart)?.Header ?? (OpenXmlElement)(part as FooterPart)?.Footer;
                                 if (root == null) break;
                                 story = new Story(_doc, false);
-                                story.Chars.Clear();
-                                story.Chars.AddRange(ReadStory(root));
+                                ReadStory(root, story, part);
                                 _parts[id] = story;
                             }
                             _hf[key] = story;
@@ -406,9 +539,13 @@ namespace Microsoft.Office.Interop.Word
             private readonly Dictionary<Story, string> _parts = new Dictionary<Story, string>();
             private readonly List<string> _styles = new List<string> { "Normal" };
             private readonly List<string> _tableStyles = new List<string>();
+            private readonly List<ListInstance> _lists = new List<ListInstance>();
             private bool _first = true;
+            private int _drawings;
+            /// <summary>The part being written, which holds its pictures.</summary>
+            private OpenXmlPart _part;
 
-            public Writer(MainDocumentPart main) { _main = main; }
+            public Writer(MainDocumentPart main) { _main = main; _part = main; }
 
             private static string StyleId(string name) => new string(name.Where(char.IsLetterOrDigit).ToArray());
 
@@ -459,6 +596,11 @@ namespace Microsoft.Office.Interop.Word
                 if (pf.KeepTogether != 0) ppr.Append(new W.KeepLines());
                 if (pf.PageBreakBefore != 0) ppr.Append(new W.PageBreakBefore());
                 if (pf.WidowControl == 0) ppr.Append(El<W.WidowControl>(("val", "0")));
+                if (pf.List != null)
+                {
+                    if (!_lists.Contains(pf.List)) _lists.Add(pf.List);
+                    ppr.Append(new W.NumberingProperties(El<W.NumberingLevelReference>(("val", pf.ListLevel)), El<W.NumberingId>(("val", _lists.IndexOf(pf.List) + 1))));
+                }
                 if (pf.SpaceBefore != 0 || pf.SpaceAfter != 0 || pf.LineSpacingRule != DP.LineSpacingRule) ppr.Append(Spacing(pf));
                 if (pf.LeftIndent != 0 || pf.RightIndent != 0 || pf.FirstLineIndent != 0)
                     ppr.Append(El<W.Indentation>(("left", Tw(pf.LeftIndent)), ("right", Tw(pf.RightIndent)),
@@ -468,12 +610,18 @@ namespace Microsoft.Office.Interop.Word
                 var mark = RunProps(mf);
                 if (mark.Count > 0) ppr.Append(new W.ParagraphMarkRunProperties(mark));
                 if (ppr.HasChildren) p.Append(ppr);
+                foreach (var shape in s.Shapes.Where(m => s.ParagraphStart(Math.Min(m.Get("AnchorPos", 0), s.Length - 1)) == from))
+                    p.Append(new W.Run(Line(shape)));
 
                 var ch = s.Chars;
                 for (int i = from; i < to;)
                 {
                     int j = i;
-                    while (j < to && Same(ch[j].F, ch[i].F)) j++;
+                    while (j < to && Same(ch[j].F, ch[i].F) && ch[j].Tag == ch[i].Tag) j++;
+                    // A field is written as Word writes it: begin, its code, separate, its result, end.
+                    var field = ch[i].Tag as FieldModel;
+                    if (field != null && (i == from || ch[i - 1].Tag != field))
+                        p.Append(FieldChar("begin"), new W.Run(new W.FieldCode(" " + field.Code + " ") { Space = SpaceProcessingModeValues.Preserve }), FieldChar("separate"));
                     var run = new W.Run();
                     var rpr = RunProps(ch[i].F);
                     if (rpr.Count > 0) run.Append(new W.RunProperties(rpr));
@@ -485,18 +633,94 @@ namespace Microsoft.Office.Interop.Word
                         if (!special) { sb.Append(c); continue; }
                         if (sb.Length > 0) run.Append(new W.Text(sb.ToString()) { Space = SpaceProcessingModeValues.Preserve });
                         sb.Clear();
-                        if (k == j || ch[k].Tag != null) continue;
+                        if (k == j) continue;
+                        if (ch[k].Tag is ShapeModel shape) { if (shape.Inline) run.Append(Picture(shape)); continue; }
                         if (c == '\t') run.Append(new W.TabChar());
                         else if (c == '\v') run.Append(new W.Break());
                         else if (c == '\f') run.Append(El<W.Break>(("type", "page")));
                     }
                     if (run.ChildElements.Any(e => !(e is W.RunProperties))) p.Append(run);
+                    if (field != null && (j == to || ch[j].Tag != field)) p.Append(FieldChar("end"));
                     i = j;
                 }
                 return p;
             }
 
-            private static bool Same(CharFormat a, CharFormat b) => a == b || CharFields.All(f => Equals(f.GetValue(a), f.GetValue(b)));
+            private static W.Run FieldChar(string type) => new W.Run(El<W.FieldChar>(("fldCharType", type)));
+
+            private const string DrawingNs = "xmlns:w=\"" + Wns + "\" xmlns:wp=\"http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing\""
+                + " xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\" xmlns:pic=\"http://schemas.openxmlformats.org/drawingml/2006/picture\""
+                + " xmlns:wps=\"http://schemas.microsoft.com/office/word/2010/wordprocessingShape\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"";
+
+            private static string Emus(float pt) => ((long)Math.Round(pt * Emu)).ToString(CultureInfo.InvariantCulture);
+            private static string Extent(ShapeModel m) => "cx=\"" + Emus(m.Get("Width", 0f)) + "\" cy=\"" + Emus(m.Get("Height", 0f)) + "\"";
+
+            /// <summary>An inline picture, its image a new part of the part being written.</summary>
+            private W.Drawing Picture(ShapeModel m)
+            {
+                int n = ++_drawings;
+                var image = _part.AddNewPart<ImagePart>(m.Get("ImageType", "image/png"), "rIdImage" + n);
+                using (var stream = new System.IO.MemoryStream(m.Get("Image", new byte[0]))) image.FeedData(stream);
+                return new W.Drawing("<w:drawing " + DrawingNs + "><wp:inline distT=\"0\" distB=\"0\" distL=\"0\" distR=\"0\">"
+                    + "<wp:extent " + Extent(m) + "/><wp:docPr id=\"" + n + "\" name=\"Picture " + n + "\"/>"
+                    + "<a:graphic><a:graphicData uri=\"http://schemas.openxmlformats.org/drawingml/2006/picture\"><pic:pic>"
+                    + "<pic:nvPicPr><pic:cNvPr id=\"" + n + "\" name=\"Picture " + n + "\"/><pic:cNvPicPr/></pic:nvPicPr>"
+                    + "<pic:blipFill><a:blip r:embed=\"rIdImage" + n + "\"/><a:stretch><a:fillRect/></a:stretch></pic:blipFill>"
+                    + "<pic:spPr><a:xfrm><a:off x=\"0\" y=\"0\"/><a:ext " + Extent(m) + "/></a:xfrm><a:prstGeom prst=\"rect\"><a:avLst/></a:prstGeom></pic:spPr>"
+                    + "</pic:pic></a:graphicData></a:graphic></wp:inline></w:drawing>");
+            }
+
+            /// <summary>A floating straight line, placed from its position references, with its weight and colour.</summary>
+            private W.Drawing Line(ShapeModel m)
+            {
+                int n = ++_drawings;
+                string h = HorizontalFrom[Math.Max(0, Math.Min(3, m.Get("RelativeHorizontalPosition", 2)))];
+                string v = VerticalFrom[Math.Max(0, Math.Min(3, m.Get("RelativeVerticalPosition", 2)))];
+                string fill = m.Get("Line.Visible", -1) == 0 ? "<a:noFill/>" : "<a:solidFill><a:srgbClr val=\"" + Hex(m.Get("Line.ForeColor", 0)).Replace("auto", "000000") + "\"/></a:solidFill>";
+                return new W.Drawing("<w:drawing " + DrawingNs + "><wp:anchor distT=\"0\" distB=\"0\" distL=\"0\" distR=\"0\" simplePos=\"0\""
+                    + " relativeHeight=\"" + n + "\" behindDoc=\"0\" locked=\"" + (m.Get("LockAnchor", 0) != 0 ? 1 : 0) + "\""
+                    + " layoutInCell=\"" + (m.Get("LayoutInCell", -1) != 0 ? 1 : 0) + "\" allowOverlap=\"1\"><wp:simplePos x=\"0\" y=\"0\"/>"
+                    + "<wp:positionH relativeFrom=\"" + h + "\"><wp:posOffset>" + Emus(m.Get("Left", 0f)) + "</wp:posOffset></wp:positionH>"
+                    + "<wp:positionV relativeFrom=\"" + v + "\"><wp:posOffset>" + Emus(m.Get("Top", 0f)) + "</wp:posOffset></wp:positionV>"
+                    + "<wp:extent " + Extent(m) + "/><wp:effectExtent l=\"0\" t=\"0\" r=\"0\" b=\"0\"/><wp:wrapNone/>"
+                    + "<wp:docPr id=\"" + n + "\" name=\"Line " + n + "\"/>"
+                    + "<a:graphic><a:graphicData uri=\"http://schemas.microsoft.com/office/word/2010/wordprocessingShape\"><wps:wsp><wps:cNvCnPr/>"
+                    + "<wps:spPr><a:xfrm><a:off x=\"0\" y=\"0\"/><a:ext " + Extent(m) + "/></a:xfrm><a:prstGeom prst=\"line\"><a:avLst/></a:prstGeom>"
+                    + "<a:ln w=\"" + Emus(m.Get("Line.Weight", 0.75f)) + "\">" + fill + "</a:ln></wps:spPr><wps:bodyPr/></wps:wsp>"
+                    + "</a:graphicData></a:graphic></wp:anchor></w:drawing>");
+            }
+
+            /// <summary>The list definitions and instances the written paragraphs use.</summary>
+            public W.Numbering Numbering()
+            {
+                var defs = _lists.Select(l => l.List).Distinct().ToList();
+                var numbering = new W.Numbering();
+                for (int d = 0; d < defs.Count; d++)
+                {
+                    var an = El<W.AbstractNum>(("abstractNumId", d));
+                    an.Append(El<W.MultiLevelType>(("val", defs[d].MultiLevel ? "multilevel" : "hybridMultilevel")));
+                    for (int k = 0; k < 9; k++)
+                    {
+                        var level = defs[d].Levels[k];
+                        var lvl = El<W.Level>(("ilvl", k));
+                        lvl.Append(El<W.StartNumberingValue>(("val", level.Start)), El<W.NumberingFormat>(("val", level.Format)), El<W.LevelText>(("val", level.Text)));
+                        if (level.Font != null) lvl.Append(new W.NumberingSymbolRunProperties(El<W.RunFonts>(("ascii", level.Font), ("hAnsi", level.Font))));
+                        an.Append(lvl);
+                    }
+                    numbering.Append(an);
+                }
+                for (int i = 0; i < _lists.Count; i++)
+                {
+                    var num = El<W.NumberingInstance>(("numId", i + 1));
+                    num.Append(El<W.AbstractNumId>(("val", defs.IndexOf(_lists[i].List))));
+                    foreach (var kv in _lists[i].StartAt) num.Append(new W.LevelOverride(El<W.StartOverrideNumberingValue>(("val", kv.Value))) { LevelIndex = kv.Key });
+                    numbering.Append(num);
+                }
+                return numbering;
+            }
+
+            private static bool Same(CharFormat a, CharFormat b) => a == b || CharFields.All(f => Equals(f.GetValue(a), f.GetValue(b)))
+                && a.Props.Count == b.Props.Count && a.Props.All(kv => b.Props.TryGetValue(kv.Key, out object v) && Equals(v, kv.Value));
 
             private static W.SpacingBetweenLines Spacing(ParaFormat pf)
             {
@@ -528,6 +752,8 @@ namespace Microsoft.Office.Interop.Word
                 }
                 if (f.Highlight > 0 && (int)f.Highlight < Highlights.Length) l.Add(El<W.Highlight>(("val", Highlights[(int)f.Highlight])));
                 if (f.Underline > 0 && (int)f.Underline < Underlines.Length) l.Add(El<W.Underline>(("val", Underlines[(int)f.Underline])));
+                int shading = f.Get("Shading.BackgroundPatternColor", (int)WdColor.wdColorAutomatic);
+                if (shading != (int)WdColor.wdColorAutomatic) l.Add(El<W.Shading>(("val", "clear"), ("color", "auto"), ("fill", Hex(shading))));
                 if (f.Superscript != 0 || f.Subscript != 0) l.Add(El<W.VerticalTextAlignment>(("val", f.Superscript != 0 ? "superscript" : "subscript")));
                 return l;
             }
@@ -680,8 +906,13 @@ namespace Microsoft.Office.Interop.Word
             {
                 if (_parts.TryGetValue(story, out string id)) return id;
                 OpenXmlPart part;
-                if (header) { var hp = _main.AddNewPart<HeaderPart>(); hp.Header = new W.Header(); Blocks(story, hp.Header, 0, story.Length, false); part = hp; }
-                else { var fp = _main.AddNewPart<FooterPart>(); fp.Footer = new W.Footer(); Blocks(story, fp.Footer, 0, story.Length, false); part = fp; }
+                OpenXmlCompositeElement root;
+                if (header) { var hp = _main.AddNewPart<HeaderPart>(); hp.Header = new W.Header(); root = hp.Header; part = hp; }
+                else { var fp = _main.AddNewPart<FooterPart>(); fp.Footer = new W.Footer(); root = fp.Footer; part = fp; }
+                var outer = _part;
+                _part = part;
+                Blocks(story, root, 0, story.Length, false);
+                _part = outer;
                 return _parts[story] = _main.GetIdOfPart(part);
             }
 

@@ -1,7 +1,7 @@
 // Stand-in for Word's object model (Microsoft.Office.Interop.Word): fields, document variables,
-// bookmarks, the story ranges, list format and tab stops, over the in-memory document (Model.cs).
-// A field is its result text, whose characters carry the field's model as their Tag. The model has
-// no lists and no tab stops, so list type reads as no numbering and clearing them changes nothing.
+// bookmarks, the story ranges and tab stops, over the in-memory document (Model.cs). A field is its
+// result text, whose characters carry the field's model as their Tag. The model has no tab stops,
+// so clearing them changes nothing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -57,7 +57,6 @@ namespace Microsoft.Office.Interop.Word
     public partial class Range
     {
         public Fields Fields => new Fields(Story, _start, _end);
-        public ListFormat ListFormat => new ListFormat();
 
         /// <summary>The same kind of header or footer in the next section that has one; none after the main text.</summary>
         public Range NextStoryRange
@@ -84,7 +83,6 @@ namespace Microsoft.Office.Interop.Word
         public Variables Variables => new Variables(this, _variables);
         public Bookmarks Bookmarks => new Bookmarks(this, _bookmarks);
         public StoryRanges StoryRanges => new StoryRanges(this);
-        public void ConvertNumbersToText(object NumberType = null) { }
 
         /// <summary>The page number shown at a position (a header or footer: its section's first page), after any restart.</summary>
         internal int PageNumberAt(Story story, int pos)
@@ -179,13 +177,6 @@ namespace Microsoft.Office.Interop.Word
         internal Bookmark(string name, Range range) { Name = name; _range = range; }
         public string Name { get; }
         public Range Range => _range.Duplicate;
-    }
-
-    public class ListFormat
-    {
-        public WdListType ListType => WdListType.wdListNoNumbering;
-        public void RemoveNumbers(object NumberType = null) { }
-        public void ConvertNumbersToText(object NumberType = null) { }
     }
 
     public partial class Paragraph

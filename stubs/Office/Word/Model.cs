@@ -35,6 +35,9 @@ namespace Microsoft.Office.Interop.Word
         public int KeepWithNext, KeepTogether, PageBreakBefore, WidowControl = -1;
         public string Style = "Normal";
         public int OutlineLevel = 10;
+        /// <summary>The paragraph's numbering (Lists.cs) and its level, 0 to 8; none when List is null.</summary>
+        public ListInstance List;
+        public int ListLevel;
         public ParaFormat Clone() { var c = (ParaFormat)MemberwiseClone(); c.Props = new Dictionary<string, object>(Props); return c; }
     }
 
@@ -66,7 +69,7 @@ namespace Microsoft.Office.Interop.Word
         public CharFormat F;
         public ParaFormat P;
         public CellModel Cell;
-        /// <summary>A section break's section, or an inline shape's model.</summary>
+        /// <summary>A section break's section, an inline shape's model, or the field whose result the character is.</summary>
         public object Tag;
         public Ch Clone() => new Ch { C = C, F = F.Clone(), P = P?.Clone(), Cell = Cell, Tag = Tag };
     }

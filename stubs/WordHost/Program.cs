@@ -1,7 +1,8 @@
 // Stand-in for Word's window and host (the start): Word can't be had here, so this program does its part and no
 // more. It opens the .docx named on the command line (or a blank document) in the stand-in Application, connects
 // the add-in as Word does, turns its ribbon XML into WinForms controls wired to the callbacks by name with
-// Office's signatures, and shows the paragraphs with their highlights, the status bar and the custom task panes.
+// Office's signatures, and shows the paragraphs with their highlights and the insertion point (a click places it),
+// the status bar and the custom task panes.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -37,10 +38,15 @@ namespace WordHost
         public string Tag { get; }
     }
 
-    /// <summary>The document's paragraphs, read-only, each run drawn on its highlight colour, wrapped at the width.</summary>
+    /// <summary>The document's paragraphs, read-only, each run drawn on its highlight colour, wrapped at the width, with
+    /// a caret at the insertion point; a click names the paragraph under it (Paragraphs.Count below the last).</summary>
     internal class DocumentView : Panel
     {
         public readonly List<List<Tuple<string, Color>>> Paragraphs = new List<List<Tuple<string, Color>>>();
+        public readonly List<int> Starts = new List<int>();
+        public int Caret = -1;
+        public event Action<int> ParagraphClicked;
+        private readonly List<float> _tops = new List<float>();
 
         public DocumentView()
         {
@@ -56,10 +62,13 @@ namespace WordHost
             var format = new StringFormat(StringFormat.GenericTypographic);
             format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
             float line = Font.GetHeight(e.Graphics) + 4, top = AutoScrollPosition.Y + 6, y = top;
-            foreach (var paragraph in Paragraphs)
+            _tops.Clear();
+            for (int i = 0; i < Paragraphs.Count; i++)
             {
+                _tops.Add(y - AutoScrollPosition.Y);
                 float x = 6;
-                foreach (var run in paragraph)
+                int at = 0, caret = i < Starts.Count && (i + 1 == Starts.Count || Starts[i + 1] > Caret) ? Caret - Starts[i] : -1;
+                foreach (var run in Paragraphs[i])
                     foreach (string word in Regex.Split(run.Item1, @"(?<=\s)").Where(w => w.Length > 0))
                     {
                         SizeF size = e.Graphics.MeasureString(word, Font, PointF.Empty, format);
@@ -67,12 +76,26 @@ namespace WordHost
                         if (!run.Item2.IsEmpty)
                             using (var back = new SolidBrush(run.Item2)) e.Graphics.FillRectangle(back, x, y, size.Width, line);
                         e.Graphics.DrawString(word, Font, Brushes.Black, x, y + 2, format);
+                        if (caret >= at && caret < at + word.Length)
+                            DrawCaret(e.Graphics, x + e.Graphics.MeasureString(word.Substring(0, caret - at), Font, PointF.Empty, format).Width, y, line);
+                        at += word.Length;
                         x += size.Width;
                     }
+                if (caret == at) DrawCaret(e.Graphics, x, y, line);
                 y += line;
             }
+            _tops.Add(y - AutoScrollPosition.Y);
             var min = new Size(0, (int)(y - top) + 12);
             if (AutoScrollMinSize != min) AutoScrollMinSize = min;
+        }
+
+        private static void DrawCaret(Graphics g, float x, float y, float line) => g.DrawLine(Pens.Black, x, y + 1, x, y + line - 1);
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            float y = e.Y - AutoScrollPosition.Y;
+            ParagraphClicked?.Invoke(Math.Max(0, _tops.Count(t => t <= y) - 1));
         }
     }
 
@@ -109,6 +132,7 @@ namespace WordHost
             Controls.Add(_ribbon);
             Controls.Add(menu);
             MainMenuStrip = menu;
+            _view.ParagraphClicked += PlaceInsertionPoint;
 
             ShowDocument(path != null ? _app.Documents.Open(Path.GetFullPath(path)) : _app.Documents.Add());
             _app.Visible = true;
@@ -173,6 +197,7 @@ namespace WordHost
         {
             Word.Document doc = _app.ActiveDocument;
             _view.Paragraphs.Clear();
+            _view.Starts.Clear();
             for (int i = 1; i <= doc.Paragraphs.Count; i++)
             {
                 Word.Range r = doc.Paragraphs[i].Range;
@@ -184,7 +209,20 @@ namespace WordHost
                     if (b > a) runs.Add(Tuple.Create(text.Substring(a, b - a), color > 0 && color < Highlights.Length ? Highlights[color] : Color.Empty));
                 });
                 _view.Paragraphs.Add(runs);
+                _view.Starts.Add(r.Start);
             }
+            _view.Caret = _app.Selection.Start;
+            _view.Invalidate();
+        }
+
+        // A click collapses the Selection to the start of the clicked paragraph, or below the last one to the end of the
+        // text (before the final paragraph mark), as the user places the cursor in Word.
+        private void PlaceInsertionPoint(int paragraph)
+        {
+            Word.Document doc = _app.ActiveDocument;
+            int at = paragraph < _view.Starts.Count ? _view.Starts[paragraph] : doc.Content.End - 1;
+            doc.Range(at, at).Select();
+            _view.Caret = _app.Selection.Start;
             _view.Invalidate();
         }
 

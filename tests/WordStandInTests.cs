@@ -113,7 +113,7 @@ namespace DALNELOR.Tests
                 using (new Dialogs()) DocumentFormatter.OpenTemplateDocument(app, name);
                 Assert.Equal(2, app.Documents.Count);
                 Assert.NotSame(open, app.ActiveDocument);
-                Assert.Equal("", app.ActiveDocument.FullName);
+                Assert.Equal("", app.ActiveDocument.Path);
                 Assert.Equal(new[] { "Kính gửi:\r", "Nội dung\r" }, Texts(app.ActiveDocument));
             }
             finally

@@ -72,6 +72,8 @@ namespace Microsoft.Office.Interop.Word
     {
         private readonly Application _app;
         private readonly List<Document> _docs = new List<Document>();
+        /// <summary>New documents are numbered once per process, as in Word's one instance.</summary>
+        private static int _created;
         internal Documents(Application app) { _app = app; }
         internal Document Active { get; set; }
 
@@ -82,7 +84,7 @@ namespace Microsoft.Office.Interop.Word
         /// <summary>A new, unsaved document: blank, or holding a copy of the template file's content.</summary>
         public Document Add(object Template = null, object NewTemplate = null, object DocumentType = null, object Visible = null)
         {
-            var doc = new Document(_app) { Name = "Document" + (_docs.Count + 1) };
+            var doc = new Document(_app) { Name = "Document" + ++_created };
             if (Template is string path && path.Length > 0)
             {
                 DocxFile.Load(doc, System.IO.Path.GetFullPath(path));
@@ -97,7 +99,7 @@ namespace Microsoft.Office.Interop.Word
             string path = System.IO.Path.GetFullPath(Convert.ToString(FileName));
             var doc = new Document(_app);
             DocxFile.Load(doc, path);
-            doc.FullName = path;
+            doc.FilePath = path;
             doc.Name = System.IO.Path.GetFileName(path);
             doc.Saved = true;
             Register(doc);
@@ -133,8 +135,11 @@ namespace Microsoft.Office.Interop.Word
 
         public Application Application { get; }
         public string Name { get; internal set; } = "Document1";
-        public string FullName { get; internal set; } = "";
-        public string Path => string.IsNullOrEmpty(FullName) ? "" : System.IO.Path.GetDirectoryName(FullName);
+        /// <summary>The file it was opened from or saved to; "" until then.</summary>
+        internal string FilePath = "";
+        /// <summary>As in Word, an unsaved document's full name is its name (Document1, Document2…).</summary>
+        public string FullName => FilePath.Length > 0 ? FilePath : Name;
+        public string Path => FilePath.Length > 0 ? System.IO.Path.GetDirectoryName(FilePath) : "";
         public bool Saved { get; set; } = true;
         public bool ShowRevisions { get; set; } = true;
         public bool PrintRevisions { get; set; } = true;
@@ -163,8 +168,8 @@ namespace Microsoft.Office.Interop.Word
 
         public void Save()
         {
-            if (string.IsNullOrEmpty(FullName)) throw new System.Runtime.InteropServices.COMException("The document has no file name.");
-            DocxFile.Save(this, FullName);
+            if (FilePath.Length == 0) throw new System.Runtime.InteropServices.COMException("The document has no file name.");
+            DocxFile.Save(this, FilePath);
             Saved = true;
         }
 
@@ -172,7 +177,7 @@ namespace Microsoft.Office.Interop.Word
         {
             string path = System.IO.Path.GetFullPath(Convert.ToString(FileName));
             DocxFile.Save(this, path);
-            FullName = path;
+            FilePath = path;
             Name = System.IO.Path.GetFileName(path);
             Saved = true;
         }
@@ -181,7 +186,7 @@ namespace Microsoft.Office.Interop.Word
 
         public void Close(object SaveChanges = null, object OriginalFormat = null, object RouteDocument = null)
         {
-            if (SaveChanges is bool save && save && !string.IsNullOrEmpty(FullName)) Save();
+            if (SaveChanges is bool save && save && FilePath.Length > 0) Save();
             Application.Documents.Remove(this);
         }
 

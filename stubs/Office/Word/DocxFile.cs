@@ -291,7 +291,7 @@ namespace Microsoft.Office.Interop.Word
                     Apply(r.RunProperties?.RunStyle?.Val?.Value, f, null, null);
                     Run(r.RunProperties, f);
                     var sf = r.Ancestors<W.SimpleField>().FirstOrDefault();
-                    if (sf != null && !simple.ContainsKey(sf)) simple[sf] = Field(sf.Instruction?.Value);
+                    if (sf != null && !simple.ContainsKey(sf)) simple[sf] = FieldModel.FromCode(sf.Instruction?.Value);
                     foreach (var e in r.ChildElements)
                     {
                         string text = null;
@@ -314,21 +314,13 @@ namespace Microsoft.Office.Interop.Word
                 if (ppr?.SectionProperties != null && cell == null) chars.Add(new Ch { C = '\f', F = mf.Clone(), Tag = Section(ppr.SectionProperties) });
             }
 
-            private static FieldModel Field(string code)
-            {
-                code = (code ?? "").Trim();
-                string name = code.Split(' ')[0].ToUpperInvariant();
-                var type = name == "PAGE" ? WdFieldType.wdFieldPage : name == "NUMPAGES" ? WdFieldType.wdFieldNumPages : WdFieldType.wdFieldEmpty;
-                return new FieldModel { Type = type, Code = code };
-            }
-
             /// <summary>A field's begin opens it, its separate starts its result, its end closes it.</summary>
             private void FieldChar(string type)
             {
                 int last = _fields.Count - 1;
                 if (type == "begin") _fields.Add((new FieldModel(), false));
                 else if (last < 0) return;
-                else if (type == "separate") _fields[last] = (Field(_fields[last].Model.Code), true);
+                else if (type == "separate") _fields[last] = (FieldModel.FromCode(_fields[last].Model.Code), true);
                 else if (type == "end") _fields.RemoveAt(last);
             }
 

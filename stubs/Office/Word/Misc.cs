@@ -13,6 +13,23 @@ namespace Microsoft.Office.Interop.Word
     {
         public WdFieldType Type;
         public string Code;
+
+        /// <summary>The field names the model computes a result for.</summary>
+        private static readonly Dictionary<WdFieldType, string> Names = new Dictionary<WdFieldType, string>
+        {
+            { WdFieldType.wdFieldPage, "PAGE" }, { WdFieldType.wdFieldNumPages, "NUMPAGES" },
+        };
+
+        public static string Name(WdFieldType type) => Names.TryGetValue(type, out string name) ? name : "";
+
+        /// <summary>A field read from its code: its type from the code's first word.</summary>
+        public static FieldModel FromCode(string code)
+        {
+            code = (code ?? "").Trim();
+            string name = code.Split(' ')[0].ToUpperInvariant();
+            var type = Names.Where(kv => kv.Value == name).Select(kv => kv.Key).DefaultIfEmpty(WdFieldType.wdFieldEmpty).First();
+            return new FieldModel { Type = type, Code = code };
+        }
     }
 
     public class Fields : RangeList<Field>
@@ -34,8 +51,7 @@ namespace Microsoft.Office.Interop.Word
         {
             var type = Type == null || Type == System.Type.Missing ? WdFieldType.wdFieldEmpty : (WdFieldType)Convert.ToInt32(Type);
             string text = Text == null || Text == System.Type.Missing ? "" : Convert.ToString(Text);
-            string name = type == WdFieldType.wdFieldPage ? "PAGE" : type == WdFieldType.wdFieldNumPages ? "NUMPAGES" : "";
-            var m = new FieldModel { Type = type, Code = (name + " " + text).Trim() };
+            var m = new FieldModel { Type = type, Code = (FieldModel.Name(type) + " " + text).Trim() };
             Document doc = Range.Story.Doc;
             string result = type == WdFieldType.wdFieldPage ? doc.PageNumberAt(Range.Story, Range.Start).ToString()
                 : type == WdFieldType.wdFieldNumPages ? doc.PageOf(doc.Main, doc.Main.Length).ToString() : "";

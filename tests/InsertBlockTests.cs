@@ -164,6 +164,14 @@ namespace DALNELOR.Tests
             Dialogs.Click(viewer, S.aTW());
             Dialogs.Click(viewer, S.aTW());
             Assert.Equal(3, samples.SelectedIndex);
+            var page = Assert.Single(Pages(viewer));
+            int width = page.Width;
+            Dialogs.Click(viewer, S.aTx());
+            Assert.True(Assert.Single(Pages(viewer)).Width > width);
+            Dialogs.Click(viewer, S.aTY());
+            Assert.Equal(width, Assert.Single(Pages(viewer)).Width);
+            samples.SelectedIndex = samples.Items.Count - 1;
+            Assert.Equal(2, Pages(viewer).Count());
 
             var created = pane;
             addin.OnXemMauND30Clicked(control);
@@ -172,6 +180,9 @@ namespace DALNELOR.Tests
             addin.OnXemMauND30Clicked(control);
             Assert.True(pane.Visible);
         }
+
+        private static System.Collections.Generic.IEnumerable<PictureBox> Pages(Control root) =>
+            root.Controls.Cast<Control>().SelectMany(c => c is PictureBox p && p.Image != null ? new[] { p } : Pages(c));
 
         private static T Find<T>(Control root) where T : Control =>
             root.Controls.OfType<T>().FirstOrDefault() ?? root.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(c => c != null);

@@ -264,9 +264,9 @@ namespace DocumentFormatting
                         analysis.IndexOf(Texts.IH(), StringComparison.OrdinalIgnoreCase) >= 0);
                     
                     // The gap is measured in character positions from the end of the match to the
-                    // start of the table. A match after the table gives a negative gap, which also
-                    // passes this test.
-                    if (lastMatch != null && !hasPageBreakNote && headerTable.Range.Start - lastMatch.Range.End < 300)
+                    // start of the table. A match after the table gives a negative gap and is not
+                    // tested.
+                    if (lastMatch != null && !hasPageBreakNote && headerTable.Range.Start - lastMatch.Range.End >= 0 && headerTable.Range.Start - lastMatch.Range.End < 300)
                     {
                         int matchPage = (int)lastMatch.Range.get_Information(g.WdInformation.wdActiveEndPageNumber);
                         if (startPage != matchPage)

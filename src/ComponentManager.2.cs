@@ -156,7 +156,7 @@ namespace DocumentFormatting
                         if (previousWord == trigger)
                             return MatchCase(word, DocumentStrings.LocalizedStrings.pB());
                 }
-                return MatchCase(word, DocumentStrings.LocalizedStrings.pB());
+                return word;
             }
         
             // These forms are only rewritten after the one specific previous word. Otherwise they

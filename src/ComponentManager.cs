@@ -29,7 +29,7 @@ namespace DocumentFormatting
                 {
                     return lazyNames;
                 }
-                lazyNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                HashSet<string> names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                 try
                 {
                     // The embedded list is read first. A decode or GZip failure abandons only the
@@ -45,7 +45,7 @@ namespace DocumentFormatting
                             string entry = line.Trim().ToLower();
                             if (!string.IsNullOrEmpty(entry))
                             {
-                                lazyNames.Add(entry);
+                                names.Add(entry);
                             }
                         }
                     }
@@ -77,7 +77,7 @@ namespace DocumentFormatting
                                     // Lines starting with the uh() prefix are skipped.
                                     if (!string.IsNullOrEmpty(entry) && !entry.StartsWith(DocumentStrings.LocalizedStrings.uh()))
                                     {
-                                        lazyNames.Add(entry);
+                                        names.Add(entry);
                                     }
                                 }
                             }
@@ -88,6 +88,7 @@ namespace DocumentFormatting
                 catch
                 {
                 }
+                lazyNames = names;
                 return lazyNames;
             }
         }

@@ -204,6 +204,10 @@ namespace DALNELOR.Tests
             }
             Assert.Contains(listed, r => r.Code() == S.adx());
             Assert.Equal("Theo đề nghị, " + S.adY() + " quyết định ban hành.\r", doc.Content.Text);
+
+            // The fixes fall in one undo record, so the undo button puts the text back.
+            using (new Dialogs()) addin.OnHoanTacSuaClicked(new TestControl("btnHoanTac"));
+            Assert.Equal("Theo đề nghị, " + S.adx() + " quyết định ban hành.\r", doc.Content.Text);
         }
     }
 }

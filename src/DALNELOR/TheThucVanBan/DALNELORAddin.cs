@@ -972,8 +972,16 @@ namespace DALNELOR.TheThucVanBan
                     _wordApp.StatusBar = "⏳ Đang thực thi sửa lỗi...";
                     int fixedCount = 0;
 
-                    // No custom undo record is opened in this path, unlike the format-fix
-                    // handlers.
+                    // As in the format-fix handlers, the fixes and the rescan fall inside one
+                    // custom undo record, so one Undo reverts them together.
+                    UndoRecord rec = null;
+                    try
+                    {
+                        rec = _wordApp.UndoRecord;
+                        rec.StartCustomRecord("Công cụ Thể thức Văn bản - SoatLoi & UnderlineFix");
+                    }
+                    catch { }
+
                     try
                     {
                         try { _wordApp.ScreenUpdating = false; } catch { }
@@ -997,6 +1005,7 @@ namespace DALNELOR.TheThucVanBan
                         // state the scan's finally already put back.
                         try { _wordApp.ScreenUpdating = oldScreenUpdating; } catch { }
                         _wordApp.StatusBar = "";
+                        try { if (rec != null) rec.EndCustomRecord(); } catch { }
                     }
 
                     MessageBox.Show(

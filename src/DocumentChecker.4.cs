@@ -506,8 +506,8 @@ namespace DocumentFormatting
                 }
 
                 float size = GetFontSize(range, 14f);
-                // Only sizes from 14.5 to 15.5 inclusive pass.
-                if (size < 14.5f || size > 15.5f)
+                // Only sizes from 13.5 to 14.5 inclusive pass.
+                if (size < 13.5f || size > 14.5f)
                 {
                     results.Add(new RecordInfo("Thể thức", "TỔNG CÔNG TY TRUYỀN HÌNH CÁP VIỆT NAM", "Tiết 2b.1", "Cỡ chữ tiêu ngữ là 14.", "Cỡ chữ 14", $"Cỡ chữ hiện tại: {size}", "", range.Start, range.End));
                 }
@@ -732,7 +732,7 @@ namespace DocumentFormatting
                             }
                         }
 
-                        if (!hasDocumentNumber && (upperText.StartsWith("Mã hồ sơ") || upperText.Contains("Số :") || upperText.Contains("Số텍") || upperText.Contains("So:") || upperText.Contains("Số:")))
+                        if (!hasDocumentNumber && (upperText.StartsWith("MÃ HỒ SƠ") || upperText.Contains("SỐ :") || upperText.Contains("Số텍") || upperText.Contains("SO:") || upperText.Contains("SỐ:")))
                         {
                             hasDocumentNumber = true;
                             CheckParagraphFormat(candidate, results);
@@ -774,7 +774,7 @@ namespace DocumentFormatting
                     // Returns the first paragraph in the range that passes this filter, after
                     // reporting on it. Returns null when no paragraph passes or when any error
                     // occurs.
-                    if (string.IsNullOrEmpty(line) || !line.ToLower().Contains("Hà Nội") || !line.ToLower().Contains("ngày") || !line.ToLower().Contains("tháng"))
+                    if (string.IsNullOrEmpty(line) || !line.ToLower().Contains("hà nội") || !line.ToLower().Contains("ngày") || !line.ToLower().Contains("tháng"))
                     {
                         continue;
                     }
@@ -782,7 +782,7 @@ namespace DocumentFormatting
                     // The place match runs from "Hà Nội" up to the first comma or period. "Hà Nội,
                     // ngày …" yields "Hà Nội".
                     Match placeMatch = Regex.Match(line, "(Hà Nội[^,\\.]*)", RegexOptions.IgnoreCase);
-                    if (placeMatch.Success)
+                    if (placeMatch.Success && !placeMatch.Value.StartsWith("Hà Nội", StringComparison.Ordinal) && !placeMatch.Value.StartsWith("HÀ NỘI", StringComparison.Ordinal))
                     {
                         results.Add(new RecordInfo("Thể thức", placeMatch.Value, "Tiết 3.2.1", "Phần địa danh: '" + placeMatch.Groups[1].Value + "'. Chữ đầu phải viết hoa tất cả.", "HÀ NỘI: " + placeMatch.Groups[1].Value, placeMatch.Value, "", -1, -1));
                     }
@@ -790,7 +790,7 @@ namespace DocumentFormatting
                     // The date match needs "năm" followed by digits. Groups[1] holds only the word
                     // "ngày" or "Ngày", not the whole date.
                     Match dateMatch = Regex.Match(line, "(ngày|Ngày)[^,\\.]*tháng[^,\\.]*năm \\d+", RegexOptions.IgnoreCase);
-                    if (dateMatch.Success)
+                    if (dateMatch.Success && !Regex.IsMatch(dateMatch.Value, "năm \\d{4}$", RegexOptions.IgnoreCase))
                     {
                         results.Add(new RecordInfo("Thể thức", dateMatch.Value, "Tiết 3.2.4", "Ngày ban hành của văn bản phải ghi bằng chữ, bao gồm ngày (dd), tháng (mm) và năm (yyyy). Hiện tại là: '" + dateMatch.Groups[1].Value + "'. Phần năm phải được ghi đủ (bốn chữ số).", "Ngày tháng năm: " + dateMatch.Groups[1].Value, dateMatch.Value, "", -1, -1));
                     }

@@ -190,6 +190,23 @@ namespace DALNELOR.Tests
         }
 
         [Fact]
+        public void PlaceAndDateInTheHeaderAreReportedOnlyWhenWrittenWrongly()
+        {
+            UserSettings.CurrentMode(CheckMode.NĐ30);
+            Func<string, string[]> issues = line =>
+            {
+                var doc = Docs.New("Nội dung.");
+                var header = doc.Tables.Add(doc.Range(0, 0), 1, 2);
+                header.Cell(1, 1).Range.Text = "TỔNG CÔNG TY TRUYỀN HÌNH CÁP VIỆT NAM";
+                header.Cell(1, 2).Range.Text = line;
+                header.Cell(1, 2).Range.Font.Italic = -1;
+                return Labels(doc, "Tiết 3.2.1", "Tiết 3.2.4");
+            };
+            Assert.Empty(issues("Hà Nội, ngày 05 tháng 3 năm 2024"));
+            Assert.Equal(new[] { "Tiết 3.2.1", "Tiết 3.2.4" }, issues("hà nội, ngày 05 tháng 3 năm 24"));
+        }
+
+        [Fact]
         public void BodyFontSizeIsCheckedOnlyUnderNd30WithinHalfAPointOfTheRange()
         {
             Func<float, string, string[]> sizeIssues = (size, text) =>

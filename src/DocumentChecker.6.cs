@@ -402,7 +402,7 @@ namespace DocumentFormatting
                 if (hasPositions)
                 {
                     float diff = Math.Abs(oLeft - pLeft);
-                    float diffCm = diff * 0.352778f;
+                    float diffCm = diff / 28.35f;
                     // A gap of 4 points or more is reported; 3.9 points passes.
                     if (diff >= 4f)
                     {

@@ -26,9 +26,9 @@ namespace DocumentFormatting {
                     // times non-target tables.
                     isExcluded = position => {
                         foreach (var span in excludedRanges) {
-                            // Both bounds are inclusive, so a paragraph starting exactly at a
-                            // table's End is treated as inside that table.
-                            if (position >= span.Item1 && position <= span.Item2) {
+                            // The upper bound is exclusive, so a paragraph starting exactly at a
+                            // table's End is not treated as inside that table.
+                            if (position >= span.Item1 && position < span.Item2) {
                                 return true;
                             }
                         }

@@ -575,9 +575,9 @@ namespace DocumentFormatting
                     tbl.BottomPadding = 2f;
                     tbl.LeftPadding = 4f;
                     tbl.RightPadding = 4f;
-                    foreach (Microsoft.Office.Interop.Word.Row row in tbl.Rows)
+                    try
                     {
-                        foreach (Microsoft.Office.Interop.Word.Cell cell in row.Cells)
+                        foreach (Microsoft.Office.Interop.Word.Cell cell in tbl.Range.Cells)
                         {
                             try
                             {
@@ -590,6 +590,7 @@ namespace DocumentFormatting
                             catch { }
                         }
                     }
+                    catch { }
                 }
                 MessageBox.Show(string.Format(Strings.PaddingApplied(), count), Strings.PaddingTitle(), MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
@@ -1929,7 +1930,13 @@ namespace DocumentFormatting
                 string result = Regex.Replace(text, Strings.NumberSpacingPattern(), JoinDecimalMatch);
                 if (result != text)
                 {
-                    target.Text = result;
+                    MatchCollection matches = Regex.Matches(text, Strings.NumberSpacingPattern());
+                    for (int i = matches.Count - 1; i >= 0; i--)
+                    {
+                        Match match = matches[i];
+                        Microsoft.Office.Interop.Word.Range part = doc.Range(target.Start + match.Index, target.Start + match.Index + match.Length);
+                        if (part.Text == match.Value) part.Text = JoinDecimalMatch(match);
+                    }
                     MessageBox.Show(Strings.SpacingNormalized(), Strings.SpacingTitle(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
                 else
@@ -2646,8 +2653,25 @@ namespace DocumentFormatting
                     {
                         Microsoft.Office.Interop.Word.Document doc = app.ActiveDocument;
                         string text = doc.Content.Text;
-                        string plain = RemoveDiacritics(text);
-                        doc.Content.Text = plain;
+                        HashSet<string> changed = new HashSet<string>();
+                        TextElementEnumerator elements = StringInfo.GetTextElementEnumerator(text ?? string.Empty);
+                        while (elements.MoveNext())
+                        {
+                            string element = elements.GetTextElement();
+                            if (RemoveDiacritics(element) != element) changed.Add(element);
+                        }
+                        foreach (string element in changed)
+                        {
+                            Microsoft.Office.Interop.Word.Find find = doc.Content.Find;
+                            find.ClearFormatting();
+                            find.Replacement.ClearFormatting();
+                            find.Text = element;
+                            find.Replacement.Text = RemoveDiacritics(element);
+                            find.MatchCase = true;
+                            find.MatchWholeWord = false;
+                            find.MatchWildcards = false;
+                            find.Execute(Replace: WdReplace.wdReplaceAll);
+                        }
                         app.StatusBar = Strings.DiacriticsRemovedDocumentStatus();
                         MessageBox.Show(Strings.DiacriticsRemovedDocument(), Strings.DiacriticsTitle(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                     }

@@ -213,17 +213,26 @@ namespace DALNELOR.Tests
             doc.Range(0, 0).Select();
             Run(() => DocumentFormatter.RemoveDiacriticsFromSelection(app), f => { f.DialogResult = DialogResult.No; f.Close(); });
             Assert.Equal("Ha Noi Mua Thu\rĐường Láng\r", doc.Content.Text);
+            AddTable(doc, new[] { "Ngày", "Tháng" });
             Run(() => DocumentFormatter.RemoveDiacriticsFromSelection(app), f => { f.DialogResult = DialogResult.Yes; f.Close(); });
             Assert.Equal("Ha Noi Mua Thu", Text(doc.Paragraphs[1]));
             Assert.Equal("Duong Lang", Text(doc.Paragraphs[2]));
+            Assert.Equal("Ngay", doc.Tables[1].Cell(1, 1).Range.Text.TrimEnd('\r', '\a'));
         }
 
         [Fact]
-        public void NormalizeSpacingLeavesTextWithoutItsPatternUnchanged()
+        public void NormalizeSpacingRewritesOnlyItsPatternAndKeepsTheTables()
         {
             var doc = Docs.New("Tổng 1.234,5 đồng");
             Assert.Equal(new[] { S.SpacingUnchanged() }, Run(() => DocumentFormatter.NormalizeSpacing(doc, doc.Application)));
             Assert.Equal("Tổng 1.234,5 đồng\r", doc.Content.Text);
+
+            // The hidden pattern matches its own key, which has no groups.
+            doc = Docs.New("Tổng " + S.NumberSpacingPattern() + " đồng");
+            AddTable(doc, new[] { "Số", "Ngày" });
+            Assert.Equal(new[] { S.SpacingNormalized() }, Run(() => DocumentFormatter.NormalizeSpacing(doc, doc.Application)));
+            Assert.Equal("Tổng " + S.NumberDecimalMark() + " đồng", Text(doc.Paragraphs[1]));
+            Assert.Equal("Ngày", doc.Tables[1].Cell(1, 2).Range.Text.TrimEnd('\r', '\a'));
         }
 
         [Fact]

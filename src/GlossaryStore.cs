@@ -23,6 +23,11 @@ namespace DocumentFormatting
         #region Khởi tạo và Load
         private static bool _isLoaded = false;
         /// <summary>
+        /// Set when the rules file exists but could not be read or parsed, so the defaults in
+        /// memory are not written over it.
+        /// </summary>
+        private static bool _loadFailed = false;
+        /// <summary>
         /// This is the only source of truth. _stopWords, _groups and _groupLookup are derived from
         /// it in RebuildCachedIndices.
         /// </summary>
@@ -223,6 +228,7 @@ namespace DocumentFormatting
         private static void LoadInternal()
         {
             string path = GetFilePath();
+            _loadFailed = false;
             // When no file exists yet, the defaults are written out so the next load reads them
             // from disk.
             if (!File.Exists(path))
@@ -308,7 +314,8 @@ namespace DocumentFormatting
             catch
             {
                 // Any read or parse failure falls back to defaults without saving, which leaves
-                // the file on disk untouched.
+                // the file on disk untouched. Later saves also skip the write until a load succeeds.
+                _loadFailed = true;
                 _rules = CreateDefaultEntries();
             }
 
@@ -341,7 +348,7 @@ namespace DocumentFormatting
             {
                 string path = GetFilePath();
                 string json = BuildJson(_rules);
-                File.WriteAllText(path, json, Encoding.UTF8);
+                if (!_loadFailed) File.WriteAllText(path, json, Encoding.UTF8);
                 // Every change to _rules that is saved passes through this call, which keeps the
                 // stop-word set, the abbreviation list and the synonym map in step with the rules.
                 RebuildCachedIndices();
@@ -357,6 +364,7 @@ namespace DocumentFormatting
             lock (_abbreviationLock)
             {
                 _rules = CreateDefaultEntries();
+                _loadFailed = false;
                 // All user entries are discarded and the file is overwritten with the defaults.
                 SaveInternal();
             }

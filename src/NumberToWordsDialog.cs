@@ -23,6 +23,7 @@ namespace DocumentFormatting
         private Button copyButton;
         private Button closeButton;
         private Word.Application wordApp;
+        private bool resultIsValid;
 
         /// <summary>
         /// wordApp may be null, and then Insert only closes the dialog. initialText is trimmed
@@ -185,6 +186,7 @@ namespace DocumentFormatting
         /// </summary>
         private void UpdateResult()
         {
+            resultIsValid = false;
             string text = inputTextBox.Text != null ? inputTextBox.Text.Trim() : LocalizedStrings.A();
             if (string.IsNullOrEmpty(text))
             {
@@ -208,6 +210,7 @@ namespace DocumentFormatting
                     if (long.TryParse(cleaned, out long l_val))
                     {
                         resultTextBox.Text = DocumentFormatter.ConvertIntegerToWords(l_val);
+                        resultIsValid = true;
                     }
                     else
                     {
@@ -225,6 +228,7 @@ namespace DocumentFormatting
                     if (double.TryParse(cleaned, NumberStyles.Any, CultureInfo.InvariantCulture, out double d_val))
                     {
                         resultTextBox.Text = DocumentFormatter.ConvertDecimalToWords(d_val);
+                        resultIsValid = true;
                     }
                     else
                     {
@@ -247,7 +251,7 @@ namespace DocumentFormatting
         private void InsertResult()
         {
             string result = resultTextBox.Text;
-            if (string.IsNullOrEmpty(result))
+            if (string.IsNullOrEmpty(result) || !resultIsValid)
             {
                 MessageBox.Show(LocalizedStrings.Bao(), LocalizedStrings.mu(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return;

@@ -71,6 +71,7 @@ namespace DocumentFormatting
         /// only on Save or Reset.
         /// </summary>
         private System.Collections.Generic.List<ConnectionSettings> entries = new System.Collections.Generic.List<ConnectionSettings>();
+        private bool glossaryLoadFailed;
 
         private TextBox headerKeywordsBox, footerKeywordsBox;
         private CheckBox keywordsEnabledCheck;
@@ -546,6 +547,7 @@ namespace DocumentFormatting
                 // This replaces only the working list. Closing without Save leaves the stored
                 // glossary as it was.
                 entries = GlossaryStore.CreateDefaultEntries();
+                glossaryLoadFailed = false;
                 RefreshEntriesGrid();
             }
         }
@@ -1559,7 +1561,7 @@ namespace DocumentFormatting
                 entries = GlossaryStore.GetEntries();
                 RefreshEntriesGrid();
             }
-            catch { }
+            catch { glossaryLoadFailed = true; }
 
             // BuildKeywordsTab already filled these controls, but it ran before
             // UserSettings.EnsureLoaded. They are assigned again here.
@@ -1608,8 +1610,11 @@ namespace DocumentFormatting
                 // still happen. The in-memory entries are then not stored.
                 try
                 {
-                    GlossaryStore.ReplaceAll(entries);
-                    GlossaryStore.SaveNow();
+                    if (!glossaryLoadFailed)
+                    {
+                        GlossaryStore.ReplaceAll(entries);
+                        GlossaryStore.SaveNow();
+                    }
                 }
                 catch { }
 
@@ -1637,8 +1642,8 @@ namespace DocumentFormatting
                 // Reset writes font scale, header sets, print header sets, font sizes, glossary
                 // and keywords to storage immediately. Mode, margins, ruler and zoom change only
                 // in the controls and are stored only if Save is pressed afterwards.
-                SetMargins(2f, 2f, 3f, 2f);
                 standardModeRadio.Checked = true;
+                SetMargins(2f, 2f, 3f, 2f);
                 showRulerCheck.Checked = false;
                 zoomInput.Value = 0m;
                 fontScaleInput.Value = 13.0m;
@@ -1708,6 +1713,7 @@ namespace DocumentFormatting
                     entries = GlossaryStore.CreateDefaultEntries();
                     GlossaryStore.ReplaceAll(entries);
                     GlossaryStore.SaveNow();
+                    glossaryLoadFailed = false;
                     RefreshEntriesGrid();
                 }
                 catch { }

@@ -22,9 +22,9 @@ public partial class WordDocumentFormatter
         /// <summary>
         /// Points in one centimetre: 72 points per inch divided by 2.54 centimetres per inch.
         /// Multiplying a length in centimetres by it gives the points that Word layout properties
-        /// expect; for example, 2 cm gives about 5.67 points.
+        /// expect; for example, 2 cm gives about 56.69 points.
         /// </summary>
-        public const float PointsPerCentimetre = 2.83465f;
+        public const float PointsPerCentimetre = 28.3465f;
 
         /// <summary>
         /// Shared static outcome of FitSignatureOnPage. Every return that finds the closing
@@ -690,7 +690,7 @@ public partial class WordDocumentFormatter
                         found.Find.MatchCase = true;
                         found.Find.Forward = true;
                         found.Find.Wrap = WdFindWrap.wdFindStop;
-                        while (found.Find.Execute())
+                        while (found.Find.Execute() && found.End <= o.Range.End)
                         {
                             ItalicizeAfterPrefix(found);
                         }
@@ -712,8 +712,8 @@ public partial class WordDocumentFormatter
                     found.Find.Forward = true;
                     found.Find.Wrap = WdFindWrap.wdFindStop;
                     // Each case-insensitive match is made wholly italic, and collapsing past it
-                    // moves the search on.
-                    while (found.Find.Execute())
+                    // moves the search on; a hit past the paragraph end stops the loop.
+                    while (found.Find.Execute() && found.End <= o.Range.End)
                     {
                         found.Font.Italic = -1;
                         found.Collapse(WdCollapseDirection.wdCollapseEnd);
@@ -1834,11 +1834,13 @@ public partial class WordDocumentFormatter
                     catch
                     { }
 
-                    // Row-one cells are rewritten, joined with Strings.a(), only when lines
-                    // remain. Otherwise the cell keeps its original text, including any number or
-                    // date line.
+                    // Row-one cells are rewritten, joined with Strings.a(), when lines remain.
+                    // Otherwise a cell whose number or date line has moved to row two is emptied,
+                    // and any other cell keeps its original text.
                     if (leftLines.Count > 0) { leftCell.Range.Text = string.Join(Strings.a(), leftLines); }
+                    else if (!string.IsNullOrEmpty(numberLine)) { leftCell.Range.Text = Strings.A(); }
                     if (rightLines.Count > 0) { rightCell.Range.Text = string.Join(Strings.a(), rightLines); }
+                    else if (!string.IsNullOrEmpty(dateLine)) { rightCell.Range.Text = Strings.A(); }
 
                     Cell secondLeft = header.Cell(2, 1);
                     Cell secondRight = header.Cell(2, 2);

@@ -190,6 +190,21 @@ namespace DALNELOR.Tests
         }
 
         [Fact]
+        public void OneRowHeaderMovesItsNumberAndDateLinesToRowTwoWithoutRepeatingThem()
+        {
+            UserSettings.CurrentMode(CheckMode.NĐ13);
+            var doc = Docs.New("Nội dung.");
+            var header = doc.Tables.Add(doc.Range(0, 0), 1, 2);
+            header.Cell(1, 1).Range.Text = S.P() + " 12/QĐ";
+            header.Cell(1, 2).Range.Text = S.Di() + " 5 " + S.DJ() + " 3";
+            Assert.True(WordDocumentFormatter.FormatHeaderTable(doc));
+            Func<int, int, string> cell = (r, c) => header.Cell(r, c).Range.Text.TrimEnd('\r', '\a');
+            Assert.Equal(new[] { "", "" }, new[] { cell(1, 1), cell(1, 2) });
+            Assert.Contains("12/QĐ", cell(2, 1));
+            Assert.Contains(S.DJ() + " 3", cell(2, 2));
+        }
+
+        [Fact]
         public void PlaceAndDateInTheHeaderAreReportedOnlyWhenWrittenWrongly()
         {
             UserSettings.CurrentMode(CheckMode.NĐ30);

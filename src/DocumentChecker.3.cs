@@ -213,7 +213,7 @@ namespace DocumentFormatting
                 // Compact mode or a cover section switches to fixed margins of 20, 20, 30 and 15
                 // mm in place of the stored settings.
                 bool isSpecialTemplate = UserSettings.IsCompactMode() || HasCoverSection(doc);
-                float tM = isSpecialTemplate ? 20f : UserSettings.LeftMarginTenths(); float bM = isSpecialTemplate ? 20f : UserSettings.RightMarginTenths(); float lM = isSpecialTemplate ? 30f : UserSettings.TopMarginTenths(); float rM = isSpecialTemplate ? 15f : UserSettings.BottomMarginTenths();
+                float tM = isSpecialTemplate ? 20f : UserSettings.TopMarginTenths(); float bM = isSpecialTemplate ? 20f : UserSettings.BottomMarginTenths(); float lM = isSpecialTemplate ? 30f : UserSettings.LeftMarginTenths(); float rM = isSpecialTemplate ? 15f : UserSettings.RightMarginTenths();
                 int s = 0;
                 foreach (Microsoft.Office.Interop.Word.Section sec in doc.Sections)
                 {

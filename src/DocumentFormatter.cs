@@ -47,10 +47,10 @@ namespace DocumentFormatting
                 bool compact = UserSettings.IsCompactMode();
                 // The compact values are millimetres, converted to points: 20 × 2.83465 ≈ 56.69
                 // pt.
-                float t = (compact ? 20f : UserSettings.LeftMarginTenths()) * PointsPerMillimeter;
-                float b = (compact ? 20f : UserSettings.RightMarginTenths()) * PointsPerMillimeter;
-                float m = (compact ? 30f : UserSettings.TopMarginTenths()) * PointsPerMillimeter;
-                float p = (compact ? 15f : UserSettings.BottomMarginTenths()) * PointsPerMillimeter;
+                float t = (compact ? 20f : UserSettings.TopMarginTenths()) * PointsPerMillimeter;
+                float b = (compact ? 20f : UserSettings.BottomMarginTenths()) * PointsPerMillimeter;
+                float m = (compact ? 30f : UserSettings.LeftMarginTenths()) * PointsPerMillimeter;
+                float p = (compact ? 15f : UserSettings.RightMarginTenths()) * PointsPerMillimeter;
 
                 foreach (Microsoft.Office.Interop.Word.Section section in doc.Sections)
                 {
@@ -66,7 +66,7 @@ namespace DocumentFormatting
                 ApplyDocumentDefaults(doc);
                 // The message names the configured margins only when compact mode is off.
                 string name = !compact
-                    ? string.Format(Strings.MarginsFormat(), UserSettings.LeftMargin(), UserSettings.RightMargin(), UserSettings.TopMargin(), UserSettings.BottomMargin())
+                    ? string.Format(Strings.MarginsFormat(), UserSettings.TopMargin(), UserSettings.BottomMargin(), UserSettings.LeftMargin(), UserSettings.RightMargin())
                     : Strings.AutoMarginsLabel();
                 string msg = Strings.MarginsAppliedPrefix() + name + Strings.MarginsAppliedSuffix();
                 if (app != null) app.StatusBar = msg;

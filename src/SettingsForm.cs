@@ -17,8 +17,8 @@ namespace DocumentFormatting
 
         // Tab 1: Lề trang
         private RadioButton standardModeRadio, compactModeRadio;
-        private NumericUpDown leftMarginInput, rightMarginInput, topMarginInput, bottomMarginInput;
-        private Label bottomMarginHintLabel;
+        private NumericUpDown topMarginInput, bottomMarginInput, leftMarginInput, rightMarginInput;
+        private Label rightMarginHintLabel;
         private GroupBox marginGroup;
         private Button standardMarginsButton, compactMarginsButton;
         private CheckBox showRulerCheck;
@@ -602,7 +602,7 @@ namespace DocumentFormatting
             label.Font = new Font(Strings.SF(), 9.5f);
             label.ForeColor = Color.Black;
             // Initial margins 2, 2, 3 and 2 match the standard preset. LoadSettings replaces them.
-            leftMarginInput = CreateMarginInput(2f, 2.5f, 2.0m, new Point(155, 23));
+            topMarginInput = CreateMarginInput(2f, 2.5f, 2.0m, new Point(155, 23));
 
             Label label11 = new Label { Text = Strings.sH(), Location = new Point(265, 26), Size = new Size(470, 22), ForeColor = Color.DimGray };
 
@@ -611,7 +611,7 @@ namespace DocumentFormatting
             label2.Size = new Size(130, 22);
             label2.Font = new Font(Strings.SF(), 9.5f);
             label2.ForeColor = Color.Black;
-            rightMarginInput = CreateMarginInput(2f, 2.5f, 2.0m, new Point(155, 53));
+            bottomMarginInput = CreateMarginInput(2f, 2.5f, 2.0m, new Point(155, 53));
 
             Label label12 = new Label { Text = Strings.sH(), Location = new Point(265, 56), Size = new Size(470, 22), ForeColor = Color.DimGray };
 
@@ -620,7 +620,7 @@ namespace DocumentFormatting
             label3.Size = new Size(130, 22);
             label3.Font = new Font(Strings.SF(), 9.5f);
             label3.ForeColor = Color.Black;
-            topMarginInput = CreateMarginInput(3f, 3.5f, 3.0m, new Point(155, 83));
+            leftMarginInput = CreateMarginInput(3f, 3.5f, 3.0m, new Point(155, 83));
 
             Label label13 = new Label { Text = Strings.si(), Location = new Point(265, 86), Size = new Size(470, 22), ForeColor = Color.DimGray };
 
@@ -629,9 +629,9 @@ namespace DocumentFormatting
             label4.Size = new Size(130, 22);
             label4.Font = new Font(Strings.SF(), 9.5f);
             label4.ForeColor = Color.Black;
-            bottomMarginInput = CreateMarginInput(1.5f, 2f, 2.0m, new Point(155, 113));
+            rightMarginInput = CreateMarginInput(1.5f, 2f, 2.0m, new Point(155, 113));
 
-            bottomMarginHintLabel = new Label { Text = Strings.sj(), Location = new Point(265, 116), Size = new Size(470, 22), ForeColor = Color.DimGray };
+            rightMarginHintLabel = new Label { Text = Strings.sj(), Location = new Point(265, 116), Size = new Size(470, 22), ForeColor = Color.DimGray };
 
             standardMarginsButton = new Button
             {
@@ -662,17 +662,17 @@ namespace DocumentFormatting
             compactMarginsButton.Click += new EventHandler(OnCompactMarginsClick);
 
             marginGroup.Controls.Add(label);
-            marginGroup.Controls.Add(leftMarginInput);
+            marginGroup.Controls.Add(topMarginInput);
             marginGroup.Controls.Add(label11);
             marginGroup.Controls.Add(label2);
-            marginGroup.Controls.Add(rightMarginInput);
+            marginGroup.Controls.Add(bottomMarginInput);
             marginGroup.Controls.Add(label12);
             marginGroup.Controls.Add(label3);
-            marginGroup.Controls.Add(topMarginInput);
+            marginGroup.Controls.Add(leftMarginInput);
             marginGroup.Controls.Add(label13);
             marginGroup.Controls.Add(label4);
-            marginGroup.Controls.Add(bottomMarginInput);
-            marginGroup.Controls.Add(bottomMarginHintLabel);
+            marginGroup.Controls.Add(rightMarginInput);
+            marginGroup.Controls.Add(rightMarginHintLabel);
             marginGroup.Controls.Add(standardMarginsButton);
             marginGroup.Controls.Add(compactMarginsButton);
             parent.Controls.Add(marginGroup);
@@ -785,12 +785,12 @@ namespace DocumentFormatting
         /// Setting each Value raises OnMarginValueChanged, so any note shown before the call is
         /// cleared.
         /// </summary>
-        private void SetMargins(float left, float right, float top, float bottom)
+        private void SetMargins(float top, float bottom, float left, float right)
         {
-            leftMarginInput.Value = (decimal)left;
-            rightMarginInput.Value = (decimal)right;
             topMarginInput.Value = (decimal)top;
             bottomMarginInput.Value = (decimal)bottom;
+            leftMarginInput.Value = (decimal)left;
+            rightMarginInput.Value = (decimal)right;
         }
 
         /// <summary>
@@ -811,7 +811,7 @@ namespace DocumentFormatting
                 // wipe it.
                 SetMargins(2f, 2f, 3f, 1.5f);
                 SetMarginInputsEnabled(false);
-                bottomMarginHintLabel.Text = Strings.sP();
+                rightMarginHintLabel.Text = Strings.sP();
                 marginNoteLabel.Text = Strings.sp();
                 return;
             }
@@ -820,15 +820,15 @@ namespace DocumentFormatting
                 marginGroup.Text = Strings.sQ();
             }
             SetMarginInputsEnabled(true);
-            bottomMarginHintLabel.Text = Strings.sj();
+            rightMarginHintLabel.Text = Strings.sj();
             marginNoteLabel.Text = Strings.A();
             // Switching back to standard restores the margins stored in UserSettings, not the
             // values typed before compact mode was chosen. Any NumericUpDown.Value outside 0.0 to
             // 10.0 throws ArgumentOutOfRangeException.
-            leftMarginInput.Value = (decimal)UserSettings.LeftMargin();
-            rightMarginInput.Value = (decimal)UserSettings.RightMargin();
             topMarginInput.Value = (decimal)UserSettings.TopMargin();
             bottomMarginInput.Value = (decimal)UserSettings.BottomMargin();
+            leftMarginInput.Value = (decimal)UserSettings.LeftMargin();
+            rightMarginInput.Value = (decimal)UserSettings.RightMargin();
         }
 
         /// <summary>
@@ -836,10 +836,10 @@ namespace DocumentFormatting
         /// </summary>
         private void SetMarginInputsEnabled(bool enabled)
         {
-            leftMarginInput.Enabled = enabled;
-            rightMarginInput.Enabled = enabled;
             topMarginInput.Enabled = enabled;
             bottomMarginInput.Enabled = enabled;
+            leftMarginInput.Enabled = enabled;
+            rightMarginInput.Enabled = enabled;
             if (standardMarginsButton != null)
             {
                 standardMarginsButton.Enabled = enabled;
@@ -1463,17 +1463,17 @@ namespace DocumentFormatting
                 marginGroup.Text = Strings.so();
                 SetMargins(2f, 2f, 3f, 1.5f);
                 SetMarginInputsEnabled(false);
-                bottomMarginHintLabel.Text = Strings.sP();
+                rightMarginHintLabel.Text = Strings.sP();
             }
             else
             {
                 marginGroup.Text = Strings.sQ();
                 SetMarginInputsEnabled(true);
-                bottomMarginHintLabel.Text = Strings.sj();
-                leftMarginInput.Value = (decimal)UserSettings.LeftMargin();
-                rightMarginInput.Value = (decimal)UserSettings.RightMargin();
+                rightMarginHintLabel.Text = Strings.sj();
                 topMarginInput.Value = (decimal)UserSettings.TopMargin();
                 bottomMarginInput.Value = (decimal)UserSettings.BottomMargin();
+                leftMarginInput.Value = (decimal)UserSettings.LeftMargin();
+                rightMarginInput.Value = (decimal)UserSettings.RightMargin();
             }
             showRulerCheck.Checked = UserSettings.ShowRuler();
             // zoomInput accepts 0 to 100. It is editable only while the ruler is shown, but its
@@ -1584,10 +1584,10 @@ namespace DocumentFormatting
                 // Mode and margins are set first and then saved and applied before the other
                 // groups.
                 UserSettings.CurrentMode(compactModeRadio.Checked ? CheckMode.Compact : CheckMode.Standard);
-                UserSettings.LeftMargin((float)leftMarginInput.Value);
-                UserSettings.RightMargin((float)rightMarginInput.Value);
                 UserSettings.TopMargin((float)topMarginInput.Value);
                 UserSettings.BottomMargin((float)bottomMarginInput.Value);
+                UserSettings.LeftMargin((float)leftMarginInput.Value);
+                UserSettings.RightMargin((float)rightMarginInput.Value);
                 UserSettings.ShowRuler(showRulerCheck.Checked);
                 UserSettings.ZoomPercent((int)zoomInput.Value);
                 UserSettings.SaveCurrentMode();
@@ -1622,7 +1622,7 @@ namespace DocumentFormatting
                 // The summary below reads the margins back from UserSettings after ResetLoaded,
                 // not from the inputs.
                 UserSettings.ResetLoaded();
-                string text = string.Format(Strings.tJ(), UserSettings.LeftMargin(), UserSettings.RightMargin(), UserSettings.TopMargin(), UserSettings.BottomMargin(), UserSettings.GetDefaultText());
+                string text = string.Format(Strings.tJ(), UserSettings.TopMargin(), UserSettings.BottomMargin(), UserSettings.LeftMargin(), UserSettings.RightMargin(), UserSettings.GetDefaultText());
                 MessageBox.Show(text, Strings.tj(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 // DialogResult is set before Close so that the caller sees OK. Closing through the
                 // close button leaves it unset.
@@ -1756,8 +1756,8 @@ namespace DocumentFormatting
         }
 
         /// <summary>
-        /// Standard preset: 2 left, 2 right, 3 top, 2 bottom. Compact differs only in the 1.5
-        /// bottom margin.
+        /// Standard preset: 2 top, 2 bottom, 3 left, 2 right. Compact differs only in the 1.5
+        /// right margin.
         /// </summary>
         private void OnStandardMarginsClick(object sender, EventArgs e)
         {

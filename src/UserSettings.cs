@@ -20,14 +20,14 @@ namespace DocumentFormatting
         public const float PointsPerMillimetre = 2.83465f;
 
         // Margin defaults (cm)
-        public const float DefaultLeftMargin = 2f;
-        public const float DefaultLeftMarginMax = 2.5f;
-        public const float DefaultRightMargin = 2f;
-        public const float DefaultRightMarginMax = 2.5f;
-        public const float DefaultTopMargin = 3f;
-        public const float DefaultTopMarginMax = 3.5f;
-        public const float DefaultBottomMargin = 1.5f;
-        public const float DefaultBottomMarginMax = 2f;
+        public const float DefaultTopMargin = 2f;
+        public const float DefaultTopMarginMax = 2.5f;
+        public const float DefaultBottomMargin = 2f;
+        public const float DefaultBottomMarginMax = 2.5f;
+        public const float DefaultLeftMargin = 3f;
+        public const float DefaultLeftMarginMax = 3.5f;
+        public const float DefaultRightMargin = 1.5f;
+        public const float DefaultRightMarginMax = 2f;
 
         public const float DefaultHeaderMargin = 2f;
         public const float DefaultFooterMargin = 2f;
@@ -44,10 +44,10 @@ namespace DocumentFormatting
         /// </summary>
         private static bool isLoaded = false;
 
-        private static float leftMargin = 2f;
-        private static float rightMargin = 2f;
-        private static float topMargin = 3f;
+        private static float topMargin = 2f;
         private static float bottomMargin = 2f;
+        private static float leftMargin = 3f;
+        private static float rightMargin = 2f;
         private static bool printBorders = true;
         private static CheckMode currentMode = CheckMode.A;
         private static bool showRuler = true;
@@ -608,36 +608,36 @@ namespace DocumentFormatting
             return CurrentMode() != CheckMode.a ? DocumentStrings.LocalizedStrings.aqg() : DocumentStrings.LocalizedStrings.aqH();
         }
 
-        public static float LeftMargin()
+        public static float TopMargin()
         {
             EnsureLoaded();
             // In compact mode the getters return fixed margins of 2, 2, 3 and 1.5 cm and turn
             // borders off. The setters still write the stored fields, so those values come
             // back when the mode changes.
-            return IsCompactMode() ? 2f : leftMargin;
-        }
-        public static void LeftMargin(float value) { leftMargin = value; }
-
-        public static float RightMargin()
-        {
-            EnsureLoaded();
-            return IsCompactMode() ? 2f : rightMargin;
-        }
-        public static void RightMargin(float value) { rightMargin = value; }
-
-        public static float TopMargin()
-        {
-            EnsureLoaded();
-            return IsCompactMode() ? 3f : topMargin;
+            return IsCompactMode() ? 2f : topMargin;
         }
         public static void TopMargin(float value) { topMargin = value; }
 
         public static float BottomMargin()
         {
             EnsureLoaded();
-            return IsCompactMode() ? 1.5f : bottomMargin;
+            return IsCompactMode() ? 2f : bottomMargin;
         }
         public static void BottomMargin(float value) { bottomMargin = value; }
+
+        public static float LeftMargin()
+        {
+            EnsureLoaded();
+            return IsCompactMode() ? 3f : leftMargin;
+        }
+        public static void LeftMargin(float value) { leftMargin = value; }
+
+        public static float RightMargin()
+        {
+            EnsureLoaded();
+            return IsCompactMode() ? 1.5f : rightMargin;
+        }
+        public static void RightMargin(float value) { rightMargin = value; }
 
         public static bool PrintBorders
         {
@@ -652,29 +652,29 @@ namespace DocumentFormatting
         // Margins in millimetres
         // Multiplying by 10 converts the centimetre margin into millimetres; in compact mode
         // this uses the fixed margin.
-        public static float LeftMarginTenths() { return LeftMargin() * 10f; }
-        public static float RightMarginTenths() { return RightMargin() * 10f; }
         public static float TopMarginTenths() { return TopMargin() * 10f; }
         public static float BottomMarginTenths() { return BottomMargin() * 10f; }
+        public static float LeftMarginTenths() { return LeftMargin() * 10f; }
+        public static float RightMarginTenths() { return RightMargin() * 10f; }
 
         // Margins in points
-        public static float LeftMarginPoints
+        public static float TopMarginPoints
         {
             // Centimetres become millimetres and then points. A 2 cm margin is 20 mm, and 20 ×
             // 2.83465 gives about 56.69 pt.
-            get { return LeftMarginTenths() * PointsPerMillimetre; }
-        }
-        public static float RightMarginPoints
-        {
-            get { return RightMarginTenths() * PointsPerMillimetre; }
-        }
-        public static float TopMarginPoints
-        {
             get { return TopMarginTenths() * PointsPerMillimetre; }
         }
         public static float BottomMarginPoints
         {
             get { return BottomMarginTenths() * PointsPerMillimetre; }
+        }
+        public static float LeftMarginPoints
+        {
+            get { return LeftMarginTenths() * PointsPerMillimetre; }
+        }
+        public static float RightMarginPoints
+        {
+            get { return RightMarginTenths() * PointsPerMillimetre; }
         }
 
         /// <summary>
@@ -706,22 +706,22 @@ namespace DocumentFormatting
                     if (key != null)
                     {
                         // Margin values are stored in cm
-                        string leftRaw = key.GetValue(DocumentStrings.LocalizedStrings.aqI()) as string;
-                        string rightRaw = key.GetValue(DocumentStrings.LocalizedStrings.aqi()) as string;
-                        string topRaw = key.GetValue(DocumentStrings.LocalizedStrings.aqJ()) as string;
-                        string bottomRaw = key.GetValue(DocumentStrings.LocalizedStrings.aqj()) as string;
+                        string topRaw = key.GetValue(DocumentStrings.LocalizedStrings.aqI()) as string;
+                        string bottomRaw = key.GetValue(DocumentStrings.LocalizedStrings.aqi()) as string;
+                        string leftRaw = key.GetValue(DocumentStrings.LocalizedStrings.aqJ()) as string;
+                        string rightRaw = key.GetValue(DocumentStrings.LocalizedStrings.aqj()) as string;
                         object enf = key.GetValue(DocumentStrings.LocalizedStrings.aqK());
 
                         // A delegate alias for ParseCentimetres. Arguments are the raw text,
                         // minimum, maximum and fallback, all in centimetres.
                         Func<string, float, float, float, float> clampCm = ParseCentimetres;
-                        leftMargin = clampCm(leftRaw, DefaultLeftMargin, DefaultLeftMarginMax, DefaultLeftMargin);
-                        rightMargin = clampCm(rightRaw, DefaultRightMargin, DefaultRightMarginMax, DefaultRightMargin);
                         topMargin = clampCm(topRaw, DefaultTopMargin, DefaultTopMarginMax, DefaultTopMargin);
-                        // An unreadable or out-of-range bottom margin falls back to 2 cm, not to
-                        // DefaultBottomMargin (1.5 cm), to match the field initialiser and
+                        bottomMargin = clampCm(bottomRaw, DefaultBottomMargin, DefaultBottomMarginMax, DefaultBottomMargin);
+                        leftMargin = clampCm(leftRaw, DefaultLeftMargin, DefaultLeftMarginMax, DefaultLeftMargin);
+                        // An unreadable or out-of-range right margin falls back to 2 cm, not to
+                        // DefaultRightMargin (1.5 cm), to match the field initialiser and
                         // ApplyDefaultMargins.
-                        bottomMargin = clampCm(bottomRaw, DefaultBottomMargin, DefaultBottomMarginMax, 2f);
+                        rightMargin = clampCm(rightRaw, DefaultRightMargin, DefaultRightMarginMax, 2f);
 
                         if (enf != null)
                         {
@@ -1194,12 +1194,12 @@ namespace DocumentFormatting
 
         /// <summary>Validates the margins, writes them to the registry and updates the cached values.</summary>
         public static bool TryApplyMargins(
-            float left, float right, float top, float bottom,
+            float top, float bottom, float left, float right,
             bool bordersEnabled, out string errorDetail)
         {
             // Validation runs before any write, so a rejected set leaves both the registry and the
             // cache unchanged.
-            if (!ValidateMargins(left, right, top, bottom, out errorDetail))
+            if (!ValidateMargins(top, bottom, left, right, out errorDetail))
             {
                 return false;
             }
@@ -1211,10 +1211,10 @@ namespace DocumentFormatting
                     if (key != null)
                     {
                         string fmt = DocumentStrings.LocalizedStrings.aRm();
-                        key.SetValue(DocumentStrings.LocalizedStrings.aqI(), left.ToString(fmt, System.Globalization.CultureInfo.InvariantCulture));
-                        key.SetValue(DocumentStrings.LocalizedStrings.aqi(), right.ToString(fmt, System.Globalization.CultureInfo.InvariantCulture));
-                        key.SetValue(DocumentStrings.LocalizedStrings.aqJ(), top.ToString(fmt, System.Globalization.CultureInfo.InvariantCulture));
-                        key.SetValue(DocumentStrings.LocalizedStrings.aqj(), bottom.ToString(fmt, System.Globalization.CultureInfo.InvariantCulture));
+                        key.SetValue(DocumentStrings.LocalizedStrings.aqI(), top.ToString(fmt, System.Globalization.CultureInfo.InvariantCulture));
+                        key.SetValue(DocumentStrings.LocalizedStrings.aqi(), bottom.ToString(fmt, System.Globalization.CultureInfo.InvariantCulture));
+                        key.SetValue(DocumentStrings.LocalizedStrings.aqJ(), left.ToString(fmt, System.Globalization.CultureInfo.InvariantCulture));
+                        key.SetValue(DocumentStrings.LocalizedStrings.aqj(), right.ToString(fmt, System.Globalization.CultureInfo.InvariantCulture));
 
                         // The int overload of SetValue stores a DWord, and the loader reads it
                         // back with Convert.ToInt32.
@@ -1230,10 +1230,10 @@ namespace DocumentFormatting
                 // The cached fields change only after the registry write returns without throwing.
                 // If CreateSubKey returns null, nothing is written, but the cache is still updated
                 // and true is returned.
-                leftMargin = left;
-                rightMargin = right;
                 topMargin = top;
                 bottomMargin = bottom;
+                leftMargin = left;
+                rightMargin = right;
                 printBorders = bordersEnabled;
                 // Marks the cache as loaded so a later EnsureLoaded does not read the registry
                 // over the values just applied.
@@ -1254,7 +1254,7 @@ namespace DocumentFormatting
         {
             // The cached values go through ValidateMargins again. If any is out of range nothing
             // is written, and the discarded error leaves the caller unaware.
-            TryApplyMargins(leftMargin, rightMargin, topMargin, bottomMargin, printBorders, out _);
+            TryApplyMargins(topMargin, bottomMargin, leftMargin, rightMargin, printBorders, out _);
         }
 
         /// <summary>Restores the default margins.</summary>
@@ -1268,7 +1268,7 @@ namespace DocumentFormatting
         /// <summary>
         /// Returns def for null, empty, unparsable or out-of-range input. Both bounds are
         /// inclusive, and a comma is taken as the decimal point, so "2,5" reads as 2.5 and "2,6"
-        /// for the left margin returns the 2 cm default.
+        /// for the top margin returns the 2 cm default.
         /// </summary>
         private static float ParseCentimetres(string str, float mn, float mx, float def)
         {
@@ -1283,34 +1283,34 @@ namespace DocumentFormatting
         }
 
         /// <summary>Checks that each margin lies within its allowed range.</summary>
-        public static bool ValidateMargins(float left, float right, float top, float bottom,
+        public static bool ValidateMargins(float top, float bottom, float left, float right,
             out string errorMsg)
         {
-            // Checks run in the order left, right, top, bottom, and only the first failure is
+            // Checks run in the order top, bottom, left, right, and only the first failure is
             // reported. Format arguments are {0} the value, {1} the minimum, {2} the maximum. Both
-            // bounds are inclusive: a left margin of 2.5 passes and 2.51 fails.
-            if (left < DefaultLeftMargin || left > DefaultLeftMarginMax)
-            {
-                errorMsg = string.Format(DocumentStrings.LocalizedStrings.aRO(),
-                    left, DefaultLeftMargin, DefaultLeftMarginMax);
-                return false;
-            }
-            if (right < DefaultRightMargin || right > DefaultRightMarginMax)
-            {
-                errorMsg = string.Format(DocumentStrings.LocalizedStrings.aRo(),
-                    right, DefaultRightMargin, DefaultRightMarginMax);
-                return false;
-            }
+            // bounds are inclusive: a top margin of 2.5 passes and 2.51 fails.
             if (top < DefaultTopMargin || top > DefaultTopMarginMax)
             {
-                errorMsg = string.Format(DocumentStrings.LocalizedStrings.aRP(),
+                errorMsg = string.Format(DocumentStrings.LocalizedStrings.aRO(),
                     top, DefaultTopMargin, DefaultTopMarginMax);
                 return false;
             }
             if (bottom < DefaultBottomMargin || bottom > DefaultBottomMarginMax)
             {
-                errorMsg = string.Format(DocumentStrings.LocalizedStrings.aRp(),
+                errorMsg = string.Format(DocumentStrings.LocalizedStrings.aRo(),
                     bottom, DefaultBottomMargin, DefaultBottomMarginMax);
+                return false;
+            }
+            if (left < DefaultLeftMargin || left > DefaultLeftMarginMax)
+            {
+                errorMsg = string.Format(DocumentStrings.LocalizedStrings.aRP(),
+                    left, DefaultLeftMargin, DefaultLeftMarginMax);
+                return false;
+            }
+            if (right < DefaultRightMargin || right > DefaultRightMarginMax)
+            {
+                errorMsg = string.Format(DocumentStrings.LocalizedStrings.aRp(),
+                    right, DefaultRightMargin, DefaultRightMarginMax);
                 return false;
             }
             errorMsg = null;

@@ -155,10 +155,10 @@ public partial class WordDocumentFormatter
             {
                 PageSetup setup = section.PageSetup;
                 setup.PaperSize = WdPaperSize.wdPaperA4;
-                setup.TopMargin = (compact ? 20f : UserSettings.LeftMarginTenths()) * UserSettings.PointsPerMillimetre;
-                setup.BottomMargin = (compact ? 20f : UserSettings.RightMarginTenths()) * UserSettings.PointsPerMillimetre;
-                setup.LeftMargin = (compact ? 30f : UserSettings.TopMarginTenths()) * UserSettings.PointsPerMillimetre;
-                setup.RightMargin = (compact ? 15f : UserSettings.BottomMarginTenths()) * UserSettings.PointsPerMillimetre;
+                setup.TopMargin = (compact ? 20f : UserSettings.TopMarginTenths()) * UserSettings.PointsPerMillimetre;
+                setup.BottomMargin = (compact ? 20f : UserSettings.BottomMarginTenths()) * UserSettings.PointsPerMillimetre;
+                setup.LeftMargin = (compact ? 30f : UserSettings.LeftMarginTenths()) * UserSettings.PointsPerMillimetre;
+                setup.RightMargin = (compact ? 15f : UserSettings.RightMarginTenths()) * UserSettings.PointsPerMillimetre;
             }
         }
 }

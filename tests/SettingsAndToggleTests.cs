@@ -92,21 +92,21 @@ namespace DALNELOR.Tests
             UserSettings.CurrentMode(CheckMode.NĐ13);
             Assert.True(UserSettings.TryApplyMargins(2.5f, 2f, 3.5f, 1.5f, false, out string error));
             Assert.Null(error);
-            Assert.Equal(25f, UserSettings.LeftMarginTenths());
-            Assert.Equal(35f, UserSettings.TopMarginTenths());
-            Assert.Equal(25f * UserSettings.PointsPerMillimetre, UserSettings.LeftMarginPoints, 3);
+            Assert.Equal(25f, UserSettings.TopMarginTenths());
+            Assert.Equal(35f, UserSettings.LeftMarginTenths());
+            Assert.Equal(25f * UserSettings.PointsPerMillimetre, UserSettings.TopMarginPoints, 3);
             Assert.False(UserSettings.TryApplyMargins(2.6f, 2f, 3f, 2f, true, out error));
             Assert.Equal(S.aRO(), error);
             Assert.False(UserSettings.TryApplyMargins(2f, 2f, 3f, 1.4f, true, out error));
             Assert.Equal(S.aRp(), error);
-            Assert.Equal(2.5f, UserSettings.LeftMargin());
+            Assert.Equal(2.5f, UserSettings.TopMargin());
             Assert.False(UserSettings.PrintBorders);
 
             UserSettings.CurrentMode(CheckMode.NĐ30);
-            Assert.Equal(new[] { 2f, 2f, 3f, 1.5f }, new[] { UserSettings.LeftMargin(), UserSettings.RightMargin(), UserSettings.TopMargin(), UserSettings.BottomMargin() });
-            Assert.Equal(15f, UserSettings.BottomMarginTenths());
+            Assert.Equal(new[] { 2f, 2f, 3f, 1.5f }, new[] { UserSettings.TopMargin(), UserSettings.BottomMargin(), UserSettings.LeftMargin(), UserSettings.RightMargin() });
+            Assert.Equal(15f, UserSettings.RightMarginTenths());
             UserSettings.CurrentMode(CheckMode.NĐ13);
-            Assert.Equal(2.5f, UserSettings.LeftMargin());
+            Assert.Equal(2.5f, UserSettings.TopMargin());
 
             UserSettings.FontSizeTitle(20f); UserSettings.FontSizeCaption(30f); UserSettings.FontSizeFootnote(8f);
             UserSettings.ResetFontSizes();

@@ -109,7 +109,7 @@ namespace DocumentFormatting
         /// the signer line. If the text cannot be read, docText stays null, the next IndexOf throws
         /// into the outer catch, and no rows are added.
         /// </summary>
-        private static void CheckDocument(Document doc, List<RecordInfo> violations, string docText = null)
+        private static void CheckAppendix(Document doc, List<RecordInfo> violations, string docText = null)
         {
             try
             {

@@ -11,7 +11,7 @@ namespace DocumentFormatting
         /// checks run. Last, only for the bt() title, comes a clause and spacing scan. issues is
         /// only appended to, never cleared or reordered.
         /// </summary>
-        private static void CheckDocument2(Microsoft.Office.Interop.Word.Document document, System.Collections.Generic.List<RecordInfo> issues, string text)
+        private static void CheckFormTypeRules(Microsoft.Office.Interop.Word.Document document, System.Collections.Generic.List<RecordInfo> issues, string text)
         {
             // Any exception below ends the check without a record of the failure. Issues already
             // added before it stay in the list.

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Runtime.InteropServices;
 using System.Web.Script.Serialization;
-using g = Microsoft.Office.Interop.Word;
+using Word = Microsoft.Office.Interop.Word;
 using Office = Microsoft.Office.Core;
 using Texts = DocumentStrings.LocalizedStrings;
 
@@ -22,7 +22,7 @@ namespace DocumentFormatting
         /// <param name="document">Tài liệu Word</param>
         /// <param name="issues">Danh sách lỗi</param>
         /// <param name="analysis">Kết quả phân tích</param>
-        private static void CheckTableHeadings(g.Document document, List<RecordInfo> issues, string analysis)
+        private static void CheckTableHeadings(Word.Document document, List<RecordInfo> issues, string analysis)
         {
             // Every failure in this method is swallowed. Issues added before a failing Word call
             // stay in the list, so a partly checked header can still yield some results.
@@ -33,13 +33,13 @@ namespace DocumentFormatting
                 bool strictRules = UserSettings.IsCompactMode() || HasCoverSection(document);
                 
                 // Tìm bảng Quốc hiệu - tiêu ngữ (2 cột trở lên), duyệt từ bảng cuối cùng
-                g.Table headerTable = null;
+                Word.Table headerTable = null;
                 // Tables are walked from last to first and the loop stops at the first match, so
                 // the header table is the last qualifying table in the document. Tables accepted
                 // by IsTargetTable are skipped.
                 for (int index = document.Tables.Count; index >= 1; index--)
                 {
-                    g.Table table = document.Tables[index];
+                    Word.Table table = document.Tables[index];
                     if (!IsTargetTable(table))
                     {
                         try
@@ -75,23 +75,23 @@ namespace DocumentFormatting
                     object startTo = tableStart;
                     // A collapsed range is used so that the page reported is the page of that
                     // exact position.
-                    int startPage = (int)document.Range(ref startFrom, ref startTo).get_Information(g.WdInformation.wdActiveEndPageNumber);
+                    int startPage = (int)document.Range(ref startFrom, ref startTo).get_Information(Word.WdInformation.wdActiveEndPageNumber);
                     object endFrom = tableEnd;
                     object endTo = tableEnd;
-                    int endPage = (int)document.Range(ref endFrom, ref endTo).get_Information(g.WdInformation.wdActiveEndPageNumber);
+                    int endPage = (int)document.Range(ref endFrom, ref endTo).get_Information(Word.WdInformation.wdActiveEndPageNumber);
                     
                     // Lấy các đoạn văn của cột cuối cùng trong bảng
-                    List<g.Paragraph> cellParagraphs = new List<g.Paragraph>();
+                    List<Word.Paragraph> cellParagraphs = new List<Word.Paragraph>();
                     // Only the last column of each row is read, using the column count as the cell
                     // index. A row whose cell lookup throws is skipped without ending the scan.
                     for (int row = 1; row <= headerTable.Rows.Count; row++)
                     {
                         try
                         {
-                            g.Cell cell = headerTable.Cell(row, headerTable.Columns.Count);
+                            Word.Cell cell = headerTable.Cell(row, headerTable.Columns.Count);
                             if (cell != null)
                             {
-                                foreach (g.Paragraph cellParagraph in cell.Range.Paragraphs)
+                                foreach (Word.Paragraph cellParagraph in cell.Range.Paragraphs)
                                 {
                                     cellParagraphs.Add(cellParagraph);
                                 }
@@ -102,14 +102,14 @@ namespace DocumentFormatting
                     
                     // titleParagraphs and titleTexts are parallel lists: index i in one always
                     // matches index i in the other.
-                    List<g.Paragraph> titleParagraphs = new List<g.Paragraph>();
+                    List<Word.Paragraph> titleParagraphs = new List<Word.Paragraph>();
                     List<string> titleTexts = new List<string>();
-                    g.Paragraph firstTitle = null; // Dòng đầu tiên
+                    Word.Paragraph firstTitle = null; // Dòng đầu tiên
                     string firstTitleText = Texts.A();
                     // Word page numbers start at 1, so 0 here means the line was not found. The
                     // page-break test below depends on this.
                     int firstTitlePage = 0; // Page của dòng đầu tiên
-                    g.Paragraph secondLine = null; // Dòng thứ hai
+                    Word.Paragraph secondLine = null; // Dòng thứ hai
                     string secondLineText = Texts.A();
                     int secondLinePage = 0; // Page của dòng thứ hai
                     int blankCount = 0; // Số dòng trống giữa dòng thứ nhất và dòng thứ hai
@@ -117,7 +117,7 @@ namespace DocumentFormatting
                     
                     if (cellParagraphs.Count > 0)
                     {
-                        foreach (g.Paragraph paragraph in cellParagraphs)
+                        foreach (Word.Paragraph paragraph in cellParagraphs)
                         {
                             // This normalisation is repeated at the candidate scan and the
                             // document scan. All three must stay identical, or the same text would
@@ -130,7 +130,7 @@ namespace DocumentFormatting
                             
                             // When the whole table sits on one page, that page is reused and the
                             // per-paragraph page lookup is skipped.
-                            int linePage = (startPage == endPage) ? startPage : (int)paragraph.Range.get_Information(g.WdInformation.wdActiveEndPageNumber);
+                            int linePage = (startPage == endPage) ? startPage : (int)paragraph.Range.get_Information(Word.WdInformation.wdActiveEndPageNumber);
                             
                             // Every title line resets blankCount. The count therefore covers only
                             // the empty lines after the most recent title line.
@@ -185,7 +185,7 @@ namespace DocumentFormatting
                         // accepts lines that start with Gp and end with BW.
                         for (int i = cellParagraphs.Count - 1; i >= 0; i--)
                         {
-                            g.Paragraph candidate = cellParagraphs[i];
+                            Word.Paragraph candidate = cellParagraphs[i];
                             string candidateText = CleanText(candidate.Range.Text)
                                 .Replace(Texts.a(), Texts.A())
                                 .Replace(Texts.b(), Texts.A())
@@ -199,7 +199,7 @@ namespace DocumentFormatting
                             {
                                 secondLine = candidate;
                                 secondLineText = candidateText;
-                                secondLinePage = (startPage == endPage) ? startPage : (int)candidate.Range.get_Information(g.WdInformation.wdActiveEndPageNumber);
+                                secondLinePage = (startPage == endPage) ? startPage : (int)candidate.Range.get_Information(Word.WdInformation.wdActiveEndPageNumber);
                                 break;
                             }
                         }
@@ -232,7 +232,7 @@ namespace DocumentFormatting
                             Texts.Ig(), detail, Texts.A(), -1, -1));
                     }
                     
-                    g.Paragraph lastMatch = null;
+                    Word.Paragraph lastMatch = null;
                     if (!string.IsNullOrEmpty(analysis))
                     {
                         // The whole document is scanned only when the analysis text contains one
@@ -240,7 +240,7 @@ namespace DocumentFormatting
                         // paragraph in the document, which may lie after the table.
                         if (analysis.IndexOf(Texts.bl()) >= 0 || analysis.IndexOf(Texts.fZ()) >= 0)
                         {
-                            foreach (g.Paragraph docParagraph in document.Paragraphs)
+                            foreach (Word.Paragraph docParagraph in document.Paragraphs)
                             {
                                 string docText = CleanText(docParagraph.Range.Text)
                                     .Replace(Texts.a(), Texts.A())
@@ -268,7 +268,7 @@ namespace DocumentFormatting
                     // tested.
                     if (lastMatch != null && !hasPageBreakNote && headerTable.Range.Start - lastMatch.Range.End >= 0 && headerTable.Range.Start - lastMatch.Range.End < 300)
                     {
-                        int matchPage = (int)lastMatch.Range.get_Information(g.WdInformation.wdActiveEndPageNumber);
+                        int matchPage = (int)lastMatch.Range.get_Information(Word.WdInformation.wdActiveEndPageNumber);
                         if (startPage != matchPage)
                         {
                             string pageDetail;
@@ -300,7 +300,7 @@ namespace DocumentFormatting
                     // Kiểm tra từng dòng tiêu đề trong bảng
                     for (int i = 0; i < titleParagraphs.Count; i++)
                     {
-                        g.Paragraph titleParagraph = titleParagraphs[i];
+                        Word.Paragraph titleParagraph = titleParagraphs[i];
                         string titleText = titleTexts[i];
                         
                         if (!string.IsNullOrEmpty(titleText))
@@ -521,7 +521,7 @@ namespace DocumentFormatting
         /// </summary>
         /// <param name="document">Tài liệu Word</param>
         /// <param name="issues">Danh sách lỗi</param>
-        private static void CheckCitations(g.Document document, List<RecordInfo> issues)
+        private static void CheckCitations(Word.Document document, List<RecordInfo> issues)
         {
             // The bag wraps the caller's list itself, so issues found by the scanner land in the
             // same list as the issues added directly here.
@@ -632,7 +632,7 @@ namespace DocumentFormatting
         /// </summary>
         /// <param name="document">Tài liệu Word</param>
         /// <param name="issues">Danh sách lỗi</param>
-        private static void CheckFontConsistency(g.Document document, List<RecordInfo> issues)
+        private static void CheckFontConsistency(Word.Document document, List<RecordInfo> issues)
         {
             try
             {
@@ -654,7 +654,7 @@ namespace DocumentFormatting
                 // The caller-side limit applies only when tableStart > 0. A result of 0 or less
                 // means every paragraph is examined.
                 int tableStart = FindHeaderTableStart(document);
-                foreach (g.Paragraph paragraph in document.Paragraphs)
+                foreach (Word.Paragraph paragraph in document.Paragraphs)
                 {
                     try
                     {
@@ -662,7 +662,7 @@ namespace DocumentFormatting
                         // A paragraph with mixed fonts also has an empty name and is skipped.
                         if (!string.IsNullOrEmpty(fontName) && fontName.IndexOf(Texts.iX(), StringComparison.OrdinalIgnoreCase) < 0)
                         {
-                            g.Range range = paragraph.Range;
+                            Word.Range range = paragraph.Range;
                             
                             // Chỉ xét các đoạn văn nằm trước bảng Quốc hiệu
                             if (tableStart > 0 && range.Start >= tableStart - 10)

@@ -131,14 +131,14 @@ namespace DocumentFormatting
             if (progress != null) progress(45, DocumentStrings.LocalizedStrings.H());
             CollectFormattingIssues(document, items, skipCheck, documentText);
             if (progress != null) progress(60, DocumentStrings.LocalizedStrings.h());
-            CheckDocument(document, items, documentText);
+            CheckAppendix(document, items, documentText);
             CheckTableHeadings(document, items, documentText);
             CheckCitations(document, items);
             if (progress != null) progress(75, DocumentStrings.LocalizedStrings.I());
             CheckLineSpacing(document, items);
             ScanDocument(document, items, documentText);
             if (progress != null) progress(85, DocumentStrings.LocalizedStrings.i());
-            CheckDocument2(document, items, documentText);
+            CheckFormTypeRules(document, items, documentText);
             if (progress != null) progress(90, DocumentStrings.LocalizedStrings.J());
             CheckFontConsistency(document, items);
 

@@ -5,7 +5,7 @@
 // (unique, given once in this file's order and kept; a new accessor takes the next free number).
 // Why such keys, each from what the code states about the table:
 // - they have no letters, so no letter case: the term check's case-insensitive tables
-//   (ThisAddIn.Dictionaries.cs) hold keys that differ in more than letter case, and labels that
+//   (ComponentManager.Dictionaries.cs) hold keys that differ in more than letter case, and labels that
 //   the code upper- or lower-cases (PickerForm.GetKind, the fix predicates) still equal their key;
 // - "⟦" never occurs in ordinary text, so a key that is searched for, replaced or removed
 //   (DocumentChecker.CleanText, the markers and patterns) never touches the user's own text.

@@ -40,19 +40,19 @@ namespace DocumentFormatting
                         continue;
 
                     // === ƯU TIÊN: dùng vị trí ký tự chính xác nếu có ===
-                    if (err.Priority() >= 0 && err.Limit() > err.Priority() && err.Limit() <= (doc.Content.End))
+                    if (err.Start() >= 0 && err.End() > err.Start() && err.End() <= (doc.Content.End))
                     {
                         try
                         {
-                            // Used only when 0 <= Priority < Limit <= document end. Success skips
+                            // Used only when 0 <= Start < End <= document end. Success skips
                             // every branch below, including the highlighted set, so a later error
                             // with the same text and no position is still searched by text. If
                             // Range throws, the error falls through to text search.
-                            int s0 = err.Priority();
-                            int e0 = err.Limit();
+                            int s0 = err.Start();
+                            int e0 = err.End();
                             // The end moves back one character unless the span is a single
-                            // character. Priority 10 and Limit 15 give 10 to 14; Priority 10 and
-                            // Limit 11 stay 10 to 11, so the range never becomes empty.
+                            // character. Start 10 and End 15 give 10 to 14; Start 10 and
+                            // End 11 stay 10 to 11, so the range never becomes empty.
                             if (e0 > s0 + 1)
                                 e0 = e0 - 1;   // loại trừ ký tự cuối
                             var precise = doc.Range(s0, e0);

@@ -642,9 +642,9 @@ namespace DocumentFormatting
             {
                 Word.Range target = null;
 
-                if (issue.Priority() >= 0 && issue.Limit() > issue.Priority() && issue.Limit() <= _doc.Content.End)
+                if (issue.Start() >= 0 && issue.End() > issue.Start() && issue.End() <= _doc.Content.End)
                 {
-                    target = _doc.Range(issue.Priority(), issue.Limit());
+                    target = _doc.Range(issue.Start(), issue.End());
                 }
                 else if (issue.Name() == Strings.CP())
                 {

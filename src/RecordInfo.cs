@@ -15,8 +15,8 @@ namespace DocumentFormatting
       private  string description;
       private  string comment;
       private  string note;
-      private  int priority;
-      private  int limit;
+      private  int start;
+      private  int end;
 
       
       /// <summary>
@@ -28,10 +28,10 @@ namespace DocumentFormatting
           
           return name;
       }
-      public void Name(string o)
+      public void Name(string value)
       {
           // Gán lại giá trị mới
-          name = o;
+          name = value;
       }
 
       public string Code()
@@ -39,20 +39,20 @@ namespace DocumentFormatting
           return code;
       }
 
-      public void Code(string o)
+      public void Code(string value)
       {
           // Gán lại giá trị mới
-          code = o;
+          code = value;
       }
 
       public string Label()
       {
           return label;
       }
-      public void Label(string o)
+      public void Label(string value)
       {
           // Gán lại giá trị mới
-          label = o;
+          label = value;
       }
 
       public string Category()
@@ -60,20 +60,20 @@ namespace DocumentFormatting
           return category;
       }
 
-      public void Category(string o)
+      public void Category(string value)
       {
           // Gán lại giá trị mới
-          category = o;
+          category = value;
       }
 
       public string Description()
       {
           return description;
       }
-      public void Description(string o)
+      public void Description(string value)
       {
           // Gán lại giá trị mới
-          description = o;
+          description = value;
       }
 
       public string Comment()
@@ -81,58 +81,59 @@ namespace DocumentFormatting
           return comment;
       }
 
-      public void Comment(string o)
+      public void Comment(string value)
       {
           // Gán lại giá trị mới
-          comment = o;
+          comment = value;
       }
 
       public string Note()
       {
           return note;
       }
-      public void Note(string o)
+      public void Note(string value)
       {
           // Gán lại giá trị mới
-          note = o;
+          note = value;
       }
 
-      public int Priority()
+      public int Start()
       {
-          return priority;
+          return start;
       }
 
-      public void Priority(int o)
+      public void Start(int value)
       {
           // Gán lại giá trị mới
-          priority = o;
+          start = value;
       }
 
-      public int Limit()
+      public int End()
       {
-          return limit;
+          return end;
       }
-      public void Limit(int o)
+      public void End(int value)
       {
           // Gán lại giá trị mới
-          limit = o;
+          end = value;
       }
 
       /// <summary>
-      /// Only the first four arguments are required. s, t and u default to empty strings, and v and
-      /// w default to -1. Nothing is checked, so null passes straight through.
+      /// Only the first four arguments are required. description, comment and note default to
+      /// empty strings, and start and end to -1. Nothing is checked, so null passes straight
+      /// through.
       /// </summary>
-      public RecordInfo(string o, string p, string q, string r, string s = "", string t = "", string u = "", int v = -1, int w = -1)
+      public RecordInfo(string name, string code, string label, string category, string description = "", string comment = "", string note = "", int start = -1, int end = -1)
       {
-          Name(o);
-          this.Code(p);
-          this.Label(q);
-          this.Category(r);
-          this.Description(s);
-          this.Comment(t);
-          this.Note(u);
-          Priority(v);
-          this.Limit(w);
+          Name(name);
+          this.Code(code);
+          this.Label(label);
+          this.Category(category);
+          this.Description(description);
+          this.Comment(comment);
+          this.Note(note);
+          Start(start);
+          this.End(end);
       }
 
 

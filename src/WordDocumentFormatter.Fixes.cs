@@ -10,7 +10,7 @@ public partial class WordDocumentFormatter
         /// <summary>
         /// Applies the picked fixes. p holds the picked records (null fixes the whole document for
         /// the kinds in q) and q their combined kinds. Records are taken from the end of the
-        /// document back (CompareByPriority), so a fix does not shift the spans still to come: a
+        /// document back (CompareByStartDescending), so a fix does not shift the spans still to come: a
         /// record whose Comment repeats its Code and whose Description differs carries the
         /// corrected text, which replaces it; a record with a span and a layout kind gets that
         /// layout on its paragraphs. Then each pass that a kind or a picked record's group calls
@@ -21,7 +21,7 @@ public partial class WordDocumentFormatter
             if (o == null) { return 0; }
             List<RecordInfo> records = p != null ? new List<RecordInfo>(p) : new List<RecordInfo>();
             records.RemoveAll(r => r == null);
-            records.Sort(CompareByPriority);
+            records.Sort(CompareByStartDescending);
             HashSet<string> labels = new HashSet<string>();
             foreach (RecordInfo record in records) { labels.Add(record.Label() ?? Strings.A()); }
 
@@ -98,15 +98,15 @@ public partial class WordDocumentFormatter
             string found = record.Code();
             string corrected = record.Description();
             if (string.IsNullOrEmpty(found) || string.IsNullOrEmpty(corrected) || found != record.Comment() || found == corrected) { return false; }
-            if (record.Priority() >= 0 && record.Limit() > record.Priority() && record.Limit() <= o.Content.End)
+            if (record.Start() >= 0 && record.End() > record.Start() && record.End() <= o.Content.End)
             {
-                Range span = o.Range(record.Priority(), record.Limit());
+                Range span = o.Range(record.Start(), record.End());
                 span.Find.ClearFormatting();
                 span.Find.Text = found;
                 span.Find.MatchCase = true;
                 span.Find.Forward = true;
                 span.Find.Wrap = WdFindWrap.wdFindStop;
-                if (span.Find.Execute() && span.Start >= record.Priority() && span.End <= record.Limit())
+                if (span.Find.Execute() && span.Start >= record.Start() && span.End <= record.End())
                 {
                     span.Text = corrected;
                     return true;
@@ -128,8 +128,8 @@ public partial class WordDocumentFormatter
             bool indent = body || (kind & FixOptions.Indent) != 0;
             bool spacing = body || (kind & FixOptions.Spacing) != 0;
             if (!(font || indent || spacing)) { return false; }
-            if (record.Priority() < 0 || record.Limit() <= record.Priority() || record.Limit() > o.Content.End) { return false; }
-            foreach (Paragraph paragraph in o.Range(record.Priority(), record.Limit()).Paragraphs)
+            if (record.Start() < 0 || record.End() <= record.Start() || record.End() > o.Content.End) { return false; }
+            foreach (Paragraph paragraph in o.Range(record.Start(), record.End()).Paragraphs)
             {
                 if (font) { paragraph.Range.Font.Name = Strings.iy(); }
                 if (body) { paragraph.Range.Font.Size = 14f; }

@@ -2728,12 +2728,12 @@ public partial class WordDocumentFormatter
         }
 
         /// <summary>
-        /// Comparison for sorting records by Priority in descending order: p is compared with o, so
-        /// the higher priority comes first.
+        /// Comparison for sorting records by Start in descending order: second is compared with
+        /// first, so the later start comes first.
         /// </summary>
-        private static int CompareByPriority(RecordInfo o, RecordInfo p)
+        private static int CompareByStartDescending(RecordInfo first, RecordInfo second)
         {
-            return p.Priority().CompareTo(o.Priority());
+            return second.Start().CompareTo(first.Start());
         }
 
         /// <summary>

@@ -65,9 +65,9 @@ namespace DALNELOR.Tests
             string text = doc.Content.Text;
             var issues = DocumentChecker.CollectItems(doc);
             var indent = issues.Single(i => i.Label() == S.GS());
-            Assert.Equal(new[] { first.Start, first.End }, new[] { indent.Priority(), indent.Limit() });
+            Assert.Equal(new[] { first.Start, first.End }, new[] { indent.Start(), indent.End() });
             Assert.Equal(indent.Code(), issues.Single(i => i.Label() == S.GQ()).Code());
-            Assert.All(issues, i => Assert.True(i.Limit() <= first.End));
+            Assert.All(issues, i => Assert.True(i.End() <= first.End));
 
             using (var dialogs = new Dialogs(f => f.DialogResult = System.Windows.Forms.DialogResult.Cancel))
             {

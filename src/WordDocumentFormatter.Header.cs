@@ -9,25 +9,25 @@ namespace DocumentFormatting
 public partial class WordDocumentFormatter
 {
         /// <summary>
-        /// Last step on a formatted header table p: the divider lines anchored in its first row are
+        /// Last step on a formatted header table: the divider lines anchored in its first row are
         /// removed and drawn again, placed as CaptionInserter's title blocks place them. The agency
         /// line (sized from the last agency line, 35 to 80 pt) hangs under the last line of cell
         /// (1,1) and the motto line under the last line of cell (1,2). In compact mode, or with a
         /// cover section, the agency block ends in its own separator line and only the motto line
         /// is drawn.
         /// </summary>
-        public static void FinalizeHeaderTable(Document o, Table p)
+        public static void FinalizeHeaderTable(Document document, Table header)
         {
-            if (o == null || p == null || p.Rows.Count < 1 || p.Columns.Count < 2) { return; }
-            Cell agency = p.Cell(1, 1);
-            Cell motto = p.Cell(1, 2);
+            if (document == null || header == null || header.Rows.Count < 1 || header.Columns.Count < 2) { return; }
+            Cell agency = header.Cell(1, 1);
+            Cell motto = header.Cell(1, 2);
             try
             {
                 int rowStart = agency.Range.Start;
                 int rowEnd = motto.Range.End;
-                for (int k = o.Shapes.Count; k >= 1; k--)
+                for (int k = document.Shapes.Count; k >= 1; k--)
                 {
-                    Shape shape = o.Shapes[k];
+                    Shape shape = document.Shapes[k];
                     if (!DocumentChecker.IsDividerShape(shape)) { continue; }
                     int anchor = shape.Anchor.Start;
                     if (anchor >= rowStart && anchor <= rowEnd) { shape.Delete(); }
@@ -35,9 +35,9 @@ public partial class WordDocumentFormatter
             }
             catch
             { }
-            try { o.Repaginate(); } catch { }
+            try { document.Repaginate(); } catch { }
 
-            bool compact = UserSettings.IsCompactMode() || DocumentChecker.HasCoverSection(o);
+            bool compact = UserSettings.IsCompactMode() || DocumentChecker.HasCoverSection(document);
             if (!compact)
             {
                 try
@@ -48,8 +48,8 @@ public partial class WordDocumentFormatter
                     {
                         float width = (float)Math.Round(Math.Max(35, Math.Min(80, StripLineBreaks(last.Range.Text).Length * 6.4f * 0.45f)));
                         float left = (agency.Width - agency.LeftPadding - agency.RightPadding - width) / 2f;
-                        float top = MeasureCellHeight(p, agency, last, UserSettings.FontSizeHeading2() + 0.5f + 5f, Math.Max(0, lastIndex - 1) * 13.8f);
-                        AddHorizontalLine(o, last.Range.Characters[1], width, 0.75f, Math.Max(0f, left), top);
+                        float top = MeasureCellHeight(header, agency, last, UserSettings.FontSizeHeading2() + 0.5f + 5f, Math.Max(0, lastIndex - 1) * 13.8f);
+                        AddHorizontalLine(document, last.Range.Characters[1], width, 0.75f, Math.Max(0f, left), top);
                     }
                 }
                 catch
@@ -72,9 +72,9 @@ public partial class WordDocumentFormatter
                     }
                     float left = (motto.Width - motto.LeftPadding - motto.RightPadding - width) / 2f;
                     float top = compact
-                        ? MeasureCellHeight(p, motto, last, UserSettings.FontSizeTable() + 0.5f + 5f, 0f)
-                        : MeasureCellHeight(p, motto, last, UserSettings.FontSizeSubtitle() + 0.5f + 5f, 13.8f);
-                    AddHorizontalLine(o, last.Range.Characters[1], width, 1.0f, Math.Max(0f, left), top);
+                        ? MeasureCellHeight(header, motto, last, UserSettings.FontSizeTable() + 0.5f + 5f, 0f)
+                        : MeasureCellHeight(header, motto, last, UserSettings.FontSizeSubtitle() + 0.5f + 5f, 13.8f);
+                    AddHorizontalLine(document, last.Range.Characters[1], width, 1.0f, Math.Max(0f, left), top);
                 }
             }
             catch
@@ -121,12 +121,12 @@ public partial class WordDocumentFormatter
         /// (Strings.Di() and Strings.DJ()) italic at FontSizeLink, other lines bold at
         /// FontSizeTable with 6 pt after. FinalizeHeaderTable then redraws the divider.
         /// </summary>
-        private static void FormatCompactHeaderTable(Table o)
+        private static void FormatCompactHeaderTable(Table header)
         {
             try
             {
-                Cell left = o.Cell(1, 1);
-                Cell right = o.Cell(1, 2);
+                Cell left = header.Cell(1, 1);
+                Cell right = header.Cell(1, 2);
                 List<Paragraph> lines = new List<Paragraph>();
                 foreach (Paragraph paragraph in left.Range.Paragraphs)
                 {
@@ -165,7 +165,7 @@ public partial class WordDocumentFormatter
                     font.Size = date ? UserSettings.FontSizeLink() : UserSettings.FontSizeTable();
                     paragraph.Range.ParagraphFormat.SpaceAfter = date ? 0f : 6f;
                 }
-                FinalizeHeaderTable(o.Range.Document, o);
+                FinalizeHeaderTable(header.Range.Document, header);
             }
             catch
             { }

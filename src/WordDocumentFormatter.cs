@@ -56,26 +56,26 @@ public partial class WordDocumentFormatter
         /// Shorthand that passes FixOptions.DefaultOptions to ApplyFixes, which in turn forwards
         /// with a null record list; the count comes back unchanged.
         /// </summary>
-        public static int ApplyDefaultFixes(Document o) { return ApplyFixes(o, FixOptions.DefaultOptions); }
+        public static int ApplyDefaultFixes(Document document) { return ApplyFixes(document, FixOptions.DefaultOptions); }
 
-        public static int ApplyFixes(Document o, FixOptions p)
+        public static int ApplyFixes(Document document, FixOptions kinds)
         {
             // Casting null to List<RecordInfo> picks the overload whose second parameter has that
             // type; a bare null would be ambiguous if another overload took a different reference
             // type in that position.
-            return ApplyFixes(o, (List<RecordInfo>)null, p);
+            return ApplyFixes(document, (List<RecordInfo>)null, kinds);
         }
 
         /// <summary>
         /// Finds the paragraph that opens the intro block and formats it together with the short
         /// paragraphs listed under it. Returns true once any character or format has actually
-        /// changed. When q is null every correction runs; otherwise p names the checks to run, and
-        /// the KeepFormatting flag in r turns them all on. Any exception ends the pass, and the
+        /// changed. When picked is null every correction runs; otherwise checks names the checks to run, and
+        /// the KeepFormatting flag in kinds turns them all on. Any exception ends the pass, and the
         /// changes already made are still reported through the return value.
         /// </summary>
-        public static bool FixIntroParagraphs(Document o, HashSet<string> p, List<RecordInfo> q, FixOptions r)
+        public static bool FixIntroParagraphs(Document document, HashSet<string> checks, List<RecordInfo> picked, FixOptions kinds)
         {
-            if (o == null) { return false; }
+            if (document == null) { return false; }
             bool changed = false;
             try
             {
@@ -84,7 +84,7 @@ public partial class WordDocumentFormatter
                 // had no table.
                 List<Paragraph> paragraphs = new List<Paragraph>();
                 int count = 0;
-                foreach (Paragraph paragraph in o.Paragraphs)
+                foreach (Paragraph paragraph in document.Paragraphs)
                 {
                     try
                     {
@@ -97,7 +97,7 @@ public partial class WordDocumentFormatter
                     if (count >= 50) { break; }
                 }
 
-                // basisIndex indexes the filtered list paragraphs, not o.Paragraphs. The item scan
+                // basisIndex indexes the filtered list paragraphs, not document.Paragraphs. The item scan
                 // below therefore walks the same filtered list and never sees table paragraphs in
                 // between.
                 Paragraph basis = null;
@@ -139,13 +139,13 @@ public partial class WordDocumentFormatter
                 // separatorIndex is -1 when the basis text lacks the Strings.Ba() text. It is
                 // measured on the cleaned and trimmed text, not on the raw range text.
                 int separatorIndex = basisText.IndexOf(Strings.Ba());
-                bool keepFormatting = (r & FixOptions.KeepFormatting) != 0;
+                bool keepFormatting = (kinds & FixOptions.KeepFormatting) != 0;
 
-                // && binds tighter than ||, so this reads q == null || (p != null && (...)). With
-                // no record list the step always runs; with one, it runs only when p is non-null
+                // && binds tighter than ||, so this reads picked == null || (checks != null && (...)). With
+                // no record list the step always runs; with one, it runs only when checks is non-null
                 // and either names the check or KeepFormatting is set. Every flag below has the
                 // same shape.
-                bool fixSeparator = q == null || p != null && (p.Contains(Strings.jD()) || keepFormatting);
+                bool fixSeparator = picked == null || checks != null && (checks.Contains(Strings.jD()) || keepFormatting);
                 if (fixSeparator && separatorIndex < 0)
                 {
                     // The prefix is searched in the raw range text because the offset is added to
@@ -165,7 +165,7 @@ public partial class WordDocumentFormatter
                         // basisText and separatorIndex are then recomputed so the inline-text
                         // check below sees the new separator. If Strings.jE() is absent nothing is
                         // inserted and separatorIndex stays -1.
-                        o.Range(position, position).Text = Strings.Ba();
+                        document.Range(position, position).Text = Strings.Ba();
                         changed = true;
                         basisText = DocumentChecker.CleanText(basis.Range.Text).Trim();
                         separatorIndex = basisText.IndexOf(Strings.Ba());
@@ -174,8 +174,8 @@ public partial class WordDocumentFormatter
 
                 // Runs when any one of five named checks is enabled, with the same precedence as
                 // fixSeparator.
-                bool fixPrefixStyle = q == null || p != null && (p.Contains(Strings.jj()) || p.Contains(Strings.jl()) ||
-                    p.Contains(Strings.jh()) || p.Contains(Strings.jG()) || p.Contains(Strings.je()) || keepFormatting);
+                bool fixPrefixStyle = picked == null || checks != null && (checks.Contains(Strings.jj()) || checks.Contains(Strings.jl()) ||
+                    checks.Contains(Strings.jh()) || checks.Contains(Strings.jG()) || checks.Contains(Strings.je()) || keepFormatting);
                 if (fixPrefixStyle)
                 {
                     string raw = basis.Range.Text ?? Strings.A();
@@ -191,12 +191,12 @@ public partial class WordDocumentFormatter
                         {
                             int prefixStart = basis.Range.Start + prefixIndex;
                             int prefixEnd = basis.Range.Start + colon + 1;
-                            Range prefixRange = o.Range(prefixStart, prefixEnd);
+                            Range prefixRange = document.Range(prefixStart, prefixEnd);
                             // In compact mode or with a cover section the label becomes italic;
                             // otherwise it loses both bold and italic. Word reports a range with
                             // mixed italics as a nonzero value. A partly italic label is therefore
                             // left as it is in the compact branch but cleared in the other branch.
-                            if (UserSettings.IsCompactMode() || DocumentChecker.HasCoverSection(o))
+                            if (UserSettings.IsCompactMode() || DocumentChecker.HasCoverSection(document))
                             {
                                 if (prefixRange.Font.Italic == 0)
                                 {
@@ -226,7 +226,7 @@ public partial class WordDocumentFormatter
                                 int restEnd = basis.Range.End - 1;
                                 if (restEnd > restStart)
                                 {
-                                    Range rest = o.Range(restStart, restEnd);
+                                    Range rest = document.Range(restStart, restEnd);
                                     if (rest.Font.Italic != 0)
                                     {
                                         rest.Font.Italic = 0;
@@ -270,8 +270,8 @@ public partial class WordDocumentFormatter
                     if (text.EndsWith(Strings.gi())) { break; }
                 }
 
-                bool fixPunctuation = q == null || p != null && (p.Contains(Strings.jP()) || keepFormatting);
-                bool fixAlignment = q == null || p != null && (p.Contains(Strings.jn()) || p.Contains(Strings.rg()) || p.Contains(Strings.jt()) || keepFormatting);
+                bool fixPunctuation = picked == null || checks != null && (checks.Contains(Strings.jP()) || keepFormatting);
+                bool fixAlignment = picked == null || checks != null && (checks.Contains(Strings.jn()) || checks.Contains(Strings.rg()) || checks.Contains(Strings.jt()) || keepFormatting);
 
                 // If the basis line carries more than three characters after its separator, the
                 // intro is treated as a single line. Only the basis is centred and has its
@@ -284,7 +284,7 @@ public partial class WordDocumentFormatter
                     }
                     if (fixPunctuation && EndsWithRemovablePeriod(inlineText))
                     {
-                        RemoveTrailingPeriod(o, basis, ref changed);
+                        RemoveTrailingPeriod(document, basis, ref changed);
                     }
                     return changed;
                 }
@@ -302,7 +302,7 @@ public partial class WordDocumentFormatter
                     }
                     if (fixPunctuation && EndsWithRemovablePeriod(itemText))
                     {
-                        RemoveTrailingPeriod(o, item, ref changed);
+                        RemoveTrailingPeriod(document, item, ref changed);
                     }
                     return changed;
                 }
@@ -320,7 +320,7 @@ public partial class WordDocumentFormatter
                         // is reread after each delete because the paragraph text shifts left.
                         while (raw.Length > 0 && (raw[0] == ' ' || raw[0] == '\t'))
                         {
-                            o.Range(basis.Range.Start, basis.Range.Start + 1).Delete();
+                            document.Range(basis.Range.Start, basis.Range.Start + 1).Delete();
                             raw = basis.Range.Text ?? Strings.A();
                             changed = true;
                         }
@@ -363,9 +363,9 @@ public partial class WordDocumentFormatter
                             // It is used only if plausible: start from 0 up to 5000, end further
                             // right, and less than 150 points apart. Example: positions 56.7 and
                             // 110.2 give 53.5.
-                            float startX = (float)o.Range(start, start).get_Information(WdInformation.wdHorizontalPositionRelativeToTextBoundary);
+                            float startX = (float)document.Range(start, start).get_Information(WdInformation.wdHorizontalPositionRelativeToTextBoundary);
                             int afterColon = start + colon + 1;
-                            float afterX = (float)o.Range(afterColon, afterColon).get_Information(WdInformation.wdHorizontalPositionRelativeToTextBoundary);
+                            float afterX = (float)document.Range(afterColon, afterColon).get_Information(WdInformation.wdHorizontalPositionRelativeToTextBoundary);
                             if (startX >= 0f && startX < 5000f && afterX > startX && afterX - startX < 150f)
                             {
                                 labelWidth = afterX - startX;
@@ -391,7 +391,7 @@ public partial class WordDocumentFormatter
                             // for the basis, rereading the item range after each delete.
                             while (text.Length > 0 && (text[0] == '\t' || text[0] == ' '))
                             {
-                                o.Range(range.Start, range.Start + 1).Delete();
+                                document.Range(range.Start, range.Start + 1).Delete();
                                 changed = true;
                                 range = item.Range;
                                 text = range.Text ?? Strings.A();
@@ -417,7 +417,7 @@ public partial class WordDocumentFormatter
                             {
                                 if (raw.StartsWith(Strings.gT()) || raw.StartsWith(Strings.fc()))
                                 {
-                                    o.Range(item.Range.Start, item.Range.Start + 1).Text = Strings.fD();
+                                    document.Range(item.Range.Start, item.Range.Start + 1).Text = Strings.fD();
                                     changed = true;
                                 }
                                 raw = item.Range.Text ?? Strings.A();
@@ -427,7 +427,7 @@ public partial class WordDocumentFormatter
                                 if (raw.Length > 1 && raw[0] == '-' && raw[1] != ' ')
                                 {
                                     int afterDash = item.Range.Start + 1;
-                                    o.Range(afterDash, afterDash).Text = Strings.B();
+                                    document.Range(afterDash, afterDash).Text = Strings.B();
                                     changed = true;
                                 }
                             }
@@ -493,12 +493,12 @@ public partial class WordDocumentFormatter
                                     if (current == '.' || current == ';' || current == ',')
                                     {
                                         int position = item.Range.Start + lastIndex;
-                                        o.Range(position, position + 1).Text = expected.ToString();
+                                        document.Range(position, position + 1).Text = expected.ToString();
                                     }
                                     else
                                     {
                                         int position = item.Range.Start + lastIndex + 1;
-                                        o.Range(position, position).Text = expected.ToString();
+                                        document.Range(position, position).Text = expected.ToString();
                                     }
                                     changed = true;
                                 }
@@ -558,7 +558,7 @@ public partial class WordDocumentFormatter
         /// happens. The one-character range is reread and deleted only when its text equals
         /// Strings.gi().
         /// </summary>
-        private static void RemoveTrailingPeriod(Document o, Paragraph paragraph, ref bool changed)
+        private static void RemoveTrailingPeriod(Document document, Paragraph paragraph, ref bool changed)
         {
             string raw = paragraph.Range.Text ?? Strings.A();
             int periodIndex = -1;
@@ -572,7 +572,7 @@ public partial class WordDocumentFormatter
             if (periodIndex >= 0)
             {
                 int position = paragraph.Range.Start + periodIndex;
-                Range period = o.Range(position, position + 1);
+                Range period = document.Range(position, position + 1);
                 if (period.Text == Strings.gi())
                 {
                     period.Delete();
@@ -584,9 +584,9 @@ public partial class WordDocumentFormatter
         /// <summary>
         /// Forwards to ItalicizeStoryTerms without adding anything.
         /// </summary>
-        public static void ItalicizeAllStories(Document o)
+        public static void ItalicizeAllStories(Document document)
         {
-            ItalicizeStoryTerms(o);
+            ItalicizeStoryTerms(document);
         }
 
         /// <summary>
@@ -595,12 +595,12 @@ public partial class WordDocumentFormatter
         /// as the headers of later sections. The null check at the top returns before any story is
         /// read.
         /// </summary>
-        public static void ItalicizeStoryTerms(Document o)
+        public static void ItalicizeStoryTerms(Document document)
         {
-            if (o == null) { return; }
+            if (document == null) { return; }
             try
             {
-                foreach (Range story in o.StoryRanges)
+                foreach (Range story in document.StoryRanges)
                 {
                     Range current = story;
                     while (current != null)
@@ -668,12 +668,12 @@ public partial class WordDocumentFormatter
         /// then each header keyword from UserSettings is italicised in full wherever it occurs in
         /// the paragraph, ignoring case.
         /// </summary>
-        public static void ItalicizeParagraphTerms(Paragraph o)
+        public static void ItalicizeParagraphTerms(Paragraph paragraph)
         {
-            if (o == null) { return; }
+            if (paragraph == null) { return; }
             try
             {
-                string text = o.Range.Text;
+                string text = paragraph.Range.Text;
                 if (string.IsNullOrEmpty(text)) { return; }
 
                 // The prefix step runs only when the paragraph contains Strings.fs() in any case.
@@ -684,13 +684,13 @@ public partial class WordDocumentFormatter
                     foreach (string term in PrefixedTerms)
                     {
                         if (text.IndexOf(term, StringComparison.OrdinalIgnoreCase) < 0) { continue; }
-                        Range found = o.Range.Duplicate;
+                        Range found = paragraph.Range.Duplicate;
                         found.Find.ClearFormatting();
                         found.Find.Text = term;
                         found.Find.MatchCase = true;
                         found.Find.Forward = true;
                         found.Find.Wrap = WdFindWrap.wdFindStop;
-                        while (found.Find.Execute() && found.End <= o.Range.End)
+                        while (found.Find.Execute() && found.End <= paragraph.Range.End)
                         {
                             ItalicizeAfterPrefix(found);
                         }
@@ -705,7 +705,7 @@ public partial class WordDocumentFormatter
                     if (string.IsNullOrEmpty(keyword) || keyword.Length < 2) { continue; }
                     if (keyword.StartsWith(Strings.fs(), StringComparison.OrdinalIgnoreCase)) { continue; }
                     if (text.IndexOf(keyword, StringComparison.OrdinalIgnoreCase) < 0) { continue; }
-                    Range found = o.Range.Duplicate;
+                    Range found = paragraph.Range.Duplicate;
                     found.Find.ClearFormatting();
                     found.Find.Text = keyword;
                     found.Find.MatchCase = false;
@@ -713,7 +713,7 @@ public partial class WordDocumentFormatter
                     found.Find.Wrap = WdFindWrap.wdFindStop;
                     // Each case-insensitive match is made wholly italic, and collapsing past it
                     // moves the search on; a hit past the paragraph end stops the loop.
-                    while (found.Find.Execute() && found.End <= o.Range.End)
+                    while (found.Find.Execute() && found.End <= paragraph.Range.End)
                     {
                         found.Font.Italic = -1;
                         found.Collapse(WdCollapseDirection.wdCollapseEnd);
@@ -726,12 +726,12 @@ public partial class WordDocumentFormatter
 
         /// <summary>
         /// Makes header keywords italic and footer keywords bold across the main text story
-        /// (o.Content). Each term is searched case-insensitively in its own catch, so one failing
+        /// (document.Content). Each term is searched case-insensitively in its own catch, so one failing
         /// term does not stop the rest.
         /// </summary>
-        public static void BoldAndItalicizeTerms(Document o)
+        public static void BoldAndItalicizeTerms(Document document)
         {
-            if (o == null) { return; }
+            if (document == null) { return; }
             try
             {
                 HashSet<string> italicTerms = UserSettings.GetHeaderKeywords();
@@ -754,7 +754,7 @@ public partial class WordDocumentFormatter
                     }
                     try
                     {
-                        Range found = o.Content.Duplicate;
+                        Range found = document.Content.Duplicate;
                         found.Find.ClearFormatting();
                         found.Find.Text = term;
                         found.Find.MatchCase = false;
@@ -778,7 +778,7 @@ public partial class WordDocumentFormatter
                     if (string.IsNullOrEmpty(term) || term.Length < 2) { continue; }
                     try
                     {
-                        Range found = o.Content.Duplicate;
+                        Range found = document.Content.Duplicate;
                         found.Find.ClearFormatting();
                         found.Find.Text = term;
                         found.Find.MatchCase = false;
@@ -804,10 +804,10 @@ public partial class WordDocumentFormatter
         /// empty text gives false. Contains compares ordinally, while StartsWith without a
         /// comparison argument uses the current culture.
         /// </summary>
-        private static bool IsHeaderText(string o)
+        private static bool IsHeaderText(string text)
         {
-            if (string.IsNullOrEmpty(o)) { return false; }
-            string p = o.ToUpper().Trim();
+            if (string.IsNullOrEmpty(text)) { return false; }
+            string p = text.ToUpper().Trim();
             return p.Contains(Strings.BI()) || p.Contains(Strings.Cj()) || p.Contains(Strings.Bh()) || p.Contains(Strings.Bj()) ||
                 p.Contains(Strings.fA()) || p.Contains(Strings.cm()) || p.Contains(Strings.GD()) || p.Contains(Strings.hU()) ||
                 p.Contains(Strings.hu()) || p.Contains(Strings.hV()) || p.Contains(Strings.hv()) || p.Contains(Strings.CK()) ||
@@ -822,22 +822,22 @@ public partial class WordDocumentFormatter
         }
 
         /// <summary>
-        /// Replaces every occurrence of p with q in the main text story and returns 1 if Find
-        /// reported a hit, otherwise 0; it is not a count of replacements. r sets case matching. A
-        /// null document, empty p, p equal to q, or any exception gives 0 without touching the
+        /// Replaces every occurrence of find with replacement in the main text story and returns 1 if Find
+        /// reported a hit, otherwise 0; it is not a count of replacements. caseSensitive sets case matching. A
+        /// null document, empty find, find equal to replacement, or any exception gives 0 without touching the
         /// document.
         /// </summary>
-        public static int TryReplaceText(Document o, string p, string q, bool r = false)
+        public static int TryReplaceText(Document document, string find, string replacement, bool caseSensitive = false)
         {
-            if (o == null || string.IsNullOrEmpty(p) || p == q) { return 0; }
+            if (document == null || string.IsNullOrEmpty(find) || find == replacement) { return 0; }
             try
             {
-                Range content = o.Content;
+                Range content = document.Content;
                 content.Find.ClearFormatting();
                 content.Find.Replacement.ClearFormatting();
-                object findText = p;
-                object replaceWith = q;
-                object matchCase = r;
+                object findText = find;
+                object replaceWith = replacement;
+                object matchCase = caseSensitive;
                 object matchWholeWord = false;
                 object matchWildcards = false;
                 object matchSoundsLike = false;
@@ -862,51 +862,51 @@ public partial class WordDocumentFormatter
         }
 
         /// <summary>
-        /// For each of seven texts, replaces that text placed directly before p with p alone,
+        /// For each of seven texts, replaces that text placed directly before term with term alone,
         /// case-insensitively, so the preceding text is removed. The passes run in the listed
         /// order, each as a full replace-all over the main story.
         /// </summary>
-        public static void ReplaceWithPrefixes(Document o, string p)
+        public static void ReplaceWithPrefixes(Document document, string term)
         {
-            if (o == null || string.IsNullOrEmpty(p)) { return; }
+            if (document == null || string.IsNullOrEmpty(term)) { return; }
             try
             {
-                TryReplaceText(o, Strings.B() + p, p, false);
-                TryReplaceText(o, Strings.nZ() + p, p, false);
-                TryReplaceText(o, Strings.fW() + p, p, false);
-                TryReplaceText(o, Strings.rh() + p, p, false);
-                TryReplaceText(o, Strings.Hy() + p, p, false);
-                TryReplaceText(o, Strings.nz() + p, p, false);
-                TryReplaceText(o, Strings.bh() + p, p, false);
+                TryReplaceText(document, Strings.B() + term, term, false);
+                TryReplaceText(document, Strings.nZ() + term, term, false);
+                TryReplaceText(document, Strings.fW() + term, term, false);
+                TryReplaceText(document, Strings.rh() + term, term, false);
+                TryReplaceText(document, Strings.Hy() + term, term, false);
+                TryReplaceText(document, Strings.nz() + term, term, false);
+                TryReplaceText(document, Strings.bh() + term, term, false);
             }
             catch
             { }
         }
 
-        private static void ReplaceIfPresent(Document o, string p, string q, string r = null)
+        private static void ReplaceIfPresent(Document document, string find, string replacement, string content = null)
         {
-            if (string.IsNullOrEmpty(p) || p == q) { return; }
-            if (r != null && r.IndexOf(p, StringComparison.Ordinal) < 0 &&
-                r.Replace('\u00A0', ' ').IndexOf(p, StringComparison.Ordinal) < 0)
+            if (string.IsNullOrEmpty(find) || find == replacement) { return; }
+            if (content != null && content.IndexOf(find, StringComparison.Ordinal) < 0 &&
+                content.Replace('\u00A0', ' ').IndexOf(find, StringComparison.Ordinal) < 0)
             {
                 return;
             }
-            TryReplaceText(o, p, q, true);
+            TryReplaceText(document, find, replacement, true);
         }
 
         /// <summary>
         /// Same guard using an ordinal ignore-case comparison, followed by a case-insensitive
         /// replace.
         /// </summary>
-        private static void ReplaceIfPresentIgnoreCase(Document o, string p, string q, string r = null)
+        private static void ReplaceIfPresentIgnoreCase(Document document, string find, string replacement, string content = null)
         {
-            if (string.IsNullOrEmpty(p) || p == q) { return; }
-            if (r != null && r.IndexOf(p, StringComparison.OrdinalIgnoreCase) < 0 &&
-                r.Replace('\u00A0', ' ').IndexOf(p, StringComparison.OrdinalIgnoreCase) < 0)
+            if (string.IsNullOrEmpty(find) || find == replacement) { return; }
+            if (content != null && content.IndexOf(find, StringComparison.OrdinalIgnoreCase) < 0 &&
+                content.Replace('\u00A0', ' ').IndexOf(find, StringComparison.OrdinalIgnoreCase) < 0)
             {
                 return;
             }
-            TryReplaceText(o, p, q, false);
+            TryReplaceText(document, find, replacement, false);
         }
 
         /// <summary>
@@ -915,12 +915,12 @@ public partial class WordDocumentFormatter
         /// width. Every other table is centred and shrunk proportionally when it is wider than the
         /// text area.
         /// </summary>
-        public static void FormatTables(Document o)
+        public static void FormatTables(Document document)
         {
-            if (o == null || o.Tables.Count == 0) { return; }
+            if (document == null || document.Tables.Count == 0) { return; }
             try
             {
-                foreach (Table table in o.Tables)
+                foreach (Table table in document.Tables)
                 {
                     try
                     {
@@ -962,7 +962,7 @@ public partial class WordDocumentFormatter
                                     // FormatHeaderTable picks the header table from the whole
                                     // document by its own rules, so this table only triggers the
                                     // call.
-                                    FormatHeaderTable(o);
+                                    FormatHeaderTable(document);
                                 }
                             }
                             catch
@@ -1129,15 +1129,15 @@ public partial class WordDocumentFormatter
         /// taken from DocumentChecker.GetContentEnd, and returns how many deletions succeeded. How
         /// many blanks in a row survive depends on the non-blank paragraphs around them.
         /// </summary>
-        public static int RemoveEmptyParagraphs(Document o)
+        public static int RemoveEmptyParagraphs(Document document)
         {
-            if (o == null) { return 0; }
+            if (document == null) { return 0; }
             int removed = 0;
             try
             {
-                int limit = DocumentChecker.GetContentEnd(o);
+                int limit = DocumentChecker.GetContentEnd(document);
                 List<Paragraph> candidates = new List<Paragraph>();
-                foreach (Paragraph paragraph in o.Paragraphs)
+                foreach (Paragraph paragraph in document.Paragraphs)
                 {
                     if (paragraph.Range.Start < limit - 10 && paragraph.Range.Tables.Count == 0)
                     {
@@ -1226,18 +1226,18 @@ public partial class WordDocumentFormatter
         /// above the table. It returns true as soon as a page check passes. If every spacing fails,
         /// the body is left at 13.8 points, LayoutFitted becomes true and false is returned.
         /// </summary>
-        public static bool FitSignatureOnPage(Document o, Application p = null)
+        public static bool FitSignatureOnPage(Document document, Application app = null)
         {
-            if (o == null) { return false; }
+            if (document == null) { return false; }
             try
             {
                 Table signatureTable = null;
                 // Tables are scanned from the last one backwards, so the lowest qualifying table
                 // wins. It needs two or more columns and upper-cased text containing one of nine
                 // markers; target tables are skipped.
-                for (int i = o.Tables.Count; i >= 1; i--)
+                for (int i = document.Tables.Count; i >= 1; i--)
                 {
-                    Table table = o.Tables[i];
+                    Table table = document.Tables[i];
                     if (DocumentChecker.IsTargetTable(table)) { continue; }
                     try
                     {
@@ -1263,7 +1263,7 @@ public partial class WordDocumentFormatter
                 // The paragraph list is captured once, and the same Paragraph objects are reused
                 // in every later step, including after deletions.
                 List<Paragraph> paragraphs = new List<Paragraph>();
-                foreach (Paragraph paragraph in o.Paragraphs)
+                foreach (Paragraph paragraph in document.Paragraphs)
                 {
                     paragraphs.Add(paragraph);
                 }
@@ -1303,8 +1303,8 @@ public partial class WordDocumentFormatter
                 }
                 // Repaginate runs before each page comparison so the page numbers reflect the
                 // edits just made.
-                try { o.Repaginate(); } catch { }
-                if (IsOnSamePage(o, closing, signatureTable))
+                try { document.Repaginate(); } catch { }
+                if (IsOnSamePage(document, closing, signatureTable))
                 {
                     LayoutFitted = false;
                     return true;
@@ -1335,8 +1335,8 @@ public partial class WordDocumentFormatter
                 }
                 catch
                 { }
-                try { o.Repaginate(); } catch { }
-                if (IsOnSamePage(o, closing, signatureTable))
+                try { document.Repaginate(); } catch { }
+                if (IsOnSamePage(document, closing, signatureTable))
                 {
                     LayoutFitted = false;
                     return true;
@@ -1370,8 +1370,8 @@ public partial class WordDocumentFormatter
                     // Under the multiple rule Word counts 12 points as one line, so factor times
                     // 12 gives the spacing value: 1.15 gives 13.8, and 1.5 gives 18.
                     SetMultipleLineSpacing(bodyParagraphs, factor * 12f);
-                    try { o.Repaginate(); } catch { }
-                    if (IsOnSamePage(o, closing, signatureTable))
+                    try { document.Repaginate(); } catch { }
+                    if (IsOnSamePage(document, closing, signatureTable))
                     {
                         LayoutFitted = false;
                         return true;
@@ -1381,7 +1381,7 @@ public partial class WordDocumentFormatter
                 // When no factor worked, body spacing is set to 13.8, the same as the first
                 // factor, before LayoutFitted is set.
                 SetMultipleLineSpacing(bodyParagraphs, 13.8f);
-                try { o.Repaginate(); } catch { }
+                try { document.Repaginate(); } catch { }
                 LayoutFitted = true;
                 return false;
             }
@@ -1414,34 +1414,34 @@ public partial class WordDocumentFormatter
         /// start; callers repaginate first. A closing paragraph that itself crosses a page break is
         /// judged by its last page.
         /// </summary>
-        private static bool IsOnSamePage(Document o, Paragraph paragraph, Table table)
+        private static bool IsOnSamePage(Document document, Paragraph paragraph, Table table)
         {
             int paragraphPage = (int)paragraph.Range.get_Information(WdInformation.wdActiveEndPageNumber);
             int tableStart = table.Range.Start;
-            int tablePage = (int)o.Range(tableStart, tableStart).get_Information(WdInformation.wdActiveEndPageNumber);
+            int tablePage = (int)document.Range(tableStart, tableStart).get_Information(WdInformation.wdActiveEndPageNumber);
             return paragraphPage == tablePage;
         }
 
         /// <summary>
-        /// Estimates the vertical offset of paragraph q inside cell p, then prefers a value
-        /// measured by Word when it is plausible, and returns that height plus r. s is the height
+        /// Estimates the vertical offset of paragraph target inside cell, then prefers a value
+        /// measured by Word when it is plausible, and returns that height plus extra. fallback is the height
         /// used when neither the estimate nor the measurement applies.
         /// </summary>
-        public static float MeasureCellHeight(Table o, Cell p, Paragraph q, float r, float s)
+        public static float MeasureCellHeight(Table table, Cell cell, Paragraph target, float extra, float fallback)
         {
-            float height = s;
+            float height = fallback;
             try
             {
-                if (p != null && q != null)
+                if (cell != null && target != null)
                 {
                     float total = 0f;
-                    float cellWidth = p.Width;
+                    float cellWidth = cell.Width;
                     // A non-positive cell width falls back to 200 points for the line-count
                     // estimate.
                     if (cellWidth <= 0f) { cellWidth = 200f; }
-                    int targetStart = q.Range.Start;
+                    int targetStart = target.Range.Start;
                     bool found = false;
-                    foreach (Paragraph paragraph in p.Range.Paragraphs)
+                    foreach (Paragraph paragraph in cell.Range.Paragraphs)
                     {
                         string text = StripBreaks(paragraph.Range.Text);
                         // Blank paragraphs, paragraphs equal to Strings.dR(), and separator texts
@@ -1486,8 +1486,8 @@ public partial class WordDocumentFormatter
                         float estimatedWidth = text.Length * fontSize * 0.5f;
                         if (estimatedWidth > cellWidth + 8f) { lines = 2; }
 
-                        // On reaching q, only its space before and any lines above its last line
-                        // are added, so the total is the offset of q's last line from the cell
+                        // On reaching target, only its space before and any lines above its last line
+                        // are added, so the total is the offset of target's last line from the cell
                         // top. Earlier paragraphs add their full height plus space before and
                         // after.
                         if (paragraph.Range.Start == targetStart)
@@ -1498,7 +1498,7 @@ public partial class WordDocumentFormatter
                         }
                         total += spaceBefore + lines * lineHeight + spaceAfter;
                     }
-                    // If q is not among the cell's paragraphs, the estimate is dropped and s is
+                    // If target is not among the cell's paragraphs, the estimate is dropped and fallback is
                     // kept.
                     if (found) { height = total; }
                 }
@@ -1510,13 +1510,13 @@ public partial class WordDocumentFormatter
             try
             {
                 // The measurement uses the vertical page position of the cell's first character
-                // and of q's last character before its paragraph mark. Math.Max keeps the index at
+                // and of target's last character before its paragraph mark. Math.Max keeps the index at
                 // 1 for a one-character paragraph.
-                if (p != null && q != null && p.Range.Characters.Count > 0 && q.Range.Characters.Count > 0)
+                if (cell != null && target != null && cell.Range.Characters.Count > 0 && target.Range.Characters.Count > 0)
                 {
-                    float top = Convert.ToSingle(p.Range.Characters[1].get_Information(WdInformation.wdVerticalPositionRelativeToPage));
-                    int charCount = q.Range.Characters.Count;
-                    Range lastChar = q.Range.Characters[Math.Max(1, charCount - 1)];
+                    float top = Convert.ToSingle(cell.Range.Characters[1].get_Information(WdInformation.wdVerticalPositionRelativeToPage));
+                    int charCount = target.Range.Characters.Count;
+                    Range lastChar = target.Range.Characters[Math.Max(1, charCount - 1)];
                     float bottom = Convert.ToSingle(lastChar.get_Information(WdInformation.wdVerticalPositionRelativeToPage));
                     if (top > 0f && bottom >= top)
                     {
@@ -1529,30 +1529,30 @@ public partial class WordDocumentFormatter
             }
             catch
             { }
-            // r is added in every case, including when both steps failed.
-            return result + r;
+            // extra is added in every case, including when both steps failed.
+            return result + extra;
         }
 
         /// <summary>
-        /// Adds a black horizontal line shape of length q and weight r, anchored at p. It is placed
-        /// s points from the column's left edge and t points from the top margin. Returns null for
+        /// Adds a black horizontal line shape of the given length and weight, anchored at anchor. It is placed
+        /// left points from the column's left edge and top points from the top margin. Returns null for
         /// a null document or when creation or positioning throws.
         /// </summary>
-        public static Shape AddHorizontalLine(Document o, object p, float q, float r, float s, float t)
+        public static Shape AddHorizontalLine(Document document, object anchor, float length, float weight, float left, float top)
         {
-            if (o == null) { return null; }
+            if (document == null) { return null; }
             try
             {
-                // The line runs from (0, 0) to (q, 0), so it is horizontal with length q before it
+                // The line runs from (0, 0) to (length, 0), so it is horizontal with the given length before it
                 // is moved.
-                Shape line = o.Shapes.AddLine(0f, 0f, q, 0f, ref p);
+                Shape line = document.Shapes.AddLine(0f, 0f, length, 0f, ref anchor);
                 // Each appearance property is set in its own catch, so a property Word rejects is
                 // skipped. The result is a flat, opaque black line with no shadow, reflection,
                 // glow, soft edge or 3-D, laid out in its table cell with a locked anchor.
                 try { line.WrapFormat.Type = WdWrapType.wdWrapNone; } catch { }
                 try { line.LayoutInCell = -1; } catch { }
                 try { line.LockAnchor = -1; } catch { }
-                try { line.Line.Weight = r; } catch { }
+                try { line.Line.Weight = weight; } catch { }
                 try { line.Line.ForeColor.RGB = 0; } catch { }
                 try { line.Line.Transparency = 0f; } catch { }
                 try { line.Shadow.Visible = Microsoft.Office.Core.MsoTriState.msoFalse; } catch { }
@@ -1568,8 +1568,8 @@ public partial class WordDocumentFormatter
                 // measured from the column and from the margin.
                 line.RelativeHorizontalPosition = WdRelativeHorizontalPosition.wdRelativeHorizontalPositionColumn;
                 line.RelativeVerticalPosition = WdRelativeVerticalPosition.wdRelativeVerticalPositionMargin;
-                line.Left = s;
-                line.Top = t;
+                line.Left = left;
+                line.Top = top;
                 return line;
             }
             catch
@@ -1595,15 +1595,15 @@ public partial class WordDocumentFormatter
         /// right. Returns true when a header table was found and handled, and false otherwise or on
         /// an exception.
         /// </summary>
-        public static bool FormatHeaderTable(Document o)
+        public static bool FormatHeaderTable(Document document)
         {
-            if (o == null || o.Tables.Count == 0) { return false; }
+            if (document == null || document.Tables.Count == 0) { return false; }
             try
             {
                 Table header = null;
                 // The first table of at least two columns whose text contains one of four markers,
                 // ignoring case, becomes the header.
-                foreach (Table table in o.Tables)
+                foreach (Table table in document.Tables)
                 {
                     if (table.Columns.Count < 2) { continue; }
                     string text = table.Range.Text ?? Strings.A();
@@ -1618,9 +1618,9 @@ public partial class WordDocumentFormatter
                 }
                 // Without a marker match, the first table counts as the header if it has two or
                 // more columns and starts within the first 500 characters.
-                if (header == null && o.Tables.Count >= 1 && o.Tables[1].Columns.Count >= 2 && o.Tables[1].Range.Start < 500)
+                if (header == null && document.Tables.Count >= 1 && document.Tables[1].Columns.Count >= 2 && document.Tables[1].Range.Start < 500)
                 {
-                    header = o.Tables[1];
+                    header = document.Tables[1];
                 }
                 if (header == null) { return false; }
 
@@ -1719,17 +1719,17 @@ public partial class WordDocumentFormatter
 
                 // In compact mode a one-row header is handed to FormatCompactHeaderTable and is
                 // not split into two rows.
-                bool compact = UserSettings.IsCompactMode() || DocumentChecker.HasCoverSection(o);
+                bool compact = UserSettings.IsCompactMode() || DocumentChecker.HasCoverSection(document);
                 if (compact && header.Rows.Count == 1)
                 {
                     FormatCompactHeaderTable(header);
                     return true;
                 }
 
-                string content = o.Content.Text ?? Strings.A();
+                string content = document.Content.Text ?? Strings.A();
                 // hasClause, from DocumentChecker.IsClauseHeading on the full document text,
                 // decides whether a secondary line is collected and kept.
-                bool hasClause = DocumentChecker.IsClauseHeading(o, content);
+                bool hasClause = DocumentChecker.IsClauseHeading(document, content);
 
                 if (header.Rows.Count == 1)
                 {
@@ -1792,7 +1792,7 @@ public partial class WordDocumentFormatter
                     {
                         int tableEnd = header.Range.End;
                         int seen = 0;
-                        foreach (Paragraph paragraph in o.Paragraphs)
+                        foreach (Paragraph paragraph in document.Paragraphs)
                         {
                             if (paragraph.Range.Start < tableEnd) { continue; }
                             seen++;
@@ -1861,7 +1861,7 @@ public partial class WordDocumentFormatter
                     FormatHeaderRow(header);
                     FormatBodyRow(header);
                     try { header.Borders.Enable = 0; } catch { }
-                    try { FinalizeHeaderTable(o, header); } catch { }
+                    try { FinalizeHeaderTable(document, header); } catch { }
                     return true;
                 }
 
@@ -1939,7 +1939,7 @@ public partial class WordDocumentFormatter
                     // Without it, any secondary lines already in row two left are removed.
                     if (hasClause)
                     {
-                        MoveSecondaryLineIntoTable(o, header);
+                        MoveSecondaryLineIntoTable(document, header);
                     }
                     else
                     {
@@ -1949,7 +1949,7 @@ public partial class WordDocumentFormatter
                     FormatHeaderRow(header);
                     FormatBodyRow(header);
                     try { header.Borders.Enable = 0; } catch { }
-                    try { FinalizeHeaderTable(o, header); } catch { }
+                    try { FinalizeHeaderTable(document, header); } catch { }
                     return true;
                 }
                 return false;
@@ -1985,19 +1985,19 @@ public partial class WordDocumentFormatter
         }
 
         /// <summary>
-        /// Moves the first secondary-marker paragraph found among the five paragraphs after table p
+        /// Moves the first secondary-marker paragraph found among the five paragraphs after table header
         /// into row two left, in normalised form, unless that cell already has one. The clause
         /// check and at least two rows are required, and a paragraph starting with Strings.FV()
         /// stops the search.
         /// </summary>
-        private static void MoveSecondaryLineIntoTable(Document o, Table p)
+        private static void MoveSecondaryLineIntoTable(Document document, Table header)
         {
             try
             {
-                string content = o.Content.Text ?? Strings.A();
-                if (!DocumentChecker.IsClauseHeading(o, content)) { return; }
-                if (p.Rows.Count < 2) { return; }
-                Cell target = p.Cell(2, 1);
+                string content = document.Content.Text ?? Strings.A();
+                if (!DocumentChecker.IsClauseHeading(document, content)) { return; }
+                if (header.Rows.Count < 2) { return; }
+                Cell target = header.Cell(2, 1);
                 bool present = false;
                 foreach (Paragraph paragraph in target.Range.Paragraphs)
                 {
@@ -2010,9 +2010,9 @@ public partial class WordDocumentFormatter
                 }
                 if (present) { return; }
 
-                int tableEnd = p.Range.End;
+                int tableEnd = header.Range.End;
                 int seen = 0;
-                foreach (Paragraph paragraph in o.Paragraphs)
+                foreach (Paragraph paragraph in document.Paragraphs)
                 {
                     if (paragraph.Range.Start < tableEnd) { continue; }
                     seen++;
@@ -2042,10 +2042,10 @@ public partial class WordDocumentFormatter
         /// Strings.RB(). Strings.eF() is then replaced by Strings.ef() on every line. Null or empty
         /// input gives Strings.rk().
         /// </summary>
-        private static string NormalizeLeftCellLine(string o)
+        private static string NormalizeLeftCellLine(string line)
         {
-            if (string.IsNullOrEmpty(o)) { return Strings.rk(); }
-            string text = o.Trim().TrimEnd('\r', '\u0007');
+            if (string.IsNullOrEmpty(line)) { return Strings.rk(); }
+            string text = line.Trim().TrimEnd('\r', '\u0007');
             if (Regex.IsMatch(text, Strings.rl(), RegexOptions.IgnoreCase))
             {
                 text = Regex.Replace(text, Strings.Ox(), Strings.RB());
@@ -2070,10 +2070,10 @@ public partial class WordDocumentFormatter
         /// result becomes Strings.DO() + group 1 + Strings.qy(). string.Replace changes every copy
         /// of the matched text, not only the matched position.
         /// </summary>
-        private static string NormalizeRightCellLine(string o)
+        private static string NormalizeRightCellLine(string line)
         {
-            if (string.IsNullOrEmpty(o)) { return Strings.rL(); }
-            string text = o.Trim().TrimEnd('\r', '\u0007');
+            if (string.IsNullOrEmpty(line)) { return Strings.rL(); }
+            string text = line.Trim().TrimEnd('\r', '\u0007');
             Match first = Regex.Match(text, Strings.rM(), RegexOptions.IgnoreCase);
             if (first.Success)
             {
@@ -2093,10 +2093,10 @@ public partial class WordDocumentFormatter
         /// loses 7, with following colons and spaces trimmed. A line already starting with
         /// Strings.Rh() keeps it, and any other line gets it prepended.
         /// </summary>
-        private static string NormalizeSecondaryLine(string o)
+        private static string NormalizeSecondaryLine(string line)
         {
-            if (string.IsNullOrEmpty(o)) { return Strings.A(); }
-            string text = o.Trim();
+            if (string.IsNullOrEmpty(line)) { return Strings.A(); }
+            string text = line.Trim();
             if (text.StartsWith(Strings.Q(), StringComparison.OrdinalIgnoreCase) ||
                 text.StartsWith(Strings.CG(), StringComparison.OrdinalIgnoreCase))
             {
@@ -2249,18 +2249,18 @@ public partial class WordDocumentFormatter
         /// with a size that depends on whether the line comes before the content start. In the
         /// right cell it keeps a single title-marker line before sizing the lines.
         /// </summary>
-        public static void FormatHeaderRow(Table o)
+        public static void FormatHeaderRow(Table table)
         {
             try
             {
-                if (o == null || o.Rows.Count < 1) { return; }
-                Cell left = o.Cell(1, 1);
-                Cell right = o.Cell(1, 2);
-                o.Rows.LeftIndent = 0f;
-                o.LeftPadding = 0f;
-                o.RightPadding = 0f;
-                o.TopPadding = 0f;
-                o.BottomPadding = 0f;
+                if (table == null || table.Rows.Count < 1) { return; }
+                Cell left = table.Cell(1, 1);
+                Cell right = table.Cell(1, 2);
+                table.Rows.LeftIndent = 0f;
+                table.LeftPadding = 0f;
+                table.RightPadding = 0f;
+                table.TopPadding = 0f;
+                table.BottomPadding = 0f;
                 try { ClearCellPadding(left); } catch { }
                 try { ClearCellPadding(right); } catch { }
                 left.VerticalAlignment = WdCellVerticalAlignment.wdCellAlignVerticalTop;
@@ -2270,13 +2270,13 @@ public partial class WordDocumentFormatter
                 RemoveSeparatorParagraphs(left);
                 RemoveSeparatorParagraphs(right);
 
-                Document document = o.Range.Document;
+                Document document = table.Range.Document;
                 bool compact = UserSettings.IsCompactMode() || DocumentChecker.HasCoverSection(document);
                 // Compact mode with a single row is styled entirely by FormatCompactHeaderTable,
                 // after the padding, alignment and separator clean-up above.
-                if (compact && o.Rows.Count == 1)
+                if (compact && table.Rows.Count == 1)
                 {
-                    FormatCompactHeaderTable(o);
+                    FormatCompactHeaderTable(table);
                     return;
                 }
 
@@ -2477,13 +2477,13 @@ public partial class WordDocumentFormatter
         /// font Strings.iy(): the first at a heading size, the rest smaller, and italic only in
         /// compact mode. Right-cell lines are all italic, centred and not bold.
         /// </summary>
-        public static void FormatBodyRow(Table o)
+        public static void FormatBodyRow(Table table)
         {
             try
             {
-                if (o == null || o.Rows.Count < 2) { return; }
-                Cell left = o.Cell(2, 1);
-                Cell right = o.Cell(2, 2);
+                if (table == null || table.Rows.Count < 2) { return; }
+                Cell left = table.Cell(2, 1);
+                Cell right = table.Cell(2, 2);
                 left.VerticalAlignment = WdCellVerticalAlignment.wdCellAlignVerticalTop;
                 right.VerticalAlignment = WdCellVerticalAlignment.wdCellAlignVerticalTop;
                 try { ClearCellPadding(left); } catch { }
@@ -2491,7 +2491,7 @@ public partial class WordDocumentFormatter
                 RemoveSeparatorParagraphs(left);
                 RemoveSeparatorParagraphs(right);
 
-                Document document = o.Range.Document;
+                Document document = table.Range.Document;
                 bool compact = UserSettings.IsCompactMode() || DocumentChecker.HasCoverSection(document);
                 // When DocumentChecker.ValidateDocument rejects the document, secondary lines are
                 // removed from row two left before styling.
@@ -2567,14 +2567,14 @@ public partial class WordDocumentFormatter
         /// inserted or deleted. The title becomes centred, bold and sized by FontSizeFootnote, and
         /// the body loses its space before.
         /// </summary>
-        public static int FormatTitleBlock(Document o)
+        public static int FormatTitleBlock(Document document)
         {
-            if (o == null) { return 0; }
+            if (document == null) { return 0; }
             int count = 0;
             try
             {
-                int limit = o.Content.End;
-                foreach (Table table in o.Tables)
+                int limit = document.Content.End;
+                foreach (Table table in document.Tables)
                 {
                     // The limit is the start of the first table beginning after character 250
                     // whose text contains one of six markers; without one, the search covers the
@@ -2597,7 +2597,7 @@ public partial class WordDocumentFormatter
                 Paragraph body = null;
                 bool reachedBody = false;
 
-                foreach (Paragraph paragraph in o.Paragraphs)
+                foreach (Paragraph paragraph in document.Paragraphs)
                 {
                     // Paragraphs at or past the limit end the scan; paragraphs inside tables and
                     // blank ones are skipped.
@@ -2657,7 +2657,7 @@ public partial class WordDocumentFormatter
 
                     // Blank paragraphs lying strictly between title and body are collected.
                     List<Paragraph> blanks = new List<Paragraph>();
-                    foreach (Paragraph paragraph in o.Paragraphs)
+                    foreach (Paragraph paragraph in document.Paragraphs)
                     {
                         if (paragraph.Range.Start <= title.Range.Start) { continue; }
                         if (paragraph.Range.Start >= body.Range.Start) { break; }
@@ -2672,7 +2672,7 @@ public partial class WordDocumentFormatter
                         // collapsed range at the body start. The range expands over the inserted
                         // text, so Paragraphs[1] is the new blank paragraph. That paragraph gets
                         // font Strings.iy() at 13 points, single spacing and no space around it.
-                        Range insertion = o.Range(body.Range.Start, body.Range.Start);
+                        Range insertion = document.Range(body.Range.Start, body.Range.Start);
                         insertion.InsertBefore(Strings.a());
                         Paragraph spacer = insertion.Paragraphs[1];
                         spacer.Format.SpaceBefore = 0;
@@ -2740,27 +2740,27 @@ public partial class WordDocumentFormatter
         /// True when the upper-cased label starts with neither Strings.NW() nor Strings.nC() and is
         /// not exactly Strings.fw(). A null label counts as Strings.A().
         /// </summary>
-        private static bool IsRegularLabel(RecordInfo o)
+        private static bool IsRegularLabel(RecordInfo record)
         {
-            string label = (o.Label() ?? Strings.A()).ToUpper();
+            string label = (record.Label() ?? Strings.A()).ToUpper();
             return !label.StartsWith(Strings.NW()) && !label.StartsWith(Strings.nC()) && label != Strings.fw();
         }
 
         /// <summary>
         /// Null-tolerant check that Category contains Strings.rn().
         /// </summary>
-        private static bool HasMarkedCategory(RecordInfo o)
+        private static bool HasMarkedCategory(RecordInfo record)
         {
-            return o.Category() != null && o.Category().Contains(Strings.rn());
+            return record.Category() != null && record.Category().Contains(Strings.rn());
         }
 
         /// <summary>
         /// The label checks here are ordinal and case-sensitive: prefix Strings.Nw(), Strings.fw()
         /// or Strings.NY(), or exactly Strings.nU() or Strings.OB().
         /// </summary>
-        private static bool MatchesHeadingLabel(RecordInfo o)
+        private static bool MatchesHeadingLabel(RecordInfo record)
         {
-            string label = o.Label() ?? Strings.A();
+            string label = record.Label() ?? Strings.A();
             return label.StartsWith(Strings.Nw()) || label.StartsWith(Strings.fw()) || label.StartsWith(Strings.NY()) ||
                 label == Strings.nU() || label == Strings.OB();
         }
@@ -2768,25 +2768,25 @@ public partial class WordDocumentFormatter
         /// <summary>
         /// Case-insensitive test of whether the label starts with Strings.fH().
         /// </summary>
-        private static bool StartsWithKnownPrefix(RecordInfo o)
+        private static bool StartsWithKnownPrefix(RecordInfo record)
         {
-            return (o.Label() ?? Strings.A()).StartsWith(Strings.fH(), StringComparison.OrdinalIgnoreCase);
+            return (record.Label() ?? Strings.A()).StartsWith(Strings.fH(), StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
         /// True for a label equal to Strings.Hk() or a category containing Strings.nO().
         /// </summary>
-        private static bool MatchesFirstTerm(RecordInfo o)
+        private static bool MatchesFirstTerm(RecordInfo record)
         {
-            return (o.Label() ?? Strings.A()) == Strings.Hk() || (o.Category() != null && o.Category().Contains(Strings.nO()));
+            return (record.Label() ?? Strings.A()) == Strings.Hk() || (record.Category() != null && record.Category().Contains(Strings.nO()));
         }
 
         /// <summary>
         /// Upper-cases the label, then tests seven prefixes with culture-sensitive StartsWith.
         /// </summary>
-        private static bool MatchesSectionPrefix(RecordInfo o)
+        private static bool MatchesSectionPrefix(RecordInfo record)
         {
-            string label = (o.Label() ?? Strings.A()).ToUpper();
+            string label = (record.Label() ?? Strings.A()).ToUpper();
             return label.StartsWith(Strings.Ov()) || label.StartsWith(Strings.Ou()) || label.StartsWith(Strings.Fj()) ||
                 label.StartsWith(Strings.ex()) || label.StartsWith(Strings.rO()) || label.StartsWith(Strings.ro()) ||
                 label.StartsWith(Strings.rP());
@@ -2795,39 +2795,39 @@ public partial class WordDocumentFormatter
         /// <summary>
         /// Label prefix Strings.z(), or a category containing both Strings.rp() and Strings.oa().
         /// </summary>
-        private static bool MatchesGroupOne(RecordInfo o) { return (o.Label() ?? Strings.A()).StartsWith(Strings.z()) || (o.Category() != null && o.Category().Contains(Strings.rp()) && o.Category().Contains(Strings.oa())); }
+        private static bool MatchesGroupOne(RecordInfo record) { return (record.Label() ?? Strings.A()).StartsWith(Strings.z()) || (record.Category() != null && record.Category().Contains(Strings.rp()) && record.Category().Contains(Strings.oa())); }
 
-        private static bool MatchesGroupOneAlt(RecordInfo o) { return (o.Label() ?? Strings.A()).StartsWith(Strings.z()) || (o.Category() != null && o.Category().Contains(Strings.rp()) && o.Category().Contains(Strings.oa())); }
+        private static bool MatchesGroupOneAlt(RecordInfo record) { return (record.Label() ?? Strings.A()).StartsWith(Strings.z()) || (record.Category() != null && record.Category().Contains(Strings.rp()) && record.Category().Contains(Strings.oa())); }
 
         /// <summary>
         /// Label prefix Strings.rQ(), or a category containing both Strings.rq() and Strings.oa().
         /// </summary>
-        private static bool MatchesGroupTwo(RecordInfo o) { return (o.Label() ?? Strings.A()).StartsWith(Strings.rQ()) || (o.Category() != null && o.Category().Contains(Strings.rq()) && o.Category().Contains(Strings.oa())); }
+        private static bool MatchesGroupTwo(RecordInfo record) { return (record.Label() ?? Strings.A()).StartsWith(Strings.rQ()) || (record.Category() != null && record.Category().Contains(Strings.rq()) && record.Category().Contains(Strings.oa())); }
 
-        private static bool MatchesGroupTwoAlt(RecordInfo o) { return (o.Label() ?? Strings.A()).StartsWith(Strings.rQ()) || (o.Category() != null && o.Category().Contains(Strings.rq()) && o.Category().Contains(Strings.oa())); }
+        private static bool MatchesGroupTwoAlt(RecordInfo record) { return (record.Label() ?? Strings.A()).StartsWith(Strings.rQ()) || (record.Category() != null && record.Category().Contains(Strings.rq()) && record.Category().Contains(Strings.oa())); }
 
         /// <summary>
         /// Label prefix Strings.Oz(), or a category containing both Strings.oA() and Strings.oa().
         /// </summary>
-        private static bool MatchesGroupThree(RecordInfo o) { return (o.Label() ?? Strings.A()).StartsWith(Strings.Oz()) || (o.Category() != null && o.Category().Contains(Strings.oA()) && o.Category().Contains(Strings.oa())); }
+        private static bool MatchesGroupThree(RecordInfo record) { return (record.Label() ?? Strings.A()).StartsWith(Strings.Oz()) || (record.Category() != null && record.Category().Contains(Strings.oA()) && record.Category().Contains(Strings.oa())); }
 
-        private static bool MatchesGroupThreeAlt(RecordInfo o) { return (o.Label() ?? Strings.A()).StartsWith(Strings.Oz()) || (o.Category() != null && o.Category().Contains(Strings.oA()) && o.Category().Contains(Strings.oa())); }
+        private static bool MatchesGroupThreeAlt(RecordInfo record) { return (record.Label() ?? Strings.A()).StartsWith(Strings.Oz()) || (record.Category() != null && record.Category().Contains(Strings.oA()) && record.Category().Contains(Strings.oa())); }
 
-        private static bool MatchesGroupThreeCopy(RecordInfo o) { return (o.Label() ?? Strings.A()).StartsWith(Strings.Oz()) || (o.Category() != null && o.Category().Contains(Strings.oA()) && o.Category().Contains(Strings.oa())); }
+        private static bool MatchesGroupThreeCopy(RecordInfo record) { return (record.Label() ?? Strings.A()).StartsWith(Strings.Oz()) || (record.Category() != null && record.Category().Contains(Strings.oA()) && record.Category().Contains(Strings.oa())); }
 
         /// <summary>
         /// Two stages. First the record needs label Strings.bb(), name Strings.CP(), or a label
         /// ending in Strings.rR(); then its category must contain one of five texts. A null
         /// category, or a record failing the first stage, gives false.
         /// </summary>
-        private static bool MatchesSignatureBlock(RecordInfo o)
+        private static bool MatchesSignatureBlock(RecordInfo record)
         {
-            if (o.Label() == Strings.bb() || o.Name() == Strings.CP() || (o.Label() ?? Strings.A()).EndsWith(Strings.rR()))
+            if (record.Label() == Strings.bb() || record.Name() == Strings.CP() || (record.Label() ?? Strings.A()).EndsWith(Strings.rR()))
             {
-                if (o.Category() != null)
+                if (record.Category() != null)
                 {
-                    return o.Category().Contains(Strings.rr()) || o.Category().Contains(Strings.rS()) || o.Category().Contains(Strings.rs()) ||
-                        o.Category().Contains(Strings.rT()) || o.Category().Contains(Strings.rt());
+                    return record.Category().Contains(Strings.rr()) || record.Category().Contains(Strings.rS()) || record.Category().Contains(Strings.rs()) ||
+                        record.Category().Contains(Strings.rT()) || record.Category().Contains(Strings.rt());
                 }
             }
             return false;
@@ -2836,9 +2836,9 @@ public partial class WordDocumentFormatter
         /// <summary>
         /// Case-insensitive test of whether the label starts with Strings.rU() or Strings.ru().
         /// </summary>
-        private static bool MatchesLabelPairOne(RecordInfo o)
+        private static bool MatchesLabelPairOne(RecordInfo record)
         {
-            string label = o.Label() ?? Strings.A();
+            string label = record.Label() ?? Strings.A();
             return label.StartsWith(Strings.rU(), StringComparison.OrdinalIgnoreCase) ||
                 label.StartsWith(Strings.ru(), StringComparison.OrdinalIgnoreCase);
         }
@@ -2847,34 +2847,34 @@ public partial class WordDocumentFormatter
         /// Five case-insensitive label prefixes, or a category containing Strings.oA() on its own,
         /// with no Strings.oa() required.
         /// </summary>
-        private static bool MatchesLabelSetOne(RecordInfo o)
+        private static bool MatchesLabelSetOne(RecordInfo record)
         {
-            string label = o.Label() ?? Strings.A();
+            string label = record.Label() ?? Strings.A();
             return label.StartsWith(Strings.rV(), StringComparison.OrdinalIgnoreCase) ||
                 label.StartsWith(Strings.rv(), StringComparison.OrdinalIgnoreCase) ||
                 label.StartsWith(Strings.rW(), StringComparison.OrdinalIgnoreCase) ||
                 label.StartsWith(Strings.rw(), StringComparison.OrdinalIgnoreCase) ||
                 label.StartsWith(Strings.rX(), StringComparison.OrdinalIgnoreCase) ||
-                (o.Category() != null && o.Category().Contains(Strings.oA()));
+                (record.Category() != null && record.Category().Contains(Strings.oA()));
         }
 
-        private static bool MatchesLabelTwo(RecordInfo o)
+        private static bool MatchesLabelTwo(RecordInfo record)
         {
-            return (o.Label() ?? Strings.A()).StartsWith(Strings.rx(), StringComparison.OrdinalIgnoreCase);
+            return (record.Label() ?? Strings.A()).StartsWith(Strings.rx(), StringComparison.OrdinalIgnoreCase);
         }
 
-        private static bool MatchesLabelThree(RecordInfo o)
+        private static bool MatchesLabelThree(RecordInfo record)
         {
-            return (o.Label() ?? Strings.A()).StartsWith(Strings.rY(), StringComparison.OrdinalIgnoreCase);
+            return (record.Label() ?? Strings.A()).StartsWith(Strings.rY(), StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
         /// Case-insensitive test of the label against five prefixes; a null label counts as
         /// Strings.A().
         /// </summary>
-        private static bool MatchesLabelSetTwo(RecordInfo o)
+        private static bool MatchesLabelSetTwo(RecordInfo record)
         {
-            string label = o.Label() ?? Strings.A();
+            string label = record.Label() ?? Strings.A();
             return label.StartsWith(Strings.ry(), StringComparison.OrdinalIgnoreCase) ||
                 label.StartsWith(Strings.rZ(), StringComparison.OrdinalIgnoreCase) ||
                 label.StartsWith(Strings.rz(), StringComparison.OrdinalIgnoreCase) ||
@@ -2882,9 +2882,9 @@ public partial class WordDocumentFormatter
                 label.StartsWith(Strings.Sa(), StringComparison.OrdinalIgnoreCase);
         }
 
-        private static bool MatchesLabelSetThree(RecordInfo o)
+        private static bool MatchesLabelSetThree(RecordInfo record)
         {
-            string label = o.Label() ?? Strings.A();
+            string label = record.Label() ?? Strings.A();
             return label.StartsWith(Strings.NX(), StringComparison.OrdinalIgnoreCase) ||
                 label.StartsWith(Strings.SB(), StringComparison.OrdinalIgnoreCase) ||
                 label.StartsWith(Strings.Nx(), StringComparison.OrdinalIgnoreCase);
@@ -2893,30 +2893,30 @@ public partial class WordDocumentFormatter
         /// <summary>
         /// Passes the raw range text, paragraph mark included, to DocumentChecker.IsClosingText.
         /// </summary>
-        private static bool IsClosingParagraph(Paragraph o)
+        private static bool IsClosingParagraph(Paragraph paragraph)
         {
-            return DocumentChecker.IsClosingText(o.Range.Text);
+            return DocumentChecker.IsClosingText(paragraph.Range.Text);
         }
 
-        private static bool MatchesLabelPairTwo(RecordInfo o)
+        private static bool MatchesLabelPairTwo(RecordInfo record)
         {
-            string label = o.Label() ?? Strings.A();
+            string label = record.Label() ?? Strings.A();
             return label.StartsWith(Strings.Sb()) || label.StartsWith(Strings.SC());
         }
 
         /// <summary>
         /// Label exactly Strings.bi(), or a category containing Strings.Sc() or Strings.SD().
         /// </summary>
-        private static bool MatchesStampCategory(RecordInfo o) { return o.Label() == Strings.bi() || (o.Category() != null && (o.Category().Contains(Strings.Sc()) || o.Category().Contains(Strings.SD()))); }
+        private static bool MatchesStampCategory(RecordInfo record) { return record.Label() == Strings.bi() || (record.Category() != null && (record.Category().Contains(Strings.Sc()) || record.Category().Contains(Strings.SD()))); }
 
-        private static bool MatchesFirstTermAlt(RecordInfo o)
+        private static bool MatchesFirstTermAlt(RecordInfo record)
         {
-            return (o.Label() ?? Strings.A()) == Strings.Hk() || (o.Category() != null && o.Category().Contains(Strings.nO()));
+            return (record.Label() ?? Strings.A()) == Strings.Hk() || (record.Category() != null && record.Category().Contains(Strings.nO()));
         }
 
-        private static bool MatchesLabelPairThree(RecordInfo o)
+        private static bool MatchesLabelPairThree(RecordInfo record)
         {
-            string label = o.Label() ?? Strings.A();
+            string label = record.Label() ?? Strings.A();
             return label.StartsWith(Strings.NY(), StringComparison.OrdinalIgnoreCase) ||
                 label.StartsWith(Strings.Sa(), StringComparison.OrdinalIgnoreCase);
         }
@@ -2924,9 +2924,9 @@ public partial class WordDocumentFormatter
         /// <summary>
         /// Label equal to Strings.Ii() ignoring case, or starting with Strings.NX().
         /// </summary>
-        private static bool MatchesLabelPairFour(RecordInfo o)
+        private static bool MatchesLabelPairFour(RecordInfo record)
         {
-            string label = o.Label() ?? Strings.A();
+            string label = record.Label() ?? Strings.A();
             return label.Equals(Strings.Ii(), StringComparison.OrdinalIgnoreCase) ||
                 label.StartsWith(Strings.NX(), StringComparison.OrdinalIgnoreCase);
         }
@@ -2951,21 +2951,21 @@ public partial class WordDocumentFormatter
             public List<Tuple<int, int>> excludedRanges;
 
             /// <summary>
-            /// Asks Word whether position o is within a table. If that call throws, o counts when
+            /// Asks Word whether position is within a table. If that call throws, position counts when
             /// it falls in any half-open range [Item1, Item2) of excludedRanges. Example: with
             /// (100, 200), 100 counts and 200 does not.
             /// </summary>
-            public bool IsInFootnote(int o)
+            public bool IsInTable(int position)
             {
                 try
                 {
-                    return (bool)holder.Document.Range(o, o).get_Information(WdInformation.wdWithInTable);
+                    return (bool)holder.Document.Range(position, position).get_Information(WdInformation.wdWithInTable);
                 }
                 catch
                 {
                     for (int i = 0; i < excludedRanges.Count; i++)
                     {
-                        if (o >= excludedRanges[i].Item1 && o < excludedRanges[i].Item2) { return true; }
+                        if (position >= excludedRanges[i].Item1 && position < excludedRanges[i].Item2) { return true; }
                     }
                     return false;
                 }
@@ -2993,13 +2993,13 @@ public partial class WordDocumentFormatter
             /// marker texts, are ignored. The regexes run in a fixed order and seenMatches is
             /// shared, so a value found by an earlier regex is never rewritten by a later one.
             /// </summary>
-            public void CollectMatches(string o)
+            public void CollectMatches(string text)
             {
                 MatchCollector collector = new MatchCollector();
                 collector.owner = this;
                 collector.rangeChecker = checker;
                 collector.documentHolder = documentHolder;
-                collector.text = o;
+                collector.text = text;
                 if (string.IsNullOrEmpty(collector.text)) { return; }
                 collector.text = collector.text.Trim();
                 if (collector.text.StartsWith(Strings.fD()) || collector.text.StartsWith(Strings.gT()) ||
@@ -3033,20 +3033,20 @@ public partial class WordDocumentFormatter
                 public string text;
 
                 /// <summary>
-                /// For each match of o in text, the trimmed value is recorded in seenMatches before
+                /// For each match of pattern in text, the trimmed value is recorded in seenMatches before
                 /// any replacement. Each value is therefore tried once per DocumentMatcher, even
                 /// when the replacement finds nothing. The replacement is the prefix, Strings.fU()
-                /// and trimmed group 2; the prefix is Strings.BCb() when p is true and group 1
+                /// and trimmed group 2; the prefix is Strings.BCb() when fixedPrefix is true and group 1
                 /// upper-cased otherwise.
                 /// </summary>
-                public void AddMatches(Regex o, bool p)
+                public void AddMatches(Regex pattern, bool fixedPrefix)
                 {
-                    foreach (Match match in o.Matches(text))
+                    foreach (Match match in pattern.Matches(text))
                     {
                         string value = match.Value.Trim();
                         if (owner.seenMatches.Contains(value)) { continue; }
                         owner.seenMatches.Add(value);
-                        string prefix = p ? Strings.BCb() : match.Groups[1].Value.ToUpper();
+                        string prefix = fixedPrefix ? Strings.BCb() : match.Groups[1].Value.ToUpper();
                         string rest = match.Groups[2].Value.Trim();
                         string replacement = prefix + Strings.fU() + rest;
                         // ReplaceIfPresent gets rangeChecker.sourceName as its guard text. When

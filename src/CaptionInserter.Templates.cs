@@ -88,7 +88,7 @@ namespace DocumentFormatting
         {
             private readonly IDictionary<string, object> fields;
 
-            protected StoredRecord(IDictionary<string, object> o) { fields = o ?? new Dictionary<string, object>(); }
+            protected StoredRecord(IDictionary<string, object> values) { fields = values ?? new Dictionary<string, object>(); }
 
             protected string Text(string key)
             {
@@ -108,7 +108,7 @@ namespace DocumentFormatting
         /// </summary>
         private class G : StoredRecord
         {
-            public G(IDictionary<string, object> o) : base(o) { }
+            public G(IDictionary<string, object> values) : base(values) { }
 
             public string A() { return Text(nameof(A)); }
             public string B() { return Text(nameof(B)); }
@@ -126,7 +126,7 @@ namespace DocumentFormatting
         /// </summary>
         private class g : G
         {
-            public g(IDictionary<string, object> o) : base(o) { }
+            public g(IDictionary<string, object> values) : base(values) { }
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace DocumentFormatting
         /// </summary>
         private class H : StoredRecord
         {
-            public H(IDictionary<string, object> o) : base(o) { }
+            public H(IDictionary<string, object> values) : base(values) { }
 
             public string A() { return Text(nameof(A)); }
             public string B() { return Text(nameof(B)); }
@@ -148,7 +148,7 @@ namespace DocumentFormatting
         /// </summary>
         private class h : StoredRecord
         {
-            public h(IDictionary<string, object> o) : base(o) { }
+            public h(IDictionary<string, object> values) : base(values) { }
 
             public string A() { return Text(nameof(A)); }
             public string b() { return Text(nameof(b)); }

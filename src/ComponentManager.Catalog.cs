@@ -19,11 +19,11 @@ namespace DocumentFormatting
             private readonly T2 replacement;
             private readonly T3 description;
 
-            public PatternRule(T1 o, T2 p, T3 q) { pattern = o; replacement = p; description = q; }
+            public PatternRule(T1 pattern, T2 replacement, T3 description) { this.pattern = pattern; this.replacement = replacement; this.description = description; }
 
-            public T1 A() { return pattern; }
-            public T2 a() { return replacement; }
-            public T3 B() { return description; }
+            public T1 Pattern() { return pattern; }
+            public T2 Replacement() { return replacement; }
+            public T3 Description() { return description; }
         }
 
         /// <summary>
@@ -83,19 +83,19 @@ namespace DocumentFormatting
         /// <summary>
         /// Longer keys first, so a longer term claims its span before a shorter term inside it.
         /// </summary>
-        private static int CompareByKeyLengthDescending(KeyValuePair<string, string> o, KeyValuePair<string, string> p)
+        private static int CompareByKeyLengthDescending(KeyValuePair<string, string> first, KeyValuePair<string, string> second)
         {
-            return (p.Key ?? Res.A()).Length.CompareTo((o.Key ?? Res.A()).Length);
+            return (second.Key ?? Res.A()).Length.CompareTo((first.Key ?? Res.A()).Length);
         }
 
         /// <summary>
         /// Longer keys first as above; keys of equal length in ordinal order, so the order does not
         /// depend on the dictionary's.
         /// </summary>
-        private static int CompareKeysByLength(KeyValuePair<string, string> o, KeyValuePair<string, string> p)
+        private static int CompareKeysByLength(KeyValuePair<string, string> first, KeyValuePair<string, string> second)
         {
-            int byLength = CompareByKeyLengthDescending(o, p);
-            return byLength != 0 ? byLength : string.CompareOrdinal(o.Key, p.Key);
+            int byLength = CompareByKeyLengthDescending(first, second);
+            return byLength != 0 ? byLength : string.CompareOrdinal(first.Key, second.Key);
         }
 
         /// <summary>

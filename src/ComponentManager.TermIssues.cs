@@ -350,7 +350,7 @@ namespace DocumentFormatting
                     {
                         // Rules run in array order with IgnoreCase, so an earlier rule claims a
                         // span before a later rule can match there.
-                        var matches = Regex.Matches(cleaned, rule.A(), RegexOptions.IgnoreCase);
+                        var matches = Regex.Matches(cleaned, rule.Pattern(), RegexOptions.IgnoreCase);
                         foreach (Match match in matches)
                         {
                             int start = match.Index, end = match.Index + match.Length;
@@ -359,7 +359,7 @@ namespace DocumentFormatting
                             if (overlaps) continue;
 
                             string found = match.Value;
-                            string replacementTemplate = rule.a();
+                            string replacementTemplate = rule.Replacement();
                             // Each token made of Res.Zt() and a group number is replaced by that
                             // group's captured text. A group that did not take part in the match
                             // yields an empty string.
@@ -380,7 +380,7 @@ namespace DocumentFormatting
                             {
                                 seenKeys.Add(key);
                                 handledRanges.Add(new int[] { start, end });
-                                issues.Add(new RecordInfo(Res.bN(), found, Res.Px(), string.Format(rule.B(), found, replacement), replacement, found, Res.A(), -1, -1));
+                                issues.Add(new RecordInfo(Res.bN(), found, Res.Px(), string.Format(rule.Description(), found, replacement), replacement, found, Res.A(), -1, -1));
                             }
                         }
                     }

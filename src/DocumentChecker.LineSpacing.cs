@@ -21,12 +21,12 @@ namespace DocumentFormatting
         /// Clears the highlight in every story except the main text (headers, footers, notes, text
         /// boxes), following NextStoryRange through the linked ranges of each story type.
         /// </summary>
-        public static void ClearStoryHighlights(Document o)
+        public static void ClearStoryHighlights(Document document)
         {
-            if (o == null) return;
+            if (document == null) return;
             try
             {
-                foreach (Range story in o.StoryRanges)
+                foreach (Range story in document.StoryRanges)
                 {
                     if (story.StoryType == WdStoryType.wdMainTextStory) continue;
                     Range current = story;

@@ -202,18 +202,18 @@ namespace DocumentFormatting
             }
         }
 
-        public static bool IsItalicParagraph(Paragraph o)
+        public static bool IsItalicParagraph(Paragraph paragraph)
         {
-            if (o == null) return false;
+            if (paragraph == null) return false;
             
             try
             {
-                int p = o.Range.Font.Italic;
+                int p = paragraph.Range.Font.Italic;
                 if (p == 0) return false; // Tắt hẳn -> Không nghiêng
                 if (p == -1) return true; // Bật hẳn -> Nghiêng
                 
                 // Mixed Italic -> Check first word
-                string q = o.Range.Text != null ? o.Range.Text.Trim() : DocumentStrings.LocalizedStrings.A();
+                string q = paragraph.Range.Text != null ? paragraph.Range.Text.Trim() : DocumentStrings.LocalizedStrings.A();
                 if (string.IsNullOrEmpty(q)) return false;
                 
                 // Bypass starting dash (e.g. - Ở Lào)
@@ -225,10 +225,10 @@ namespace DocumentFormatting
                 int s = Math.Min(8, q.Length - r);
                 if (s > 0) // Chỉ kiểm tra phần tiếp theo nếu còn chữ (không tính dấu gạch ngang)
                 {
-                    int t = o.Range.Start + r;
+                    int t = paragraph.Range.Start + r;
                     // The end is capped at the paragraph end so the probe range never runs past
                     // the paragraph.
-                    Range u = o.Range.Document.Range(t, Math.Min(t + s, o.Range.End));
+                    Range u = paragraph.Range.Document.Range(t, Math.Min(t + s, paragraph.Range.End));
                     if (u.Font.Italic == -1) return true; // Vế đầu bật Nghiêng
                 }
 
@@ -253,7 +253,7 @@ namespace DocumentFormatting
 
                 int w = 0;
                 
-                foreach (Range x in o.Range.Words)
+                foreach (Range x in paragraph.Range.Words)
                 {
                     try
                     {
@@ -296,20 +296,20 @@ namespace DocumentFormatting
             catch { return false; }
         }
 
-        private static bool IsCandidate(string o)
+        private static bool IsCandidate(string text)
         {
-            return IsClosingText(o);
+            return IsClosingText(text);
         }
 
-        public static void ClearHighlight(Document o)
+        public static void ClearHighlight(Document document)
         {
-            if (o == null) return;
+            if (document == null) return;
             try
             {
                 // Content covers the main text story only. Other stories are left to
                 // ClearStoryHighlights.
-                o.Content.HighlightColorIndex = WdColorIndex.wdNoHighlight;
-                ClearStoryHighlights(o);
+                document.Content.HighlightColorIndex = WdColorIndex.wdNoHighlight;
+                ClearStoryHighlights(document);
             }
             catch { }
         }

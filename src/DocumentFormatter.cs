@@ -2712,25 +2712,25 @@ namespace DocumentFormatting
                 FontColor = WdColor.wdColorAutomatic;
             }
 
-            public bool Matches(ColorState o)
+            public bool Matches(ColorState other)
             {
-                if (o == null) return false;
-                if (!HasColor || !o.HasColor) return false;
+                if (other == null) return false;
+                if (!HasColor || !other.HasColor) return false;
                 // Highlight decides when both sides carry one; otherwise shading, then font color.
-                if (HighlightColor != WdColorIndex.wdNoHighlight && o.HighlightColor != WdColorIndex.wdNoHighlight)
+                if (HighlightColor != WdColorIndex.wdNoHighlight && other.HighlightColor != WdColorIndex.wdNoHighlight)
                 {
-                    return HighlightColor == o.HighlightColor;
+                    return HighlightColor == other.HighlightColor;
                 }
                 if (ShadingColor != WdColor.wdColorAutomatic && ShadingColor != WdColor.wdColorWhite && ShadingColor != WdColor.wdColorBlack
-                    && o.ShadingColor != WdColor.wdColorAutomatic && o.ShadingColor != WdColor.wdColorWhite && o.ShadingColor != WdColor.wdColorBlack)
+                    && other.ShadingColor != WdColor.wdColorAutomatic && other.ShadingColor != WdColor.wdColorWhite && other.ShadingColor != WdColor.wdColorBlack)
                 {
-                    return ShadingColor == o.ShadingColor;
+                    return ShadingColor == other.ShadingColor;
                 }
                 // Font colours match only when both are definite and neither is black or
                 // automatic.
                 return FontColor != WdColor.wdColorAutomatic && FontColor != WdColor.wdColorBlack && (int)FontColor != 9999999
-                    && o.FontColor != WdColor.wdColorAutomatic && o.FontColor != WdColor.wdColorBlack && (int)o.FontColor != 9999999
-                    && FontColor == o.FontColor;
+                    && other.FontColor != WdColor.wdColorAutomatic && other.FontColor != WdColor.wdColorBlack && (int)other.FontColor != 9999999
+                    && FontColor == other.FontColor;
             }
         }
 

@@ -208,82 +208,82 @@ namespace DocumentFormatting
             
             try
             {
-                int p = paragraph.Range.Font.Italic;
-                if (p == 0) return false; // Tắt hẳn -> Không nghiêng
-                if (p == -1) return true; // Bật hẳn -> Nghiêng
+                int italic = paragraph.Range.Font.Italic;
+                if (italic == 0) return false; // Tắt hẳn -> Không nghiêng
+                if (italic == -1) return true; // Bật hẳn -> Nghiêng
                 
                 // Mixed Italic -> Check first word
-                string q = paragraph.Range.Text != null ? paragraph.Range.Text.Trim() : DocumentStrings.LocalizedStrings.A();
-                if (string.IsNullOrEmpty(q)) return false;
+                string text = paragraph.Range.Text != null ? paragraph.Range.Text.Trim() : DocumentStrings.LocalizedStrings.A();
+                if (string.IsNullOrEmpty(text)) return false;
                 
                 // Bypass starting dash (e.g. - Ở Lào)
-                int r = 0;
-                while (r < q.Length && (char.IsWhiteSpace(q[r]) || q[r] == '-' || q[r] == '–' || q[r] == '—')) r++;
+                int skip = 0;
+                while (skip < text.Length && (char.IsWhiteSpace(text[skip]) || text[skip] == '-' || text[skip] == '–' || text[skip] == '—')) skip++;
                 // Looks at no more than 8 characters after the leading dashes. For example, "- Ở
-                // Lào" skips 2, leaving 5 characters, so s = 5. If only dashes remain, s is 0 and
+                // Lào" skips 2, leaving 5 characters, so probeLength = 5. If only dashes remain, probeLength is 0 and
                 // this check is skipped.
-                int s = Math.Min(8, q.Length - r);
-                if (s > 0) // Chỉ kiểm tra phần tiếp theo nếu còn chữ (không tính dấu gạch ngang)
+                int probeLength = Math.Min(8, text.Length - skip);
+                if (probeLength > 0) // Chỉ kiểm tra phần tiếp theo nếu còn chữ (không tính dấu gạch ngang)
                 {
-                    int t = paragraph.Range.Start + r;
+                    int probeStart = paragraph.Range.Start + skip;
                     // The end is capped at the paragraph end so the probe range never runs past
                     // the paragraph.
-                    Range u = paragraph.Range.Document.Range(t, Math.Min(t + s, paragraph.Range.End));
-                    if (u.Font.Italic == -1) return true; // Vế đầu bật Nghiêng
+                    Range probe = paragraph.Range.Document.Range(probeStart, Math.Min(probeStart + probeLength, paragraph.Range.End));
+                    if (probe.Font.Italic == -1) return true; // Vế đầu bật Nghiêng
                 }
 
-                HashSet<string> v = UserSettings.GetHeaderKeywords();
-                v.Add(DocumentStrings.LocalizedStrings.ni());
-                v.Add(DocumentStrings.LocalizedStrings.nJ());
-                v.Add(DocumentStrings.LocalizedStrings.nj());
-                v.Add(DocumentStrings.LocalizedStrings.nK());
-                v.Add(DocumentStrings.LocalizedStrings.nk());
-                v.Add(DocumentStrings.LocalizedStrings.nL());
-                v.Add(DocumentStrings.LocalizedStrings.nl());
-                v.Add(DocumentStrings.LocalizedStrings.nM());
-                v.Add(DocumentStrings.LocalizedStrings.nm());
-                v.Add(DocumentStrings.LocalizedStrings.nN());
-                v.Add(DocumentStrings.LocalizedStrings.nn());
-                v.Add(DocumentStrings.LocalizedStrings.nO());
-                v.Add(DocumentStrings.LocalizedStrings.no());
-                v.Add(DocumentStrings.LocalizedStrings.nP());
-                v.Add(DocumentStrings.LocalizedStrings.np());
-                v.Add(DocumentStrings.LocalizedStrings.nQ());
-                v.Add(DocumentStrings.LocalizedStrings.nq());
+                HashSet<string> keywords = UserSettings.GetHeaderKeywords();
+                keywords.Add(DocumentStrings.LocalizedStrings.ni());
+                keywords.Add(DocumentStrings.LocalizedStrings.nJ());
+                keywords.Add(DocumentStrings.LocalizedStrings.nj());
+                keywords.Add(DocumentStrings.LocalizedStrings.nK());
+                keywords.Add(DocumentStrings.LocalizedStrings.nk());
+                keywords.Add(DocumentStrings.LocalizedStrings.nL());
+                keywords.Add(DocumentStrings.LocalizedStrings.nl());
+                keywords.Add(DocumentStrings.LocalizedStrings.nM());
+                keywords.Add(DocumentStrings.LocalizedStrings.nm());
+                keywords.Add(DocumentStrings.LocalizedStrings.nN());
+                keywords.Add(DocumentStrings.LocalizedStrings.nn());
+                keywords.Add(DocumentStrings.LocalizedStrings.nO());
+                keywords.Add(DocumentStrings.LocalizedStrings.no());
+                keywords.Add(DocumentStrings.LocalizedStrings.nP());
+                keywords.Add(DocumentStrings.LocalizedStrings.np());
+                keywords.Add(DocumentStrings.LocalizedStrings.nQ());
+                keywords.Add(DocumentStrings.LocalizedStrings.nq());
 
-                int w = 0;
+                int italicWords = 0;
                 
-                foreach (Range x in paragraph.Range.Words)
+                foreach (Range word in paragraph.Range.Words)
                 {
                     try
                     {
                         // Word reports mixed formatting as a value other than 0 or -1, so a word
                         // that is only partly italic also counts.
-                        if (x.Font.Italic != 0) // Bật hẳn hoặc Mixed cũng tính là có dính Italic
+                        if (word.Font.Italic != 0) // Bật hẳn hoặc Mixed cũng tính là có dính Italic
                         {
-                            string y = x.Text != null ? x.Text.Trim() : DocumentStrings.LocalizedStrings.A();
-                            if (string.IsNullOrEmpty(y)) continue;
+                            string wordText = word.Text != null ? word.Text.Trim() : DocumentStrings.LocalizedStrings.A();
+                            if (string.IsNullOrEmpty(wordText)) continue;
                             // Tách riêng các dấu câu dính liền trong token (như "Sơn:")
-                            string z = y.Trim(new char[] { ' ', '\t', '\r', '\n', '\a', ',', ';', '.', ':', '(', ')', '"', '\'', '-', '/', '\\', '–', '—' });
-                            if (string.IsNullOrEmpty(z)) continue;
+                            string token = wordText.Trim(new char[] { ' ', '\t', '\r', '\n', '\a', ',', ';', '.', ':', '(', ')', '"', '\'', '-', '/', '\\', '–', '—' });
+                            if (string.IsNullOrEmpty(token)) continue;
 
-                            if (z.StartsWith(DocumentStrings.LocalizedStrings.fs(), StringComparison.OrdinalIgnoreCase)) continue;
+                            if (token.StartsWith(DocumentStrings.LocalizedStrings.fs(), StringComparison.OrdinalIgnoreCase)) continue;
 
-                            if (string.Equals(z, DocumentStrings.LocalizedStrings.ni(), StringComparison.OrdinalIgnoreCase) ||
-                                string.Equals(z, DocumentStrings.LocalizedStrings.nJ(), StringComparison.OrdinalIgnoreCase) ||
-                                string.Equals(z, DocumentStrings.LocalizedStrings.nj(), StringComparison.OrdinalIgnoreCase) ||
-                                string.Equals(z, DocumentStrings.LocalizedStrings.nK(), StringComparison.OrdinalIgnoreCase) ||
-                                string.Equals(z, DocumentStrings.LocalizedStrings.nk(), StringComparison.OrdinalIgnoreCase) ||
-                                string.Equals(z, DocumentStrings.LocalizedStrings.nL(), StringComparison.OrdinalIgnoreCase) ||
-                                string.Equals(z, DocumentStrings.LocalizedStrings.nn(), StringComparison.OrdinalIgnoreCase) ||
-                                z.IndexOf(DocumentStrings.LocalizedStrings.nl(), StringComparison.OrdinalIgnoreCase) >= 0)
+                            if (string.Equals(token, DocumentStrings.LocalizedStrings.ni(), StringComparison.OrdinalIgnoreCase) ||
+                                string.Equals(token, DocumentStrings.LocalizedStrings.nJ(), StringComparison.OrdinalIgnoreCase) ||
+                                string.Equals(token, DocumentStrings.LocalizedStrings.nj(), StringComparison.OrdinalIgnoreCase) ||
+                                string.Equals(token, DocumentStrings.LocalizedStrings.nK(), StringComparison.OrdinalIgnoreCase) ||
+                                string.Equals(token, DocumentStrings.LocalizedStrings.nk(), StringComparison.OrdinalIgnoreCase) ||
+                                string.Equals(token, DocumentStrings.LocalizedStrings.nL(), StringComparison.OrdinalIgnoreCase) ||
+                                string.Equals(token, DocumentStrings.LocalizedStrings.nn(), StringComparison.OrdinalIgnoreCase) ||
+                                token.IndexOf(DocumentStrings.LocalizedStrings.nl(), StringComparison.OrdinalIgnoreCase) >= 0)
                                 continue;
 
                             // Matching here follows the comparer of the set returned by settings,
                             // not the case-insensitive checks above.
-                            if (v.Contains(z)) continue;
+                            if (keywords.Contains(token)) continue;
 
-                            w++;
+                            italicWords++;
                         }
                     }
                     catch { }
@@ -291,7 +291,7 @@ namespace DocumentFormatting
 
                 // A single stray italic word is tolerated. Only two or more italic words mark a
                 // mixed paragraph as italic.
-                return w >= 2; // Phạt Italic Mixed nếu có 2 chữ trở lên dính Italic
+                return italicWords >= 2; // Phạt Italic Mixed nếu có 2 chữ trở lên dính Italic
             }
             catch { return false; }
         }

@@ -47,20 +47,20 @@ namespace DocumentFormatting
                 bool compact = UserSettings.IsCompactMode();
                 // The compact values are millimetres, converted to points: 20 × 2.83465 ≈ 56.69
                 // pt.
-                float t = (compact ? 20f : UserSettings.TopMarginTenths()) * PointsPerMillimeter;
-                float b = (compact ? 20f : UserSettings.BottomMarginTenths()) * PointsPerMillimeter;
-                float m = (compact ? 30f : UserSettings.LeftMarginTenths()) * PointsPerMillimeter;
-                float p = (compact ? 15f : UserSettings.RightMarginTenths()) * PointsPerMillimeter;
+                float top = (compact ? 20f : UserSettings.TopMarginTenths()) * PointsPerMillimeter;
+                float bottom = (compact ? 20f : UserSettings.BottomMarginTenths()) * PointsPerMillimeter;
+                float left = (compact ? 30f : UserSettings.LeftMarginTenths()) * PointsPerMillimeter;
+                float right = (compact ? 15f : UserSettings.RightMarginTenths()) * PointsPerMillimeter;
 
                 foreach (Microsoft.Office.Interop.Word.Section section in doc.Sections)
                 {
                     Microsoft.Office.Interop.Word.PageSetup ps = section.PageSetup;
                     // Every section is set to A4, whatever paper size it had before.
                     ps.PaperSize = Microsoft.Office.Interop.Word.WdPaperSize.wdPaperA4;
-                    ps.TopMargin = t;
-                    ps.BottomMargin = b;
-                    ps.LeftMargin = m;
-                    ps.RightMargin = p;
+                    ps.TopMargin = top;
+                    ps.BottomMargin = bottom;
+                    ps.LeftMargin = left;
+                    ps.RightMargin = right;
                 }
 
                 ApplyDocumentDefaults(doc);

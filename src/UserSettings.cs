@@ -927,16 +927,16 @@ namespace DocumentFormatting
             }
         }
 
-        public static void SaveHeaderSet(string l1, string l2, string l3, string l4, string l5, string l6, string font, string titleFontName)
+        public static void SaveHeaderSet(string headerLeftText, string headerCenterText, string headerRightText, string footerLeftText, string footerCenterText, string footerRightText, string font, string titleFontName)
         {
             // Null arguments become A(). The cached fields are updated before the write, so if the
             // write fails memory and registry disagree until the next forced reload.
-            headerLeft = l1 ?? DocumentStrings.LocalizedStrings.A();
-            headerCenter = l2 ?? DocumentStrings.LocalizedStrings.A();
-            headerRight = l3 ?? DocumentStrings.LocalizedStrings.A();
-            footerLeft = l4 ?? DocumentStrings.LocalizedStrings.A();
-            footerCenter = l5 ?? DocumentStrings.LocalizedStrings.A();
-            footerRight = l6 ?? DocumentStrings.LocalizedStrings.A();
+            headerLeft = headerLeftText ?? DocumentStrings.LocalizedStrings.A();
+            headerCenter = headerCenterText ?? DocumentStrings.LocalizedStrings.A();
+            headerRight = headerRightText ?? DocumentStrings.LocalizedStrings.A();
+            footerLeft = footerLeftText ?? DocumentStrings.LocalizedStrings.A();
+            footerCenter = footerCenterText ?? DocumentStrings.LocalizedStrings.A();
+            footerRight = footerRightText ?? DocumentStrings.LocalizedStrings.A();
             textFont = font ?? DocumentStrings.LocalizedStrings.A();
             titleFont = titleFontName ?? DocumentStrings.LocalizedStrings.A();
 
@@ -971,14 +971,14 @@ namespace DocumentFormatting
             catch { }
         }
 
-        public static void SavePrintHeaderSet(string l1, string l2, string l3, string l4, string l5, string l6, string font, string pattern)
+        public static void SavePrintHeaderSet(string headerLeftText, string headerCenterText, string headerRightText, string footerLeftText, string footerCenterText, string footerRightText, string font, string pattern)
         {
-            printHeaderLeft = l1 ?? DocumentStrings.LocalizedStrings.A();
-            printHeaderCenter = l2 ?? DocumentStrings.LocalizedStrings.A();
-            printHeaderRight = l3 ?? DocumentStrings.LocalizedStrings.A();
-            printFooterLeft = l4 ?? DocumentStrings.LocalizedStrings.A();
-            printFooterCenter = l5 ?? DocumentStrings.LocalizedStrings.A();
-            printFooterRight = l6 ?? DocumentStrings.LocalizedStrings.A();
+            printHeaderLeft = headerLeftText ?? DocumentStrings.LocalizedStrings.A();
+            printHeaderCenter = headerCenterText ?? DocumentStrings.LocalizedStrings.A();
+            printHeaderRight = headerRightText ?? DocumentStrings.LocalizedStrings.A();
+            printFooterLeft = footerLeftText ?? DocumentStrings.LocalizedStrings.A();
+            printFooterCenter = footerCenterText ?? DocumentStrings.LocalizedStrings.A();
+            printFooterRight = footerRightText ?? DocumentStrings.LocalizedStrings.A();
             printTextFont = font ?? DocumentStrings.LocalizedStrings.A();
             // Null and empty patterns are both stored as A(); other patterns are normalised before
             // caching and writing.

@@ -25,9 +25,9 @@ namespace DocumentFormatting
                 try
                 {
                     // Maps download percent 0–100 onto overall progress 10–20; 50% gives 15.
-                    int overall = 10 + (int)((double)e.ProgressPercentage * 0.1);
+                    int overall = 10 + (int)(e.ProgressPercentage * 0.1);
                     // 1048576 bytes per megabyte, so 3145728 bytes shows as 3.
-                    string text = string.Format(DocumentStrings.LocalizedStrings.BCB(), (object)e.ProgressPercentage, (object)((double)e.BytesReceived / 1048576.0), (object)((double)e.TotalBytesToReceive / 1048576.0));
+                    string text = string.Format(DocumentStrings.LocalizedStrings.BCB(), e.ProgressPercentage, e.BytesReceived / 1048576.0, e.TotalBytesToReceive / 1048576.0);
                     this.ProgressCallback(overall, text);
                 }
                 catch

@@ -268,7 +268,7 @@ namespace DocumentFormatting
                                     LocalizedStrings.RuleLeIn(),
                                     LocalizedStrings.RuleLeInRight(),
                                     LocalizedStrings.RuleLeThuop(),
-                                    string.Format(LocalizedStrings.LabelTotalLe(), (float)totalLeftCred / 2.83465f),
+                                    string.Format(LocalizedStrings.LabelTotalLe(), totalLeftCred / PointsPerMillimetre),
                                     string.Format(LocalizedStrings.LabelPhuLuc(), tIdx),
                                     -1, -1));
                             }
@@ -397,7 +397,7 @@ namespace DocumentFormatting
                                             // the row comes only from a negative indent or a typed
                                             // prefix, 0.5 is shown.
                                             float actualIndent = Math.Max(pLeftIndent, pFirstLineIndent);
-                                            float standardCM = actualIndent > 0.5f ? (float)(actualIndent / 2.83465f) : 0.5f;
+                                            float standardCM = actualIndent > 0.5f ? actualIndent / PointsPerMillimetre : 0.5f;
                                             violations.Add(new RecordInfo(
                                                 LocalizedStrings.SheetHinhThuc(),
                                                 paraText.Length > 25 ? paraText.Substring(0, 25) : paraText,
@@ -436,7 +436,7 @@ namespace DocumentFormatting
                                         if (hasIndent)
                                         {
                                             float actualIndent = Math.Max(pLeftIndent, pFirstLineIndent);
-                                            float standardCM = actualIndent > 0.5f ? (float)(actualIndent / 2.83465f) : 0.5f;
+                                            float standardCM = actualIndent > 0.5f ? actualIndent / PointsPerMillimetre : 0.5f;
                                             violations.Add(new RecordInfo(
                                                 LocalizedStrings.SheetHinhThuc(),
                                                 paraText.Length > 25 ? paraText.Substring(0, 25) : paraText,
@@ -515,7 +515,7 @@ namespace DocumentFormatting
                                     LocalizedStrings.RuleLeIn(),
                                     LocalizedStrings.RuleLeThuopphu(),
                                     LocalizedStrings.RuleLeThuop(),
-                                    string.Format(LocalizedStrings.LabelTotalLe(), (float)(para.LeftIndent + para.FirstLineIndent) / 2.83465f),
+                                    string.Format(LocalizedStrings.LabelTotalLe(), (para.LeftIndent + para.FirstLineIndent) / PointsPerMillimetre),
                                     LocalizedStrings.DefaultText(),
                                     -1, -1));
                             }
@@ -617,7 +617,7 @@ namespace DocumentFormatting
                                 if (hasIndent)
                                 {
                                     float actualIndent = Math.Max(pLeftIndent, pFirstLineIndent);
-                                    float standardCM = actualIndent > 0.5f ? (float)(actualIndent / 2.83465f) : 0.5f;
+                                    float standardCM = actualIndent > 0.5f ? actualIndent / PointsPerMillimetre : 0.5f;
                                     violations.Add(new RecordInfo(
                                         LocalizedStrings.SheetHinhThuc(),
                                         paraText.Length > 25 ? paraText.Substring(0, 25) : paraText,
@@ -654,7 +654,7 @@ namespace DocumentFormatting
                                 if (hasIndent)
                                 {
                                     float actualIndent = Math.Max(pLeftIndent, pFirstLineIndent);
-                                    float standardCM = actualIndent > 0.5f ? (float)(actualIndent / 2.83465f) : 0.5f;
+                                    float standardCM = actualIndent > 0.5f ? actualIndent / PointsPerMillimetre : 0.5f;
                                     violations.Add(new RecordInfo(
                                         LocalizedStrings.SheetHinhThuc(),
                                         paraText.Length > 25 ? paraText.Substring(0, 25) : paraText,

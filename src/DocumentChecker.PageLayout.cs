@@ -224,8 +224,8 @@ namespace DocumentFormatting
                     float pH = isL ? Math.Min(ps.PageWidth, ps.PageHeight) : Math.Max(ps.PageWidth, ps.PageHeight);
                     // 2.83465 points make one millimetre; A4 at 595.3 × 841.9 pt gives 210 × 297
                     // mm.
-                    float pW_mm = pW / 2.83465f; float pH_mm = pH / 2.83465f;
-                    float tM_mm = ps.TopMargin / 2.83465f; float bM_mm = ps.BottomMargin / 2.83465f; float lM_mm = ps.LeftMargin / 2.83465f; float rM_mm = ps.RightMargin / 2.83465f;
+                    float pW_mm = pW / PointsPerMillimetre; float pH_mm = pH / PointsPerMillimetre;
+                    float tM_mm = ps.TopMargin / PointsPerMillimetre; float bM_mm = ps.BottomMargin / PointsPerMillimetre; float lM_mm = ps.LeftMargin / PointsPerMillimetre; float rM_mm = ps.RightMargin / PointsPerMillimetre;
                     // A ±6 mm tolerance on each side absorbs rounding from other paper
                     // definitions.
                     bool isA4P = !isL && Math.Abs(pW_mm - 210f) <= 6f && Math.Abs(pH_mm - 297f) <= 6f; bool isA4L = isL && Math.Abs(pW_mm - 297f) <= 6f && Math.Abs(pH_mm - 210f) <= 6f;

@@ -404,7 +404,7 @@ namespace DocumentFormatting {
                                 // cm, which fails the strict range of 0.95 to 1.05 but passes the
                                 // legacy range of 0.98 to 1.28. Negative first-line indents fail
                                 // both ranges. Centred paragraphs skip the indent check.
-                                float indentCm = paragraph.FirstLineIndent / 28.3465f;
+                                float indentCm = paragraph.FirstLineIndent / WordDocumentFormatter.PointsPerCentimetre;
                                 if (indentCm < 0.95f || indentCm > 1.05f) {
                                     // Indents of 1 pt or less are reported with GU() instead of a
                                     // measured value. Only the indent and strict spacing records
@@ -427,7 +427,7 @@ namespace DocumentFormatting {
                             }
                         } else {
                             if (paragraph.Alignment != Microsoft.Office.Interop.Word.WdParagraphAlignment.wdAlignParagraphCenter) {
-                                float legacyIndentCm = paragraph.FirstLineIndent / 28.3465f;
+                                float legacyIndentCm = paragraph.FirstLineIndent / WordDocumentFormatter.PointsPerCentimetre;
                                 if (legacyIndentCm < 0.98f || legacyIndentCm > 1.28f) {
                                     issues.Add(new RecordInfo(DocumentStrings.LocalizedStrings.U(), text.Length > 25 ? text.Substring(0, 25) : text, DocumentStrings.LocalizedStrings.GY(), DocumentStrings.LocalizedStrings.Gy(), DocumentStrings.LocalizedStrings.GZ(), paragraph.FirstLineIndent <= 1f ? DocumentStrings.LocalizedStrings.GU() : string.Format(DocumentStrings.LocalizedStrings.Gt(), legacyIndentCm), DocumentStrings.LocalizedStrings.Gu(), paragraph.Range.Start, paragraph.Range.End));
                                 }

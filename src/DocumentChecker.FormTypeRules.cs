@@ -678,7 +678,7 @@ namespace DocumentFormatting
                             // (72 / 2.54). The accepted band is about 27.8 to 36.3 pt. A 1 cm
                             // indent (28.35 pt) and a half-inch indent (36 pt, 1.27 cm) both pass.
                             // A 0.75 cm indent, or any hanging indent, is flagged.
-                            float indentCm = paragraph.FirstLineIndent / 28.3465f;
+                            float indentCm = paragraph.FirstLineIndent / WordDocumentFormatter.PointsPerCentimetre;
                             if (indentCm < 0.98f || indentCm > 1.28f)
                             {
                                 // Unlike the title records, these carry character offsets. The

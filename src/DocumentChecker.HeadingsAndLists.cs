@@ -438,8 +438,8 @@ namespace DocumentFormatting
                 {
                     // Word reports indents in points, and 28.3465 pt is 1 cm. The 0.2 cm threshold
                     // is therefore about 5.67 pt.
-                    float lInd = labelPara.Format.LeftIndent / 28.3465f;
-                    float rInd = labelPara.Format.RightIndent / 28.3465f;
+                    float lInd = labelPara.Format.LeftIndent / WordDocumentFormatter.PointsPerCentimetre;
+                    float rInd = labelPara.Format.RightIndent / WordDocumentFormatter.PointsPerCentimetre;
                     bool isCanhLe = (labelPara.Alignment != Microsoft.Office.Interop.Word.WdParagraphAlignment.wdAlignParagraphCenter);
                     bool hasCanhTrim = (lInd > 0.2f || rInd > 0.2f);
 
@@ -578,8 +578,8 @@ namespace DocumentFormatting
                         {
                             // A leading tab takes precedence over the indent value in the reported
                             // state.
-                            string curState = hasLeadingTab ? DocumentStrings.LocalizedStrings.jT() : string.Format(DocumentStrings.LocalizedStrings.js(), line.Format.LeftIndent / 28.3465f);
-                            issues.Add(new RecordInfo(DocumentStrings.LocalizedStrings.jN(), lineHead, DocumentStrings.LocalizedStrings.jt(), DocumentStrings.LocalizedStrings.jU(), string.Format(DocumentStrings.LocalizedStrings.ju(), expectedIndent / 28.3465f), curState, DocumentStrings.LocalizedStrings.A(), -1, -1));
+                            string curState = hasLeadingTab ? DocumentStrings.LocalizedStrings.jT() : string.Format(DocumentStrings.LocalizedStrings.js(), line.Format.LeftIndent / WordDocumentFormatter.PointsPerCentimetre);
+                            issues.Add(new RecordInfo(DocumentStrings.LocalizedStrings.jN(), lineHead, DocumentStrings.LocalizedStrings.jt(), DocumentStrings.LocalizedStrings.jU(), string.Format(DocumentStrings.LocalizedStrings.ju(), expectedIndent / WordDocumentFormatter.PointsPerCentimetre), curState, DocumentStrings.LocalizedStrings.A(), -1, -1));
                         }
 
                         if (line.Alignment != Microsoft.Office.Interop.Word.WdParagraphAlignment.wdAlignParagraphJustify)

@@ -133,7 +133,7 @@ public partial class WordDocumentFormatter
             {
                 if (font) { paragraph.Range.Font.Name = Strings.iy(); }
                 if (body) { paragraph.Range.Font.Size = 14f; }
-                if (indent && paragraph.Alignment != WdParagraphAlignment.wdAlignParagraphCenter) { paragraph.FirstLineIndent = 28.3465f; }
+                if (indent && paragraph.Alignment != WdParagraphAlignment.wdAlignParagraphCenter) { paragraph.FirstLineIndent = PointsPerCentimetre; }
                 if (spacing)
                 {
                     paragraph.LineSpacingRule = WdLineSpacing.wdLineSpaceExactly;

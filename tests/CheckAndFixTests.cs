@@ -12,7 +12,7 @@ namespace DALNELOR.Tests
     /// <summary>Check the document, fix automatically, undo the fix, clear the highlights, and the rules they rest on.</summary>
     public class CheckAndFixTests
     {
-        private const float Mm = 2.83465f;
+        private const float Mm = UserSettings.PointsPerMillimetre;
 
         private static DALNELORAddin Connect(Word.Application app)
         {
@@ -34,7 +34,7 @@ namespace DALNELOR.Tests
             foreach (Word.Paragraph p in doc.Paragraphs)
             {
                 p.Alignment = Word.WdParagraphAlignment.wdAlignParagraphJustify;
-                p.FirstLineIndent = 28.3465f;
+                p.FirstLineIndent = WordDocumentFormatter.PointsPerCentimetre;
                 p.LineSpacingRule = Word.WdLineSpacing.wdLineSpaceExactly;
                 p.LineSpacing = 18f;
                 p.SpaceAfter = 6f;
@@ -97,7 +97,7 @@ namespace DALNELOR.Tests
             var p = doc.Paragraphs[1];
             Assert.Equal(14f, p.Range.Font.Size);
             Assert.Equal(S.iy(), p.Range.Font.Name);
-            Assert.Equal(28.3465f, p.FirstLineIndent, 3);
+            Assert.Equal(WordDocumentFormatter.PointsPerCentimetre, p.FirstLineIndent, 3);
             Assert.Equal(Word.WdLineSpacing.wdLineSpaceExactly, p.LineSpacingRule);
             Assert.Equal("Times New Roman", doc.Paragraphs[2].Range.Font.Name);
             Assert.Empty(Labels(doc, S.GQ(), S.GS()));

@@ -312,10 +312,10 @@ namespace DocumentFormatting
             }
 
 
-            // The character class is greedy, so a match runs from the first "đ" to the last "ến",
-            // "en" or "e" before punctuation. In "đi đến nhà" the match is "đi đến". The check is
-            // skipped for any paragraph containing "đề nghị" or "đén".
-            if (Regex.IsMatch(lowerText, "đ[^\\(\\)\\!\\?\\.\\,\\:\\;]*(ến|en|e)"))
+            // Only a whole word "đen" or "đe" matches, so "đến" itself, longer words such as "đem"
+            // and text across words are not reported. The check is skipped for any paragraph
+            // containing "đề nghị" or "đén".
+            if (Regex.IsMatch(lowerText, "\\bđ(en|e)\\b"))
             {
                 if (!lowerText.Contains("đề nghị") && !lowerText.Contains("đén"))
                 {
@@ -333,11 +333,11 @@ namespace DocumentFormatting
 
                     if (!toExists)
                     {
-                        Match toMatch = Regex.Match(text, "đ[^\\(\\)\\!\\?\\.\\,\\:\\;]*(ến|en|e)", RegexOptions.IgnoreCase);
+                        Match toMatch = Regex.Match(text, "\\bđ(en|e)\\b", RegexOptions.IgnoreCase);
                         string toText = toMatch.Value;
                         // An all-caps match gets 'ĐẾN'. Otherwise the suggestion is 'Đến' when the
                         // match starts with a capital, and 'đến' when it does not.
-                        string toCorrected = ((toText.ToUpper() != toText) ? (char.IsUpper(toText[0]) ? "'Đến'" : "'đến'") : "'ĐẾN'");
+                        string toCorrected = ((toText.ToUpper() != toText) ? (char.IsUpper(toText[0]) ? "Đến" : "đến") : "ĐẾN");
                         results.Add(new RecordInfo("Thể thức", toText, "Bỏ sót", $"'{toText}': Nên đổi thành '{toCorrected}'.", toCorrected, toText, "", paragraph.Range.Start, paragraph.Range.End));
                     }
                 }

@@ -222,6 +222,19 @@ namespace DALNELOR.Tests
         }
 
         [Fact]
+        public void OnlyAWholeWordDenIsReportedAsDenAndItsFixWritesTheWordAlone()
+        {
+            var doc = Docs.New("Gửi đến các đơn vị để xem xét và đem theo hồ sơ", "Gửi đen các đơn vị");
+            var found = new List<RecordInfo>();
+            DocumentChecker.CollectTermIssues(doc.Paragraphs[1].Range.Text.TrimEnd('\r'), doc.Paragraphs[1], found);
+            Assert.Empty(found);
+            DocumentChecker.CollectTermIssues(doc.Paragraphs[2].Range.Text.TrimEnd('\r'), doc.Paragraphs[2], found);
+            Assert.Equal("đen", found.Single().Code());
+            Assert.Equal(1, WordDocumentFormatter.ApplyFixes(doc, found, FixOptions.None));
+            Assert.Equal("Gửi đến các đơn vị\r", doc.Paragraphs[2].Range.Text);
+        }
+
+        [Fact]
         public void BodyFontSizeIsCheckedOnlyUnderNd30WithinHalfAPointOfTheRange()
         {
             Func<float, string, string[]> sizeIssues = (size, text) =>
